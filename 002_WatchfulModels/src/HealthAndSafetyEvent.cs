@@ -1,0 +1,9 @@
+namespace WatchfulModels;
+
+public class HealthAndSafetyEvent
+{
+	/// <summary>
+	/// Has no data members.
+	/// </summary>
+	public HealthAndSafetyEvent() { }
+}

@@ -1,0 +1,42 @@
+using WatchfulModels.Enums;
+
+namespace WatchfulAppMaui.BindingConverters
+{
+    /// <summary>
+    /// One-way converter from ConnectionStatus to a status color.
+    /// </summary>
+    public class BindingConnectionStatusToColorConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Only bindings whose target type is Brush are accepted. Any other target type throws.
+            if (targetType != typeof(Brush))
+                throw new InvalidOperationException("The target must be a ConnectionStatus");
+
+            // The cast throws InvalidCastException if the value is not a ConnectionStatus.
+            value = (ConnectionStatus)value;
+
+            if (value is ConnectionStatus status)
+            {
+                // Green means a TCP connection, orange a partial connection, and red no internet.
+                // An undefined enum value throws.
+                return status switch
+                {
+                    ConnectionStatus.TCP_OK => Colors.Green,
+                    ConnectionStatus.AdapterConnection => Colors.Orange,
+                    ConnectionStatus.WifiAccess => Colors.Orange,
+                    ConnectionStatus.InernetAccess => Colors.Orange,
+                    ConnectionStatus.InternetNone => Colors.Red,
+                    _ => throw new InvalidOperationException("Invalid ConnectionStatus value.")
+                };
+            }
+
+            throw new InvalidOperationException("Invalid ConnectionStatus value.");
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

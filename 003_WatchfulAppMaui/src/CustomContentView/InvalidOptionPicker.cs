@@ -1,0 +1,31 @@
+using System.Runtime.CompilerServices;
+
+namespace WatchfulAppMaui.CustomContentView;
+
+public class InvalidOptionPicker<T> : Picker
+{
+    private bool changingInCode = false;
+    private string invalidOptionMessage;
+    public InvalidOptionPicker(string invalidOptionMessage = "Please select a Value")
+    {
+        this.invalidOptionMessage = invalidOptionMessage;
+
+    }
+
+    protected override void OnPropertyChanged([CallerMemberName] string? propertyName = null)
+    {
+        if(propertyName != null)
+        {
+            // The placeholder is inserted at index 0 of the assigned list itself, so real items
+            // shift up by one. The flag skips any ItemsSource change raised during that insert.
+            if (propertyName == "ItemsSource" && !changingInCode)
+            {
+                changingInCode = true;
+                ItemsSource.Insert(0, invalidOptionMessage);
+                changingInCode = false;
+            }
+        }
+
+        base.OnPropertyChanged(propertyName);
+    }
+}

@@ -1,0 +1,89 @@
+using Microsoft.Extensions.Logging;
+using WatchfulCore.EventHubs.AppEvents;
+using WatchfulModels.Connections;
+using WatchfulModels.Enums;
+
+namespace WatchfulCore.DataInput.Stream
+{
+    /// <summary>
+    /// Base for stream readers. It holds connection state and reports status changes.
+    /// </summary>
+    public abstract class DataStreamReader : IDisposable
+    {
+        public bool IsReadingData { get; set; }
+        /// <summary>
+        /// When true, status changes are stored but never published.
+        /// </summary>
+        protected readonly bool isReadingOnly;
+        protected uint timeoutSeconds;
+        protected uint maxTimeoutSeconds = 5;
+        protected const uint reconnectSeconds = 30;
+        protected CancellationTokenSource cancellationTokenSource;
+        /// <summary>
+        /// Stays STARTING until ChangeConnectionStatus is first called.
+        /// </summary>
+        private ConnectionStatus connectionStatus = ConnectionStatus.STARTING;
+        protected IStreamConnection streamConnection;
+        public string ConnectionStatusMessage { get; set; } = "";
+        protected readonly ILogger logger;
+        private readonly AppEventHub appEventHub;
+
+        public IStreamConnection StreamConnection
+        {
+            get
+            {
+                return streamConnection;
+            }
+        }
+
+        public ConnectionStatus ConnectionStatus
+        {
+            get
+            {
+                return connectionStatus;
+            }
+        }
+
+        public string ConnectionSource
+        {
+            get
+            {
+                return streamConnection.ToString();
+            }
+        }
+
+        public DataStreamReader(ILogger logger, AppEventHub appEventHub, IStreamConnection streamConnection, bool isReadingOnly = false)
+        {
+            this.logger = logger;
+            this.appEventHub = appEventHub;
+            this.streamConnection = streamConnection;
+            this.isReadingOnly = isReadingOnly;
+        }
+
+        /// <summary>
+        /// Status and message are both set before the event is written. The event carries this
+        /// reader, not a copy, so handlers read whatever values it holds when they run.
+        /// </summary>
+        public void ChangeConnectionStatus(ConnectionStatus connectionStatus, string connectionStatusMessage)
+        {
+            this.connectionStatus = connectionStatus;
+            ConnectionStatusMessage = connectionStatusMessage;
+            if (!isReadingOnly)
+                appEventHub.Events.Writer.TryWrite(new DataReaderConnectionStatusChanged(this));
+        }
+
+        protected abstract Task ConnectAsync(CancellationToken cancellationToken);
+        protected abstract Task ReconnectAsync(CancellationToken cancellationToken);
+        public abstract Task ReadDataAsync(Action<string[]> dataReceivedCallback, CancellationToken cancellationToken);
+        /// <summary>
+        /// Standard dispose pattern; subclasses release resources in Dispose(bool).
+        /// </summary>
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+        public abstract void Dispose(bool disposing);
+    }
+
+}

@@ -1,0 +1,7 @@
+namespace WatchfulCore.NMEA.Classes.AIS.DataTypes
+{
+    public class AisType04Data : AisPositionalData
+    {
+        
+    }
+}

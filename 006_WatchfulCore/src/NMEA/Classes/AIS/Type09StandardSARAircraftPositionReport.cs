@@ -1,0 +1,6 @@
+namespace WatchfulCore.NMEA.Classes.AIS
+{
+    public class Type09StandardSARAircraftPositionReport
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace WatchfulCore.NMEA.Classes.ARPA
+{
+    public class OSD
+    {
+    }
+}
