@@ -1,0 +1,7 @@
+namespace WatchfulModels.Interfaces;
+
+public interface IClientProject
+{
+    int ClientId { get; set; }
+    int ProjectId { get; set; }
+}

@@ -1,0 +1,8 @@
+using WatchfulModels.Enums;
+
+namespace WatchfulModels.Interfaces;
+
+public interface ISynchronizable
+{
+    SyncState SyncState { get; set; }
+}

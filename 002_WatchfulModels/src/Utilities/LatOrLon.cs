@@ -1,0 +1,7 @@
+namespace WatchfulModels.Utilities;
+
+public enum LatOrLon
+{
+    Lat,
+    Lon
+}

@@ -1,0 +1,9 @@
+namespace WatchfulModels.Utilities.Measurements;
+
+public enum MeasurementUnits
+{
+    Meters,
+    Feet,
+    Yards,
+    Cables
+}
