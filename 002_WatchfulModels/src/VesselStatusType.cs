@@ -15,7 +15,8 @@ public enum VesselStatusType
 	Demobilisation,
 	Breakdown,
 	WeatherStandby,
-	StandbyOther
+	StandbyOther,
+	Loading
 }
 
 public static class VesselStatusTypeExtensions
@@ -32,6 +33,7 @@ public static class VesselStatusTypeExtensions
 			VesselStatusType.Breakdown => "Vessel Status - Breakdown",
 			VesselStatusType.WeatherStandby => "Vessel Status - Weather Standby",
 			VesselStatusType.StandbyOther => "Vessel Status - Standby Other",
+			VesselStatusType.Loading => "Vessel Status - Loading",
             _ =>  "Error: Incorrect VesselStatusType value",
 		};
 	}

@@ -42,16 +42,15 @@ namespace WatchfulLocalSqliteDatabase.Repositories
         {
             var mapEntityList = new List<IMapEntity>();
 
-            // includeActions is false for every kind, so related actions are not loaded for the
-            // map.
-            mapEntityList.AddRange(localWildlifeRepository.GetEntityList(startDate, endDate, clientId, projectId, includeActions: false));
-            mapEntityList.AddRange(localFishingGearRepository.GetEntityList(startDate, endDate, projectId, includeActions: false));
+            // getDeleted is false for every kind, so soft-deleted entries stay off the map.
+            mapEntityList.AddRange(localWildlifeRepository.GetEntityList(startDate, endDate, clientId, projectId, getDeleted: false));
+            mapEntityList.AddRange(localFishingGearRepository.GetEntityList(startDate, endDate, projectId, getDeleted: false));
             // ownVesselMmsi goes only to the vessel-based kinds; wildlife and fishing gear do not
             // take it.
-            mapEntityList.AddRange(localLoggedVesselsRepository.GetEntityList(startDate, endDate, clientId, projectId, ownVesselMmsi, includeActions: false));
-            mapEntityList.AddRange(localCommunicationsRepository.GetEntityList(startDate, endDate, clientId, projectId, ownVesselMmsi, includeActions: false));
-            mapEntityList.AddRange(localWeatherEventsRepository.GetEntityList(startDate, endDate, clientId, projectId, ownVesselMmsi, includeActions: false));
-            mapEntityList.AddRange(localHealthSafetyEnvironmentEventRepository.GetEntityList(startDate, endDate, clientId, projectId, ownVesselMmsi, includeActions: false));
+            mapEntityList.AddRange(localLoggedVesselsRepository.GetEntityList(startDate, endDate, clientId, projectId, ownVesselMmsi, getDeleted: false));
+            mapEntityList.AddRange(localCommunicationsRepository.GetEntityList(startDate, endDate, clientId, projectId, ownVesselMmsi, getDeleted: false));
+            mapEntityList.AddRange(localWeatherEventsRepository.GetEntityList(startDate, endDate, clientId, projectId, ownVesselMmsi, getDeleted: false));
+            mapEntityList.AddRange(localHealthSafetyEnvironmentEventRepository.GetEntityList(startDate, endDate, clientId, projectId, ownVesselMmsi, getDeleted: false));
 
             // Stored times are treated as UTC. SpecifyKind relabels without shifting and
             // ToLocalTime then shifts, so 12:00 stored becomes 14:00 on a UTC+2 machine. The
@@ -73,12 +72,12 @@ namespace WatchfulLocalSqliteDatabase.Repositories
 
             // Same order and filters as the synchronous version. Each query is awaited before the
             // next one starts, not in parallel.
-            mapEntityList.AddRange(await localWildlifeRepository.GetEntityListAsync(startDate, endDate, clientId, projectId, includeActions: false));
-            mapEntityList.AddRange(await localFishingGearRepository.GetEntityListAsync(startDate, endDate, clientId, projectId, includeActions: false));
-            mapEntityList.AddRange(await localLoggedVesselsRepository.GetEntityListAsync(startDate, endDate, clientId, projectId, ownVesselMmsi, includeActions: false));
-            mapEntityList.AddRange(await localCommunicationsRepository.GetEntityListAsync(startDate, endDate, clientId, projectId, ownVesselMmsi, includeActions: false));
-            mapEntityList.AddRange(await localWeatherEventsRepository.GetEntityListAsync(startDate, endDate, clientId, projectId, ownVesselMmsi, includeActions: false));
-            mapEntityList.AddRange(await localHealthSafetyEnvironmentEventRepository.GetEntityListAsync(startDate, endDate, clientId, projectId, ownVesselMmsi, includeActions: false));
+            mapEntityList.AddRange(await localWildlifeRepository.GetEntityListAsync(startDate, endDate, clientId, projectId, getDeleted: false));
+            mapEntityList.AddRange(await localFishingGearRepository.GetEntityListAsync(startDate, endDate, clientId, projectId, getDeleted: false));
+            mapEntityList.AddRange(await localLoggedVesselsRepository.GetEntityListAsync(startDate, endDate, clientId, projectId, ownVesselMmsi, getDeleted: false));
+            mapEntityList.AddRange(await localCommunicationsRepository.GetEntityListAsync(startDate, endDate, clientId, projectId, ownVesselMmsi, getDeleted: false));
+            mapEntityList.AddRange(await localWeatherEventsRepository.GetEntityListAsync(startDate, endDate, clientId, projectId, ownVesselMmsi, getDeleted: false));
+            mapEntityList.AddRange(await localHealthSafetyEnvironmentEventRepository.GetEntityListAsync(startDate, endDate, clientId, projectId, ownVesselMmsi, getDeleted: false));
 
             if (dateTimeKind == DateTimeKind.Local)
             {

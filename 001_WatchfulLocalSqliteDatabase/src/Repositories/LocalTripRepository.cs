@@ -21,7 +21,7 @@ public class LocalTripRepository : LocalUserLoggableRepository<Trip>
         using (var dbContext = dbContextFactory.CreateDbContext())
         {
             // most trip saving and updating happens on the server!
-            value.SyncState = Enums.SyncState.Unsynced;
+            value.SyncState = WatchfulModels.Enums.SyncState.NotSynchronized;
 
             // there's only one trip per guid
             var trip                = dbContext.Trips
@@ -61,7 +61,7 @@ public class LocalTripRepository : LocalUserLoggableRepository<Trip>
     {
         using var dbContext = await dbContextFactory.CreateDbContextAsync();
         // most trip saving and updating happens on the server!
-        value.SyncState = Enums.SyncState.Unsynced;
+        value.SyncState = WatchfulModels.Enums.SyncState.NotSynchronized;
 
         // there's only one trip per guid
         var trip                = await dbContext.Trips
@@ -101,7 +101,7 @@ public class LocalTripRepository : LocalUserLoggableRepository<Trip>
         using (var dbContext = dbContextFactory.CreateDbContext())
         {
             // most trip saving and updating happens on the server!
-            value.SyncState = Enums.SyncState.Unsynced;
+            value.SyncState = WatchfulModels.Enums.SyncState.NotSynchronized;
 
             // there's only one trip per guid
             var storedTrip          = dbContext.Trips
@@ -140,7 +140,7 @@ public class LocalTripRepository : LocalUserLoggableRepository<Trip>
     {
         using var dbContext = await dbContextFactory.CreateDbContextAsync();
         // most trip saving and updating happens on the server!
-        value.SyncState = Enums.SyncState.Unsynced;
+        value.SyncState = WatchfulModels.Enums.SyncState.NotSynchronized;
 
         // there's only one trip per guid
         var storedTrip          = await dbContext.Trips

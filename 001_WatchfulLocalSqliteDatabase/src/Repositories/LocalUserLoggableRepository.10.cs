@@ -60,13 +60,13 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
             // the server record goes down the Add path.
             T? localEntity = await context.Set<T>().AsNoTracking()
                 .Where(e => e.Guid == serverEntity.Guid)
-                .Where(e => e.SyncState != SyncState.Deleted)
+                .Where(e => e.SyncState != SyncState.TransferComplete)
                 .FirstOrDefaultAsync();
 
             if (localEntity == null) {
                 logger.LogInformation($"[LOCAL] Adding [{serverEntity.Guid}] of type {typeof(T).Name}.");
                 context.Set<T>().Add(serverEntity);
-            } else if (localEntity.SyncState == SyncState.LocalOnly) {
+            } else if (localEntity.SyncState == SyncState.NotSynchronized) {
                 logger.LogInformation($"[LOCAL] Skipping [{serverEntity.Guid}] of type {typeof(T).Name}. (entity has LocalOnly changes)");
                 return;
             } else {

@@ -19,7 +19,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         public virtual async Task<List<T>> GetEntityListAsync(DateTime startDate, DateTime endDate, int projectId, bool getDeleted = false) {
             using (var dbContext = await dbContextFactory.CreateDbContextAsync()) {
                 return await dbContext.Set<T>().AsNoTracking()
-                    .Where(e => e.LogDate >= startDate && e.LogDate <= endDate && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
+                    .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
                     .ToListAsync();
             }
         }
@@ -27,7 +27,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         public virtual async Task<List<T>> GetEntityListAsync(DateTime startDate, DateTime endDate, int clientId, int projectId, bool getDeleted = false) {
             using (var dbContext = await dbContextFactory.CreateDbContextAsync()) {
                 return await dbContext.Set<T>().AsNoTracking()
-                    .Where(e => e.LogDate >= startDate && e.LogDate <= endDate && e.ClientId == clientId && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
+                    .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ClientId == clientId && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
                     .ToListAsync();
             }
         }
@@ -38,7 +38,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         public virtual async Task<List<T>> GetEntityListAsync(DateTime startDate, DateTime endDate, int clientId, int projectId, uint loggedByMmsi, bool getDeleted = false) {
             using (var dbContext = await dbContextFactory.CreateDbContextAsync()) {
                 return await dbContext.Set<T>().AsNoTracking()
-                    .Where(e => e.LogDate >= startDate && e.LogDate <= endDate && e.ClientId == clientId && e.ProjectId == projectId && e.LoggedByMmsi == loggedByMmsi && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
+                    .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ClientId == clientId && e.ProjectId == projectId && e.LoggedByMmsi == loggedByMmsi && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
                     .ToListAsync();
             }
         }
@@ -155,7 +155,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         /// </summary>
         public virtual async Task TryMergeServerEntityAsync(T serverEntity) {
             await tableLock.RunAsync(async () => {
-                await TryMergeServerEntity(serverEntity);
+                await SaveFromHostAsync(serverEntity);
             });
         }
         #endregion

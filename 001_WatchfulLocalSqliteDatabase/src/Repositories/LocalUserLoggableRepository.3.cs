@@ -1,6 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using WatchfulLocalSqliteDatabase.Models;
-using WatchfulLocalSqliteDatabase.Models.Interfaces;
 using WatchfulModels;
 using WatchfulModels.Enums;
 using WatchfulModels.Interfaces;
@@ -11,7 +9,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories;
 /// Entries are scoped by client, project and the logging vessel's MMSI, and deletions are kept as
 /// flagged rows so they can be synced.
 /// </summary>
-public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T>
+public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T>
   where T : BaseModel, IUserLoggable
 {
   public virtual async Task<int> GetUnreadyCount(int clientId, int projectId, uint loggedByMmsi)
@@ -23,7 +21,7 @@ public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<
       .Where(e => e.ClientId == clientId)
       .Where(e => e.ProjectId == projectId)
       .Where(e => e.LoggedByMmsi == loggedByMmsi)
-      .Where(e => e.SyncState != SyncState.Synced)
+      .Where(e => e.SyncState != SyncState.FromServer)
       .CountAsync();
   }
 
@@ -33,7 +31,7 @@ public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<
     return await context.Set<T>().AsNoTracking()
       .Where(e => e.SyncState == 0)
       .Where(e => e.ProjectId == projectId)
-      .Where(e => e.SyncState != SyncState.Synced)
+      .Where(e => e.SyncState != SyncState.FromServer)
       .CountAsync();
   }
   
@@ -44,7 +42,7 @@ public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<
       .Where(e => e.SyncState == 0)
       .Where(e => e.ProjectId == projectId)
       .Where(e => e.LoggedByMmsi == loggedByMmsi)
-      .Where(e => e.SyncState != SyncState.Synced)
+      .Where(e => e.SyncState != SyncState.FromServer)
       .CountAsync();
   }
 
@@ -59,7 +57,7 @@ public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<
     // No row with that Guid means nothing is changed and no error is raised.
     if (record != null)
     {
-      record.SyncState = SyncState.AddWaiting;
+      record.SyncState = SyncState.NotSynchronized;
       record.Deleted = true;
       await context.SaveChangesAsync();
     }

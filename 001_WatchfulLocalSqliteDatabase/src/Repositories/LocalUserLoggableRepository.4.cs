@@ -5,7 +5,7 @@ using WatchfulModels.Interfaces;
 
 namespace WatchfulLocalSqliteDatabase.Repositories;
 
-public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T>
+public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T>
     where T : WatchfulModels.BaseModel, WatchfulModels.Interfaces.IUserLoggable
 {
     /// <summary>

@@ -8,7 +8,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories;
 /// Every query here requires UTC dates. DateTime comparisons ignore Kind, so a local time would
 /// shift the window by the UTC offset.
 /// </summary>
-public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T> where T : BaseModel, IUserLoggable
+public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T> where T : BaseModel, IUserLoggable
 {
     public async Task<List<T>> GetEntityListByDateAsync(DateTime date, int clientId, int projectId, bool getDeleted = false)
     {

@@ -11,7 +11,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
     /// Date range queries for IUserLoggable entities, narrowed by client, project or logging
     /// vessel; every range is inclusive at both ends.
     /// </summary>
-    public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T>
+    public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T>
         where T : WatchfulModels.BaseModel, IUserLoggable
     {
         /// <summary>

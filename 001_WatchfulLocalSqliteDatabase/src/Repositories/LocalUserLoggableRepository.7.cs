@@ -7,23 +7,15 @@ using WatchfulModels.Interfaces;
 namespace WatchfulLocalSqliteDatabase.Repositories;
 
 
-public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T> where T : BaseModel, IUserLoggable
+public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T> where T : BaseModel, IUserLoggable
 
 {
 
     #region Constructors
 
-    public LocalUserLoggableRepository(IDbContextFactory<LocalSqliteDbContext> dbContextFactory, ILogger logger) :
-
-        base(dbContextFactory, logger)
-
-    {
-
-    }
-
     public LocalUserLoggableRepository(IDbContextFactory<LocalSqliteDbContext> dbContextFactory, ILogger logger, bool shareDatabase) :
 
-         base(dbContextFactory, logger, shareDatabase)
+         base(dbContextFactory, logger)
 
     {
 

@@ -2,6 +2,7 @@ using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using WatchfulModels;
+using WatchfulModels.Enums;
 using WatchfulModels.Interfaces;
 
 namespace WatchfulLocalSqliteDatabase.Repositories
@@ -23,7 +24,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
         /// <param name="clientId">Client ID associated with the entities.</param>
         /// <param name="projectId">Project ID associated with the entities.</param>
         /// <returns>
-        /// List of LocalOnly entities matching the client ID and project ID, with sync states not deleted (excluding <see cref="SynchronizationState.LocalDeletedRemoteActive"/>).
+        /// List of LocalOnly entities matching the client ID and project ID, with sync states not deleted (excluding <see cref="SyncState.TransferComplete"/>).
         /// </returns>
         public async Task<List<T>> GetAllLocalOnlyByClientIdAndProjectIdAsync(int clientId, int projectId)
         {
@@ -33,10 +34,10 @@ namespace WatchfulLocalSqliteDatabase.Repositories
             // Retrieve LocalOnly entities excluding those marked as LocalDeletedRemoteActive
             var entities = await dbContext.Set<T>()
                 .AsNoTracking() // No change tracking for better performance
-                .Where(e => e.SyncState == SynchronizationState.LocalOnly)
+                .Where(e => e.SyncState == SyncState.NotSynchronized)
                 .Where(e => e.ClientId == clientId) // Filter by client
                 .Where(e => e.ProjectId == projectId) // Filter by project
-                .Where(e => e.SyncState != SynchronizationState.LocalDeletedRemoteActive) // Exclude deleted entities
+                .Where(e => e.SyncState != SyncState.TransferComplete) // Exclude deleted entities
                 .ToListAsync();
 
             // The count is logged only after the query has finished. The message names the entity
@@ -57,7 +58,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
         /// <param name="projectId">Project ID associated with the entities.</param>
         /// <param name="loggedByMmsi">Maritime Mobile Service Identity (MMSI) of the user who logged the entities.</param>
         /// <returns>
-        /// List of LocalOnly entities matching the client ID, project ID, and user ID, with sync states not deleted (excluding <see cref="SynchronizationState.LocalDeletedRemoteActive"/>).
+        /// List of LocalOnly entities matching the client ID, project ID, and user ID, with sync states not deleted (excluding <see cref="SyncState.TransferComplete"/>).
         /// </returns>
         public async Task<List<T>> GetAllLocalOnlyByClientIdProjectIdAndUserIdAsync(int clientId, int projectId, uint loggedByMmsi)
         {
@@ -67,11 +68,11 @@ namespace WatchfulLocalSqliteDatabase.Repositories
             // Retrieve LocalOnly entities excluding those marked as LocalDeletedRemoteActive
             var entities = await dbContext.Set<T>()
                 .AsNoTracking() // No change tracking for better performance
-                .Where(e => e.SyncState == SynchronizationState.LocalOnly)
+                .Where(e => e.SyncState == SyncState.NotSynchronized)
                 .Where(e => e.ClientId == clientId) // Filter by client
                 .Where(e => e.ProjectId == projectId) // Filter by project
                 .Where(e => e.LoggedByMmsi == loggedByMmsi) // Filter by user
-                .Where(e => e.SyncState != SynchronizationState.LocalDeletedRemoteActive) // Exclude deleted entities
+                .Where(e => e.SyncState != SyncState.TransferComplete) // Exclude deleted entities
                 .ToListAsync();
 
             // This message is worded the same as in the other lookups, so a log line does not show
@@ -89,7 +90,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
         /// </summary>
         /// <param name="projectId">Project ID associated with the entities.</param>
         /// <returns>
-        /// List of LocalOnly entities matching the project ID, with sync states not deleted (excluding <see cref="SynchronizationState.LocalDeletedRemoteActive"/>).
+        /// List of LocalOnly entities matching the project ID, with sync states not deleted (excluding <see cref="SyncState.TransferComplete"/>).
         /// </returns>
         public async Task<List<T>> GetAllLocalOnlyForProjectAsync(int projectId)
         {
@@ -99,9 +100,9 @@ namespace WatchfulLocalSqliteDatabase.Repositories
             // Retrieve LocalOnly entities excluding those marked as LocalDeletedRemoteActive
             var entities = await dbContext.Set<T>()
                 .AsNoTracking() // No change tracking for better performance
-                .Where(e => e.SyncState == SynchronizationState.LocalOnly)
+                .Where(e => e.SyncState == SyncState.NotSynchronized)
                 .Where(e => e.ProjectId == projectId) // Filter by project
-                .Where(e => e.SyncState != SynchronizationState.LocalDeletedRemoteActive) // Exclude deleted entities
+                .Where(e => e.SyncState != SyncState.TransferComplete) // Exclude deleted entities
                 .ToListAsync();
 
             // The count here covers every client that has records under this project.

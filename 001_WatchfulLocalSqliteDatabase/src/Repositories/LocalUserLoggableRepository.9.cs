@@ -10,7 +10,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories;
 /// Local store for user-logged records. Every write resets SyncState to Empty, which is the state
 /// GetAllAsync treats as still local only.
 /// </summary>
-public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T> where T : BaseModel, IUserLoggable
+public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T> where T : BaseModel, IUserLoggable
 {
     public async Task<List<T>> GetAllAsync(
         int projectId,
@@ -20,10 +20,10 @@ public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<
         // Returns only rows still local for this project and logger, or an empty list when none
         // match.
         var entities = await dbContext.Set<T>().AsNoTracking()
-            .Where(e => e.SyncState == SyncState.Empty &&
+            .Where(e => e.SyncState == SyncState.NotSynchronized &&
                         e.ProjectId == projectId &&
                         e.LoggedByMmsi == loggedByMmsi &&
-                        e.SyncState != SyncState.Corrupted)
+                        e.SyncState != SyncState.MergeConflict)
             .ToListAsync();
         logger.LogInformation(
             $"[LOCAL] Fetched {entities.Count} LocalOnly entities of type {typeof(T).Name}.");
@@ -33,7 +33,7 @@ public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<
     public async Task<T> AddOrUpdateAsync(T value)
     {
         using var dbContext = await dbContextFactory.CreateDbContextAsync();
-        value.SyncState = SyncState.Empty;
+        value.SyncState = SyncState.NotSynchronized;
         // Read without tracking so that the later Update can attach the caller's instance under
         // the same key without a tracking conflict.
         var entity = await dbContext.Set<T>()
@@ -60,10 +60,10 @@ public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<
         return entity;
     }
 
-    public async Task SaveAsync(T value)
+    public override async Task SaveAsync(T value)
     {
         using var dbContext = await dbContextFactory.CreateDbContextAsync();
-        value.SyncState = SyncState.Empty;
+        value.SyncState = SyncState.NotSynchronized;
         var entity = await dbContext.Set<T>()
             .AsNoTracking()
             .FirstOrDefaultAsync(t => t.Guid == value.Guid);
@@ -89,7 +89,7 @@ public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<
         using var dbContext = await dbContextFactory.CreateDbContextAsync();
         foreach (var entity in entities)
         {
-            entity.SyncState = SyncState.Empty;
+            entity.SyncState = SyncState.NotSynchronized;
             // There is one lookup per item, but nothing is written until the single
             // SaveChangesAsync below, so the whole list is saved in one call.
             var existingEntity = await dbContext.Set<T>()

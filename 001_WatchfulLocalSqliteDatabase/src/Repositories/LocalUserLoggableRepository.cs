@@ -12,7 +12,7 @@ using System.Linq.Expressions;
 
 namespace WatchfulLocalSqliteDatabase.Repositories
 {
-    public abstract class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T>
+    public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T>
         where T : BaseModel, IUserLoggable
     {
         public LocalUserLoggableRepository(IDbContextFactory<LocalSqliteDbContext> dbContextFactory, ILogger logger) : base(dbContextFactory, logger)

@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using WatchfulModels;
 using WatchfulModels.Enums;
 using WatchfulModels.Interfaces;
-using WatchfulModels.SyncModels;
 
 namespace WatchfulLocalSqliteDatabase.Repositories;
 
@@ -40,9 +39,9 @@ public abstract class LocalUserLoggableTwoWayRepository<T> : LocalUserLoggableRe
 		}
 		else
 		{
-			// A Dirty local edit is never overwritten: a newer server version only flags the
+			// An unsent local edit is never overwritten: a newer server version only flags the
 			// stored row, and an equal or older one returns without saving.
-			if (storedEntity.SyncState == SyncState.Dirty)
+			if (storedEntity.SyncState == SyncState.NotSynchronized)
 			{
 				if (serverEntity.ServerVersionNumber > storedEntity.ServerVersionNumber)
 				{

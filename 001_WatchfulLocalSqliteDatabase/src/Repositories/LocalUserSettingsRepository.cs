@@ -41,7 +41,7 @@ public class LocalUserSettingsRepository
 	public bool GetDarkMode() => configuration.GetBool(darkModeKey);
 	public bool GetAlertSounds() => configuration.GetBool(alertSoundsKey);
 	public double GetGuardAreaLineDistance() => configuration.GetDouble(guardAreaLineDistanceKey);
-	public MeasurementUnits GetDefaultMeasurementUnit() => configuration.GetMeasurementUnits(defaultMeasurementUnitKey);
+	public MeasurementUnits GetDefaultMeasurementUnit() => configuration.GetMeasurementUnits(defaultMeasurementUnitKey, MeasurementUnits.Meters);
 
 	public MRect GetDefaultExtent()
 	{

@@ -19,7 +19,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
         {
             using var dbContext = dbContextFactory.CreateDbContext();
 
-            value.SyncState = SyncState.LocalOnly;
+            value.SyncState = SyncState.NotSynchronized;
 
             // Read without tracking so Add or Update below attaches a single instance for this
             // key.
@@ -51,7 +51,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
         {
             using var dbContext = await dbContextFactory.CreateDbContextAsync();
 
-            value.SyncState = SyncState.LocalOnly;
+            value.SyncState = SyncState.NotSynchronized;
 
             var storedEntity = await dbContext.VesselStatuses.Where(t => t.Guid == value.Guid)
                 .AsNoTracking()
@@ -92,7 +92,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
         {
             using var dbContext = dbContextFactory.CreateDbContext();
 
-            value.SyncState = SyncState.LocalOnly;
+            value.SyncState = SyncState.NotSynchronized;
 
             var storedEntity = dbContext.VesselStatuses.AsNoTracking().FirstOrDefault(t => t.Guid == value.Guid);
 
@@ -121,7 +121,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
         {
             using var dbContext = await dbContextFactory.CreateDbContextAsync();
 
-            value.SyncState = SyncState.LocalOnly;
+            value.SyncState = SyncState.NotSynchronized;
 
             var storedEntity = await dbContext.VesselStatuses.Where(t => t.Guid == value.Guid)
                 .AsNoTracking()

@@ -95,7 +95,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
                 vessel.DimensionToStern = storedEntity.DimensionToStern;
 
                 // Marks the row as waiting for upload to the server.
-                vessel.SyncState = WatchfulModels.Enums.SyncState.LocalOnly;
+                vessel.SyncState = WatchfulModels.Enums.SyncState.NotSynchronized;
 
                 // A Local or Unspecified DateTime is shifted to UTC; a UTC value is kept as is.
                 vessel.DateTime = vessel.DateTime.ToUniversalTime();
@@ -164,7 +164,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
         public async Task<List<Vessel>> GetLocalOnlyEntities()
         {
             using var dbContext = await dbContextFactory.CreateDbContextAsync();
-            var entities = await dbContext.Vessels.AsNoTracking().Where(v => (int)v.SyncState == (int)WatchfulModels.Enums.SyncState.LocalOnly).ToListAsync();
+            var entities = await dbContext.Vessels.AsNoTracking().Where(v => (int)v.SyncState == (int)WatchfulModels.Enums.SyncState.NotSynchronized).ToListAsync();
 
             logger.LogInformation($"[LOCAL] Fetched {entities.Count} LocalOnly entities of type {typeof(Vessel).Name}.");
             return entities;
@@ -173,7 +173,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
         public async Task<int> CountLocalOnlyEntities()
         {
             using var dbContext = await dbContextFactory.CreateDbContextAsync();
-            return await dbContext.Vessels.AsNoTracking().Where(v => (int)v.SyncState == (int)WatchfulModels.Enums.SyncState.LocalOnly).CountAsync();
+            return await dbContext.Vessels.AsNoTracking().Where(v => (int)v.SyncState == (int)WatchfulModels.Enums.SyncState.NotSynchronized).CountAsync();
         }
 
         /// <summary>

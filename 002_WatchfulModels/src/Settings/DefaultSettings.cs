@@ -14,7 +14,7 @@ public static class DefaultSettings
         { "DarkMode", "false" },
         { "ProjectAreasDownloadSuccessful", "false" },
         { "GearTypes", "Unidentified,Crab,Lobster,Prawn,Fish - Longlines,Fish - Traps,Other" },
-        { "MeasurementUnits", "Meters" },
+        { "DefaultMeasurementUnit", "Meters" },
         { "VesselSyncService", "true" },
         { "LoggedVesselSyncService", "true" },
         { "FishingGearSyncService", "true" },

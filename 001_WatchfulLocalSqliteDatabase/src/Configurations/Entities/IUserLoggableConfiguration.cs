@@ -19,7 +19,7 @@ public class IUserLoggableConfiguration<T> : BaseModelConfiguration<T> where T :
 		builder.Property(x => x.Deleted).HasDefaultValue(false);
 		// SQLite's datetime('now') returns UTC, which matches the UTC conversion below.
 		builder.Property(x => x.DateTime).HasDefaultValueSql("datetime('now')");
-		builder.Property(f => f.SyncState).HasDefaultValue(SyncState.Unsynchronized).HasConversion<string>();
+		builder.Property(f => f.SyncState).HasDefaultValue(SyncState.NotSynchronized).HasConversion<string>();
 		// Values are converted to UTC on write. On read they are only marked Utc, not shifted. An
 		// Unspecified value is treated as local time when written.
 		builder.Property(x => x.DateTime).HasConversion(d => d.ToUniversalTime(), d => DateTime.SpecifyKind(d, DateTimeKind.Utc));
