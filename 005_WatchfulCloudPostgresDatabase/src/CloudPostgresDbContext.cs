@@ -48,7 +48,7 @@ public class CloudPostgresDbContext : LoggableDbContext
     protected override void OnConfiguring(DbContextOptionsBuilder options)
     {
         // Pooling is off, so each context opens and closes its own physical connection.
-        options.UseNpgsql("Host=203.0.113.10;Port=5432;Database=watchfulapp;Username=postgres;Password=<password>;Pooling=False;", o =>
+        options.UseNpgsql(Environment.GetEnvironmentVariable("WATCHFUL_CLOUD_DB") ?? "Host=203.0.113.10;Port=5432;Database=watchfulapp;Username=postgres;Password=<password>;Pooling=False;", o =>
         {
             // Maps NetTopologySuite geometry types to PostGIS columns.
             o.UseNetTopologySuite();

@@ -102,7 +102,7 @@ namespace WatchfulCloudPostgresDatabase.Repositories
                     }
 
                     //Only sync status in front-end should be Synchronized
-                    localEntity.SyncState = SyncState.Synchronized;
+                    localEntity.SyncState = SyncState.FromServer;
                 }
 
                 // Inserts or updates the whole batch in one bulk operation rather than one

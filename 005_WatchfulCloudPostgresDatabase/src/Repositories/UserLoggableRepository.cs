@@ -142,7 +142,7 @@ public abstract class UserLoggableRepository<T>
 
                 // Set after Add or Update on the tracked instance, so SaveChangesAsync still
                 // writes it.
-                modelUpdate.SyncState = SyncState.Synced;
+                modelUpdate.SyncState = SyncState.FromServer;
             }
 
             await dbContext.SaveChangesAsync();

@@ -54,7 +54,7 @@ public abstract class UserLoggableTwoWayRepository<T> : UserLoggableRepository<T
                 var foundEntity = FindInServerEntities(allServerEntities, entity);
                 if (foundEntity is null)
                 {
-                    entity.SyncState = SyncState.Successful;
+                    entity.SyncState = SyncState.FromServer;
                     dbContext.Set<T>().Add(entity);
                     mergeConflicts++;
                     continue;
@@ -67,12 +67,12 @@ public abstract class UserLoggableTwoWayRepository<T> : UserLoggableRepository<T
                 {
                     // The server copy is newer, so the client record is neither saved nor given a
                     // new version.
-                    entity.SyncState = SyncState.Uninserted;
+                    entity.SyncState = SyncState.MergeConflict;
                     outdatedEntities++;
                     continue;
                 }
 
-                entity.SyncState = SyncState.Successful;
+                entity.SyncState = SyncState.FromServer;
 
                 //Both entities have the same version but the local one has a different value
                 //so the modified server entity is updated, and the client entity updates its version
@@ -91,7 +91,7 @@ public abstract class UserLoggableTwoWayRepository<T> : UserLoggableRepository<T
                 dbContext.Set<T>().Update(foundEntity);
 
                 mergeConflicts++;
-                entity.SyncState = SyncState.Successful;
+                entity.SyncState = SyncState.FromServer;
             }
             // One save covers the whole batch. On any exception the transaction is rolled back and
             // nothing from the batch is stored.

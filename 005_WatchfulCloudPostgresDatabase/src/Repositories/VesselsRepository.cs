@@ -64,7 +64,7 @@ public class VesselsRepository : SynchronizableEntitiesRepository<Vessel>
                     entity.CreatedDate = DateTime.UtcNow;
                     entity.ModifiedDate = DateTime.UtcNow;
                     toInsert.Add(entity);
-                    entity.SyncState = SyncState.Successful;
+                    entity.SyncState = SyncState.FromServer;
                     continue;
                 }
 
@@ -140,7 +140,7 @@ public class VesselsRepository : SynchronizableEntitiesRepository<Vessel>
                 foundEntity.AlarmState = entity.AlarmState;
                 // Updated server copies and new vessels share one list for a single upsert.
                 toInsert.Add(foundEntity);
-                entity.SyncState = SyncState.Successful;
+                entity.SyncState = SyncState.FromServer;
             } 
 
             // The upsert runs inside the transaction opened above, so a failure rolls back the

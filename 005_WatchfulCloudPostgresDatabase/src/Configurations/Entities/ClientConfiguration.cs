@@ -13,6 +13,8 @@ public class ClientConfiguration: BaseModelConfiguration<Client>
         // Client keys on Id rather than Guid, unlike the base model.
         builder.Ignore(c => c.Guid)
                 .HasKey(c => c.Id);
+        // The client that the seeded ClientProject link below points at.
+        builder.HasData(new Client { Id = 1, Name = "Default" });
         
         builder.HasMany(c => c.Projects)
             .WithMany(c => c.Clients)
