@@ -44,7 +44,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.HasKey("Id");
@@ -94,7 +93,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValue(false);
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("Latitude")
@@ -153,7 +151,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValue(false);
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("Distance")
@@ -233,7 +230,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValue(false);
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<string>("HealthSafetyEnvironmentType")
@@ -299,7 +295,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValue(false);
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("DistanceToAsset")
@@ -326,7 +321,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("OwnCourseOverGround")
@@ -345,7 +339,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasColumnType("integer");
 
                     b.Property<Polygon>("Shape")
-                        .IsRequired()
                         .HasColumnType("geometry");
 
                     b.Property<string>("SyncState")
@@ -392,7 +385,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasColumnType("boolean");
 
                     b.Property<string>("ContactNumber")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<DateTime>("CreatedDate")
@@ -401,7 +393,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<DateTime>("EndDateUTC")
@@ -413,7 +404,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<int>("ProjectOwner")
@@ -465,14 +455,12 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<DateTime>("EndDate")
                         .HasColumnType("timestamp without time zone");
 
                     b.Property<Polygon>("Geometry")
-                        .IsRequired()
                         .HasColumnType("geometry (polygon, 4326)");
 
                     b.Property<double>("InnerBufferZoneMeters")
@@ -484,7 +472,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("OuterBufferZoneMeters")
@@ -537,7 +524,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<DateTime>("EndDate")
@@ -547,11 +533,9 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasColumnType("double precision");
 
                     b.Property<LineString>("Geometry")
-                        .IsRequired()
                         .HasColumnType("geometry (linestring, 4326)");
 
                     b.Property<string>("InnerBufferZone")
-                        .IsRequired()
                         .ValueGeneratedOnAddOrUpdate()
                         .HasColumnType("text")
                         .HasComputedColumnSql("ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), @\"InnerBufferZoneMeters\"))", true);
@@ -565,11 +549,9 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<string>("OuterBufferZone")
-                        .IsRequired()
                         .ValueGeneratedOnAddOrUpdate()
                         .HasColumnType("text")
                         .HasComputedColumnSql("ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), @\"OuterBufferZoneMeters\"))", true);
@@ -621,24 +603,20 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<DateTime>("EndDate")
                         .HasColumnType("timestamp without time zone");
 
                     b.Property<Point>("Geometry")
-                        .IsRequired()
                         .HasColumnType("geometry (point, 4326)");
 
                     b.Property<string>("GeometryBuffer")
-                        .IsRequired()
                         .ValueGeneratedOnAddOrUpdate()
                         .HasColumnType("text")
                         .HasComputedColumnSql("ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), 6))", true);
 
                     b.Property<string>("InnerBufferZone")
-                        .IsRequired()
                         .ValueGeneratedOnAddOrUpdate()
                         .HasColumnType("text")
                         .HasComputedColumnSql("ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), \"InnerBufferZoneMeters\"))", true);
@@ -652,11 +630,9 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<string>("OuterBufferZone")
-                        .IsRequired()
                         .ValueGeneratedOnAddOrUpdate()
                         .HasColumnType("text")
                         .HasComputedColumnSql("ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), \"OuterBufferZoneMeters\"))", true);
@@ -705,14 +681,12 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<DateTime>("EndDate")
                         .HasColumnType("timestamp without time zone");
 
                     b.Property<LineString>("Geometry")
-                        .IsRequired()
                         .HasColumnType("geometry (linestring, 4326)");
 
                     b.Property<double>("InnerBufferZoneMeters")
@@ -724,7 +698,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("OuterBufferZoneMeters")
@@ -835,11 +808,9 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasColumnType("boolean");
 
                     b.Property<string>("CallSign")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<string>("Command")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("CourseOverGround")
@@ -895,7 +866,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<int>("ShipType")
@@ -1126,7 +1096,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValue(false);
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<string>("DirectionOfTravel")
@@ -1162,7 +1131,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValue(1);
 
                     b.Property<string>("Species")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<string>("SyncState")

@@ -23,7 +23,7 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                 {
                     Id = table.Column<int>(type: "integer", nullable: false)
                         .Annotation("Npgsql:ValueGenerationStrategy", NpgsqlValueGenerationStrategy.IdentityByDefaultColumn),
-                    Name = table.Column<string>(type: "text", nullable: false),
+                    Name = table.Column<string>(type: "text", nullable: true),
                     CreatedDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false, defaultValueSql: "now() AT TIME ZONE 'UTC'"),
                     ModifiedDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false, defaultValueSql: "now() AT TIME ZONE 'UTC'")
                 },
@@ -42,7 +42,7 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                     SyncState = table.Column<string>(type: "text", nullable: false, defaultValue: "NotSynchronized"),
                     ClientId = table.Column<int>(type: "integer", nullable: false),
                     ProjectId = table.Column<int>(type: "integer", nullable: false),
-                    Description = table.Column<string>(type: "text", nullable: false),
+                    Description = table.Column<string>(type: "text", nullable: true),
                     Latitude = table.Column<double>(type: "double precision", nullable: false),
                     Longitude = table.Column<double>(type: "double precision", nullable: false),
                     CommunicationType = table.Column<string>(type: "text", nullable: false),
@@ -70,7 +70,7 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                     Distance = table.Column<double>(type: "double precision", nullable: false),
                     MeasurementUnit = table.Column<int>(type: "integer", nullable: false),
                     VesselName = table.Column<string>(type: "text", nullable: true),
-                    Description = table.Column<string>(type: "text", nullable: false),
+                    Description = table.Column<string>(type: "text", nullable: true),
                     LoggedByMmsi = table.Column<long>(type: "bigint", nullable: false),
                     DateTime = table.Column<DateTime>(type: "timestamp without time zone", nullable: false, defaultValueSql: "now() AT TIME ZONE 'UTC'"),
                     ClientId = table.Column<int>(type: "integer", nullable: false),
@@ -98,7 +98,7 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                     SyncState = table.Column<string>(type: "text", nullable: false, defaultValue: "NotSynchronized"),
                     ClientId = table.Column<int>(type: "integer", nullable: false),
                     ProjectId = table.Column<int>(type: "integer", nullable: false),
-                    Description = table.Column<string>(type: "text", nullable: false),
+                    Description = table.Column<string>(type: "text", nullable: true),
                     HealthSafetyEnvironmentType = table.Column<string>(type: "text", nullable: false),
                     Deleted = table.Column<bool>(type: "boolean", nullable: false, defaultValue: false),
                     CreatedDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false, defaultValueSql: "now() AT TIME ZONE 'UTC'"),
@@ -114,12 +114,12 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                 columns: table => new
                 {
                     Guid = table.Column<Guid>(type: "uuid", nullable: false),
-                    Name = table.Column<string>(type: "text", nullable: false),
-                    Description = table.Column<string>(type: "text", nullable: false),
+                    Name = table.Column<string>(type: "text", nullable: true),
+                    Description = table.Column<string>(type: "text", nullable: true),
                     ThreatRating = table.Column<string>(type: "text", nullable: false),
                     TargetMethod = table.Column<string>(type: "text", nullable: false),
                     TypeOfVessel = table.Column<string>(type: "text", nullable: false),
-                    Shape = table.Column<Polygon>(type: "geometry", nullable: false),
+                    Shape = table.Column<Polygon>(type: "geometry", nullable: true),
                     Latitude = table.Column<double>(type: "double precision", nullable: false),
                     Longitude = table.Column<double>(type: "double precision", nullable: false),
                     OwnLatitude = table.Column<double>(type: "double precision", nullable: false),
@@ -154,9 +154,9 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                 {
                     Id = table.Column<int>(type: "integer", nullable: false)
                         .Annotation("Npgsql:ValueGenerationStrategy", NpgsqlValueGenerationStrategy.IdentityByDefaultColumn),
-                    ContactNumber = table.Column<string>(type: "text", nullable: false),
-                    Name = table.Column<string>(type: "text", nullable: false),
-                    Description = table.Column<string>(type: "text", nullable: false),
+                    ContactNumber = table.Column<string>(type: "text", nullable: true),
+                    Name = table.Column<string>(type: "text", nullable: true),
+                    Description = table.Column<string>(type: "text", nullable: true),
                     ProjectOwner = table.Column<int>(type: "integer", nullable: false),
                     Active = table.Column<bool>(type: "boolean", nullable: false),
                     StartDateUTC = table.Column<DateTime>(type: "timestamp without time zone", nullable: false),
@@ -222,9 +222,9 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                     Longitude = table.Column<double>(type: "double precision", nullable: false),
                     CourseOverGround = table.Column<double>(type: "double precision", nullable: false),
                     SpeedOverGround = table.Column<double>(type: "double precision", nullable: false),
-                    Command = table.Column<string>(type: "text", nullable: false),
+                    Command = table.Column<string>(type: "text", nullable: true),
                     Message = table.Column<string>(type: "text", nullable: true),
-                    CallSign = table.Column<string>(type: "text", nullable: false),
+                    CallSign = table.Column<string>(type: "text", nullable: true),
                     TrueHeading = table.Column<long>(type: "bigint", nullable: false),
                     ShipType = table.Column<int>(type: "integer", nullable: false),
                     DimensionToBow = table.Column<long>(type: "bigint", nullable: false),
@@ -236,7 +236,7 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                     IsOwnVessel = table.Column<bool>(type: "boolean", nullable: false),
                     IsARPA = table.Column<bool>(type: "boolean", nullable: false),
                     AreDimensionsUpdated = table.Column<bool>(type: "boolean", nullable: false),
-                    Name = table.Column<string>(type: "text", nullable: false),
+                    Name = table.Column<string>(type: "text", nullable: true),
                     MMSI = table.Column<long>(type: "bigint", nullable: false),
                     DateTime = table.Column<DateTime>(type: "timestamp without time zone", nullable: false),
                     SyncState = table.Column<string>(type: "text", nullable: false),
@@ -305,8 +305,8 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                 {
                     Guid = table.Column<Guid>(type: "uuid", nullable: false),
                     WildlifeType = table.Column<string>(type: "text", nullable: false),
-                    Species = table.Column<string>(type: "text", nullable: false),
-                    Description = table.Column<string>(type: "text", nullable: false),
+                    Species = table.Column<string>(type: "text", nullable: true),
+                    Description = table.Column<string>(type: "text", nullable: true),
                     DirectionOfTravel = table.Column<string>(type: "text", nullable: false),
                     Latitude = table.Column<double>(type: "double precision", nullable: false),
                     Longitude = table.Column<double>(type: "double precision", nullable: false),
@@ -335,8 +335,8 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                     Guid = table.Column<Guid>(type: "uuid", nullable: false),
                     CreatedDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false, defaultValueSql: "now() AT TIME ZONE 'UTC'"),
                     ModifiedDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false, defaultValueSql: "now() AT TIME ZONE 'UTC'"),
-                    Name = table.Column<string>(type: "text", nullable: false),
-                    Description = table.Column<string>(type: "text", nullable: false),
+                    Name = table.Column<string>(type: "text", nullable: true),
+                    Description = table.Column<string>(type: "text", nullable: true),
                     Active = table.Column<bool>(type: "boolean", nullable: false),
                     StartDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false),
                     EndDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false),
@@ -346,7 +346,7 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                     Color = table.Column<int>(type: "integer", nullable: false, defaultValue: 0),
                     InnerBufferZoneMeters = table.Column<double>(type: "double precision", nullable: false),
                     OuterBufferZoneMeters = table.Column<double>(type: "double precision", nullable: false),
-                    Geometry = table.Column<Polygon>(type: "geometry (polygon, 4326)", nullable: false)
+                    Geometry = table.Column<Polygon>(type: "geometry (polygon, 4326)", nullable: true)
                 },
                 constraints: table =>
                 {
@@ -394,8 +394,8 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                     EndKP = table.Column<double>(type: "double precision", nullable: false),
                     CreatedDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false, defaultValueSql: "now() AT TIME ZONE 'UTC'"),
                     ModifiedDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false, defaultValueSql: "now() AT TIME ZONE 'UTC'"),
-                    Name = table.Column<string>(type: "text", nullable: false),
-                    Description = table.Column<string>(type: "text", nullable: false),
+                    Name = table.Column<string>(type: "text", nullable: true),
+                    Description = table.Column<string>(type: "text", nullable: true),
                     Active = table.Column<bool>(type: "boolean", nullable: false),
                     StartDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false),
                     EndDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false),
@@ -405,9 +405,9 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                     Color = table.Column<int>(type: "integer", nullable: false, defaultValue: 0),
                     InnerBufferZoneMeters = table.Column<double>(type: "double precision", nullable: false),
                     OuterBufferZoneMeters = table.Column<double>(type: "double precision", nullable: false),
-                    InnerBufferZone = table.Column<string>(type: "text", nullable: false, computedColumnSql: "ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), @\"InnerBufferZoneMeters\"))", stored: true),
-                    OuterBufferZone = table.Column<string>(type: "text", nullable: false, computedColumnSql: "ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), @\"OuterBufferZoneMeters\"))", stored: true),
-                    Geometry = table.Column<LineString>(type: "geometry (linestring, 4326)", nullable: false)
+                    InnerBufferZone = table.Column<string>(type: "text", nullable: true, computedColumnSql: "ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), @\"InnerBufferZoneMeters\"))", stored: true),
+                    OuterBufferZone = table.Column<string>(type: "text", nullable: true, computedColumnSql: "ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), @\"OuterBufferZoneMeters\"))", stored: true),
+                    Geometry = table.Column<LineString>(type: "geometry (linestring, 4326)", nullable: true)
                 },
                 constraints: table =>
                 {
@@ -425,11 +425,11 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                 columns: table => new
                 {
                     Guid = table.Column<Guid>(type: "uuid", nullable: false),
-                    GeometryBuffer = table.Column<string>(type: "text", nullable: false, computedColumnSql: "ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), 6))", stored: true),
+                    GeometryBuffer = table.Column<string>(type: "text", nullable: true, computedColumnSql: "ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), 6))", stored: true),
                     CreatedDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false, defaultValueSql: "now() AT TIME ZONE 'UTC'"),
                     ModifiedDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false, defaultValueSql: "now() AT TIME ZONE 'UTC'"),
-                    Name = table.Column<string>(type: "text", nullable: false),
-                    Description = table.Column<string>(type: "text", nullable: false),
+                    Name = table.Column<string>(type: "text", nullable: true),
+                    Description = table.Column<string>(type: "text", nullable: true),
                     Active = table.Column<bool>(type: "boolean", nullable: false),
                     StartDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false),
                     EndDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false),
@@ -439,9 +439,9 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                     Color = table.Column<int>(type: "integer", nullable: false, defaultValue: 0),
                     InnerBufferZoneMeters = table.Column<double>(type: "double precision", nullable: false),
                     OuterBufferZoneMeters = table.Column<double>(type: "double precision", nullable: false),
-                    InnerBufferZone = table.Column<string>(type: "text", nullable: false, computedColumnSql: "ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), \"InnerBufferZoneMeters\"))", stored: true),
-                    OuterBufferZone = table.Column<string>(type: "text", nullable: false, computedColumnSql: "ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), \"OuterBufferZoneMeters\"))", stored: true),
-                    Geometry = table.Column<Point>(type: "geometry (point, 4326)", nullable: false)
+                    InnerBufferZone = table.Column<string>(type: "text", nullable: true, computedColumnSql: "ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), \"InnerBufferZoneMeters\"))", stored: true),
+                    OuterBufferZone = table.Column<string>(type: "text", nullable: true, computedColumnSql: "ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), \"OuterBufferZoneMeters\"))", stored: true),
+                    Geometry = table.Column<Point>(type: "geometry (point, 4326)", nullable: true)
                 },
                 constraints: table =>
                 {
@@ -461,8 +461,8 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                     Guid = table.Column<Guid>(type: "uuid", nullable: false),
                     CreatedDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false, defaultValueSql: "now() AT TIME ZONE 'UTC'"),
                     ModifiedDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false, defaultValueSql: "now() AT TIME ZONE 'UTC'"),
-                    Name = table.Column<string>(type: "text", nullable: false),
-                    Description = table.Column<string>(type: "text", nullable: false),
+                    Name = table.Column<string>(type: "text", nullable: true),
+                    Description = table.Column<string>(type: "text", nullable: true),
                     Active = table.Column<bool>(type: "boolean", nullable: false),
                     StartDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false),
                     EndDate = table.Column<DateTime>(type: "timestamp without time zone", nullable: false),
@@ -472,7 +472,7 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                     Color = table.Column<int>(type: "integer", nullable: false, defaultValue: 0),
                     InnerBufferZoneMeters = table.Column<double>(type: "double precision", nullable: false),
                     OuterBufferZoneMeters = table.Column<double>(type: "double precision", nullable: false),
-                    Geometry = table.Column<LineString>(type: "geometry (linestring, 4326)", nullable: false)
+                    Geometry = table.Column<LineString>(type: "geometry (linestring, 4326)", nullable: true)
                 },
                 constraints: table =>
                 {

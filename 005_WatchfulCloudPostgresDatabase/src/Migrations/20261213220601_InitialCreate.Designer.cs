@@ -13,7 +13,7 @@ using WatchfulCloudPostgresDatabase;
 namespace WatchfulCloudPostgresDatabase.src.Migrations
 {
     [DbContext(typeof(CloudPostgresDbContext))]
-    [Migration("20261213220328_InitialCreate")]
+    [Migration("20261213220601_InitialCreate")]
     partial class InitialCreate
     {
         /// <inheritdoc />
@@ -47,7 +47,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.HasKey("Id");
@@ -97,7 +96,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValue(false);
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("Latitude")
@@ -156,7 +154,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValue(false);
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("Distance")
@@ -236,7 +233,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValue(false);
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<string>("HealthSafetyEnvironmentType")
@@ -302,7 +298,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValue(false);
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("DistanceToAsset")
@@ -329,7 +324,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("OwnCourseOverGround")
@@ -348,7 +342,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasColumnType("integer");
 
                     b.Property<Polygon>("Shape")
-                        .IsRequired()
                         .HasColumnType("geometry");
 
                     b.Property<string>("SyncState")
@@ -395,7 +388,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasColumnType("boolean");
 
                     b.Property<string>("ContactNumber")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<DateTime>("CreatedDate")
@@ -404,7 +396,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<DateTime>("EndDateUTC")
@@ -416,7 +407,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<int>("ProjectOwner")
@@ -468,14 +458,12 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<DateTime>("EndDate")
                         .HasColumnType("timestamp without time zone");
 
                     b.Property<Polygon>("Geometry")
-                        .IsRequired()
                         .HasColumnType("geometry (polygon, 4326)");
 
                     b.Property<double>("InnerBufferZoneMeters")
@@ -487,7 +475,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("OuterBufferZoneMeters")
@@ -540,7 +527,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<DateTime>("EndDate")
@@ -550,11 +536,9 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasColumnType("double precision");
 
                     b.Property<LineString>("Geometry")
-                        .IsRequired()
                         .HasColumnType("geometry (linestring, 4326)");
 
                     b.Property<string>("InnerBufferZone")
-                        .IsRequired()
                         .ValueGeneratedOnAddOrUpdate()
                         .HasColumnType("text")
                         .HasComputedColumnSql("ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), @\"InnerBufferZoneMeters\"))", true);
@@ -568,11 +552,9 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<string>("OuterBufferZone")
-                        .IsRequired()
                         .ValueGeneratedOnAddOrUpdate()
                         .HasColumnType("text")
                         .HasComputedColumnSql("ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), @\"OuterBufferZoneMeters\"))", true);
@@ -624,24 +606,20 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<DateTime>("EndDate")
                         .HasColumnType("timestamp without time zone");
 
                     b.Property<Point>("Geometry")
-                        .IsRequired()
                         .HasColumnType("geometry (point, 4326)");
 
                     b.Property<string>("GeometryBuffer")
-                        .IsRequired()
                         .ValueGeneratedOnAddOrUpdate()
                         .HasColumnType("text")
                         .HasComputedColumnSql("ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), 6))", true);
 
                     b.Property<string>("InnerBufferZone")
-                        .IsRequired()
                         .ValueGeneratedOnAddOrUpdate()
                         .HasColumnType("text")
                         .HasComputedColumnSql("ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), \"InnerBufferZoneMeters\"))", true);
@@ -655,11 +633,9 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<string>("OuterBufferZone")
-                        .IsRequired()
                         .ValueGeneratedOnAddOrUpdate()
                         .HasColumnType("text")
                         .HasComputedColumnSql("ST_AsEWKT(ST_Buffer(geography(\"Geometry\"), \"OuterBufferZoneMeters\"))", true);
@@ -708,14 +684,12 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<DateTime>("EndDate")
                         .HasColumnType("timestamp without time zone");
 
                     b.Property<LineString>("Geometry")
-                        .IsRequired()
                         .HasColumnType("geometry (linestring, 4326)");
 
                     b.Property<double>("InnerBufferZoneMeters")
@@ -727,7 +701,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("OuterBufferZoneMeters")
@@ -838,11 +811,9 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasColumnType("boolean");
 
                     b.Property<string>("CallSign")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<string>("Command")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<double>("CourseOverGround")
@@ -898,7 +869,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValueSql("now() AT TIME ZONE 'UTC'");
 
                     b.Property<string>("Name")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<int>("ShipType")
@@ -1129,7 +1099,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValue(false);
 
                     b.Property<string>("Description")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<string>("DirectionOfTravel")
@@ -1165,7 +1134,6 @@ namespace WatchfulCloudPostgresDatabase.src.Migrations
                         .HasDefaultValue(1);
 
                     b.Property<string>("Species")
-                        .IsRequired()
                         .HasColumnType("text");
 
                     b.Property<string>("SyncState")
