@@ -1,9 +1,7 @@
 using System.Collections.Concurrent;
 using Mapsui;
 using Microsoft.Extensions.Logging;
-using WatchfulCore.DataInput.Ais;
 using WatchfulCore.DataInput.Stream;
-using WatchfulCore.DataInput.Utils;
 using WatchfulCore.EventHubs.AppEvents;
 using WatchfulCore.Services;
 using WatchfulLocalSqliteDatabase.Repositories;

@@ -41,42 +41,42 @@ namespace WatchfulCore.Services
         {
             dataStreamEventHub.Subscribe<AisType01DataReceivedEvent>((e) =>
             {
-                HandleType01DataReceivedEvent(e);
+                HandleType01DataReceivedEvent((AisType01DataReceivedEvent)e);
             });
 
             dataStreamEventHub.Subscribe<AisType04DataReceivedEvent>((e) =>
             {
-                HandleType04DataReceivedEvent(e);
+                HandleType04DataReceivedEvent((AisType04DataReceivedEvent)e);
             });
 
             dataStreamEventHub.Subscribe<AisType05DataReceivedEvent>((e) =>
             {
-                HandleType05DataReceivedEvent(e);
+                HandleType05DataReceivedEvent((AisType05DataReceivedEvent)e);
             });
 
             dataStreamEventHub.Subscribe<AisType18DataReceivedEvent>((e) =>
             {
-                HandleType18DataReceivedEvent(e);
+                HandleType18DataReceivedEvent((AisType18DataReceivedEvent)e);
             });
 
             dataStreamEventHub.Subscribe<AisType19DataReceivedEvent>((e) =>
             {
-                HandleType19DataReceivedEvent(e);
+                HandleType19DataReceivedEvent((AisType19DataReceivedEvent)e);
             });
 
             dataStreamEventHub.Subscribe<AisType21DataReceivedEvent>((e) =>
             {
-                HandleType21DataReceivedEvent(e);
+                HandleType21DataReceivedEvent((AisType21DataReceivedEvent)e);
             });
 
             dataStreamEventHub.Subscribe<AisType24Part0DataReceivedEvent>((e) =>
             {
-                HandleType24Part0DataReceivedEvent(e);
+                HandleType24Part0DataReceivedEvent((AisType24Part0DataReceivedEvent)e);
             });
 
             dataStreamEventHub.Subscribe<AisType24Part1DataReceivedEvent>((e) =>
             {
-                HandleType24Part1DataReceivedEvent(e);
+                HandleType24Part1DataReceivedEvent((AisType24Part1DataReceivedEvent)e);
             });
         }
 

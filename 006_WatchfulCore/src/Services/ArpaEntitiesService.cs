@@ -203,15 +203,15 @@ public class ArpaEntitiesService : NmeaEntitiesCpaCalculationService
                     "N"
                 );
 
-                vesselToCalculate.GuardAreaCPA = CPAFunctions
+                vesselToCalculate.GuardAreaCPA = WatchfulModels.Utilities.CPAFunctions
                     .GuardAreaCPAFunctions
                     .GetActiveAreaCPA(
                         geometry: activeArea.AreaGeometry,
-                        vesselLongitude: vesselToCalculate.Longitude,
-                        vesselLatitude: vesselToCalculate.Latitude,
-                        distance: vesselToCalculate.ActiveAreaDistanceBearing.GetDistance(),
-                        vesselSpeed: vesselToCalculate.SpeedOverGround,
-                        vesselCourse: vesselToCalculate.CourseOverGround
+                        longitude: vesselToCalculate.Longitude,
+                        latitude: vesselToCalculate.Latitude,
+                        distanceToProjectArea: vesselToCalculate.ActiveAreaDistanceBearing.GetDistance(),
+                        speedOverGround: vesselToCalculate.SpeedOverGround,
+                        courseOverGround: vesselToCalculate.CourseOverGround
                     );
             }
 
@@ -323,7 +323,8 @@ public class ArpaEntitiesService : NmeaEntitiesCpaCalculationService
         double distanceInNM = Geographic.Distance(ownVesselLat,
             ownVesselLon,
             tllData.Latitude,
-            tllData.Longitude);
+            tllData.Longitude,
+            "N");
 
         var now = DateTime.UtcNow;
 

@@ -1,5 +1,4 @@
 using WatchfulModels;
-using WatchfulModels.App;
 using WatchfulCore.EventHubs.AppEvents;
 using WatchfulModels.Utilities;
 using WatchfulModels.Extensions;
@@ -204,7 +203,7 @@ namespace WatchfulCore.Services
 				if (activeArea is not null)
 				{
 					vessel.ActiveAreaDistanceBearing = Interactions.DistanceToActiveArea(activeArea.AreaGeometry, vessel.Longitude, vessel.Latitude, "N");
-					vessel.GuardAreaCPA = CPAFunctions.GuardAreaCPAFunctions.GetActiveAreaCPA(activeArea.AreaGeometry, vessel.Longitude, vessel.Latitude, vessel.ActiveAreaDistanceBearing.GetDistance(2), vessel.SpeedOverGround, vessel.CourseOverGround);
+					vessel.GuardAreaCPA = WatchfulModels.Utilities.CPAFunctions.GuardAreaCPAFunctions.GetActiveAreaCPA(activeArea.AreaGeometry, vessel.Longitude, vessel.Latitude, vessel.ActiveAreaDistanceBearing.GetDistance(2), vessel.SpeedOverGround, vessel.CourseOverGround);
 				}
 
 				// The warning needs a GCPA within 1.0 and a nonzero CPA time; it clears only from

@@ -1,6 +1,5 @@
 using WatchfulModels;
 using WatchfulModels.Utilities;
-using WatchfulModels.App;
 using WatchfulCore.EventHubs.AppEvents;
 using WatchfulModels.Extensions;
 using WatchfulCore.Sounds;
@@ -58,7 +57,7 @@ namespace WatchfulCore.Services
 
 		protected void UpdateCPA(Vessel vessel, OwnVessel ownVessel)
 		{
-			vessel.VesselCPA = CPAFunctions.TargetVesselCPAFunctions.GetVesselCPA(ownVessel, vessel);
+			vessel.VesselCPA = WatchfulModels.Utilities.CPAFunctions.TargetVesselCPAFunctions.GetVesselCPA(ownVessel, vessel);
 		}
 	}
 }

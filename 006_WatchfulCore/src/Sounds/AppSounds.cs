@@ -1,7 +1,6 @@
 using WatchfulCore;
 using WatchfulCore.Properties;
 using System.Media;
-using WatchfulModels.HelperOS;
 
 namespace WatchfulCore.Sounds
 {

@@ -17,12 +17,12 @@ namespace WatchfulCore.DataInput.Stream
         protected readonly bool isReadingOnly;
         protected uint timeoutSeconds;
         protected uint maxTimeoutSeconds = 5;
-        protected const uint reconnectSeconds = 30;
+        protected const uint secondsToReconnect = 30;
         protected CancellationTokenSource cancellationTokenSource;
         /// <summary>
         /// Stays STARTING until ChangeConnectionStatus is first called.
         /// </summary>
-        private ConnectionStatus connectionStatus = ConnectionStatus.STARTING;
+        private ConnectionStatus connectionStatus = ConnectionStatus.Connecting;
         protected IStreamConnection streamConnection;
         public string ConnectionStatusMessage { get; set; } = "";
         protected readonly ILogger logger;

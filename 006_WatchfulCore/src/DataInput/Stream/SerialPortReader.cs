@@ -87,7 +87,7 @@ namespace WatchfulCore.DataInput.Stream
                     logger.LogError(e, $"[{streamConnection.Connection}] - " +
                         $"The attempt to Connect failed: {e.Message}");
 
-                    ChangeConnectionStatus(ConnectionStatus.Disconnected, $"- Serial Port is still open...");
+                    ChangeConnectionStatus(ConnectionStatus.SerialPortStillOpen, $"- Serial Port is still open...");
                     await Task.Delay(TimeSpan.FromSeconds(serialPortStillOpenSeconds), cancellationToken);
                     ChangeConnectionStatus(ConnectionStatus.Reconnecting, $"- Reconnecting in {secondsToReconnect}s...");
 
@@ -108,7 +108,7 @@ namespace WatchfulCore.DataInput.Stream
 
         public override async Task ReadDataAsync(Action<string[]> dataReceivedCallback, CancellationToken cancellationToken)
         {
-            ChangeConnectionStatus(ConnectionStatus.Starting, "");
+            ChangeConnectionStatus(ConnectionStatus.Connecting, "");
             // The loop below stops when either the caller's token or this linked source is
             // cancelled.
             cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
@@ -123,7 +123,7 @@ namespace WatchfulCore.DataInput.Stream
                 logger.LogError(e, $"[{streamConnection.Connection}] - " +
                     $"The attempt to Connect failed: {e.Message}");
 
-                ChangeConnectionStatus(ConnectionStatus.Disconnected, $"- Serial Port is still open...");
+                ChangeConnectionStatus(ConnectionStatus.SerialPortStillOpen, $"- Serial Port is still open...");
                 await Task.Delay(TimeSpan.FromSeconds(serialPortStillOpenSeconds), cancellationToken);
 
                 // ReconnectAsync waits secondsToReconnect again before its first attempt.

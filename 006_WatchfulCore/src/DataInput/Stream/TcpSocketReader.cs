@@ -95,7 +95,7 @@ namespace WatchfulCore.DataInput.Stream
         public override async Task ReadDataAsync(Action<string[]> dataReceivedCallback,
             CancellationToken cancellationToken)
         {
-            ChangeConnectionStatus(ConnectionStatus.Starting, "");
+            ChangeConnectionStatus(ConnectionStatus.Connecting, "");
             cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
 
             try

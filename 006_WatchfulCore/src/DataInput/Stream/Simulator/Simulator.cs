@@ -1,6 +1,5 @@
 using System.Net.Sockets;
 using Mapsui.Styles;
-using WatchfulCore.DataInput.Connections;
 using WatchfulCore.DataInput.Stream.Simulator.Classes;
 using WatchfulCore.DataInput.Stream;
 using WatchfulModels.Utilities;
@@ -63,7 +62,7 @@ namespace WatchfulCore.DataInput.Stream.Simulator
         public static uint CreateVessels()
         {
             uint mmsi = 999999999;
-            OwnVessel own_vessel = new OwnVessel
+            Classes.OwnVessel own_vessel = new Classes.OwnVessel
             {
                 transmited = DateTime.UtcNow,
                 Latitude =  50.55,

@@ -1,5 +1,4 @@
 using System;
-using RestSharp;
 using Mapsui;
 using System.Net.Sockets;
 using WatchfulCore.DataInput.Stream;

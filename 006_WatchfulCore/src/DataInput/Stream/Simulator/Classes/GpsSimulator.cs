@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Net.Sockets;
-using RestSharp;
 using WatchfulCore.DataInput.Stream.Simulator.Classes;
 using WatchfulModels.Utilities;
 using WatchfulModels;
