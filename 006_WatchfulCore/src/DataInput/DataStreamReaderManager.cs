@@ -16,7 +16,10 @@ namespace WatchfulCore.DataInput;
 /// </summary>
 public class DataStreamReaderManager : IDisposable
 {
-    private bool useSimulator = false;
+    /// <summary>
+    /// The built-in simulator replaces the saved connections when WATCHFUL_SIMULATOR is "true".
+    /// </summary>
+    private bool useSimulator = Environment.GetEnvironmentVariable("WATCHFUL_SIMULATOR") == "true";
     private const uint secondsBeforeStarting = 5;
     private readonly ILogger<DataStreamReaderManager> logger;
     private readonly AppEventHub appEventHub;

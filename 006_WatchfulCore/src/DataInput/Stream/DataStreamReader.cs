@@ -20,7 +20,7 @@ namespace WatchfulCore.DataInput.Stream
         protected const uint secondsToReconnect = 30;
         protected CancellationTokenSource cancellationTokenSource;
         /// <summary>
-        /// Stays STARTING until ChangeConnectionStatus is first called.
+        /// Stays Connecting until ChangeConnectionStatus is first called.
         /// </summary>
         private ConnectionStatus connectionStatus = ConnectionStatus.Connecting;
         protected IStreamConnection streamConnection;
