@@ -1,10 +1,10 @@
 using System.IO;
 using System.Xml;
-using PDF;
+using static WatchfulCore.Reports.PDF;
 using WatchfulModels;
 using WatchfulModels.ProjectAreas;
 using NetTopologySuite.Geometries;
-using static WatchfulModels.Utilities.LoranCFunctions;
+using WatchfulModels.Utilities.LoranCFunctions;
 using WatchfulModels.Utilities;
 using System.Resources;
 using WatchfulLocalSqliteDatabase.Repositories;

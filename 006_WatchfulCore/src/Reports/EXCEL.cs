@@ -4,13 +4,12 @@ using System.IO;
 using System.Xml;
 using WatchfulLocalSqliteDatabase.Repositories;
 using WatchfulModels;
-using WatchfulModels.EnvironmentEvents;
 using WatchfulModels.ProjectAreas;
 using WatchfulModels.Utilities;
 using static WatchfulLocalSqliteDatabase.Repositories.LocalVesselHistoryRepository;
 
 using Microsoft.Extensions.Logging;
-using PDF;
+using static WatchfulCore.Reports.PDF;
 using WatchfulModels.Wildlife;
 using System.Resources;
 using WatchfulCore.Reports.WS_EXCEL;

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using PDF;
+using static WatchfulCore.Reports.PDF;
 using WatchfulModels;
 using System.Globalization;
 using WatchfulModels.ProjectAreas;
 using NetTopologySuite.Geometries;
-using static WatchfulModels.Utilities.LoranCFunctions;
+using WatchfulModels.Utilities.LoranCFunctions;
 using WatchfulModels.Utilities;
 using System.Resources;
 using WatchfulLocalSqliteDatabase.Repositories;

@@ -342,7 +342,7 @@ namespace WatchfulCore.Reports
             TimeSpan t = DateTime.UtcNow - new DateTime(1970, 1, 1);
             int secondsSinceEpoch = (int)t.TotalSeconds;
 
-            var wBuffer = area.InnerBufferZone;
+            var wBuffer = area.OuterBufferZone;
 
             Coordinate[] coordinates = wBuffer?.Coordinates.ToArray();
             string retningAngivelse = "";

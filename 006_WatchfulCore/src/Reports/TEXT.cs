@@ -5,6 +5,7 @@ using WatchfulModels.Utilities;
 
 namespace WatchfulCore.Reports
 {
+    using LoranCFunctions = WatchfulModels.Utilities.LoranCFunctions;
     public class TEXT
     {
         /// <summary>

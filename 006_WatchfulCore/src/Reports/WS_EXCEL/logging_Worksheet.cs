@@ -301,7 +301,7 @@ namespace WatchfulCore.Reports.WS_EXCEL
                 // below. For example, a TcpaToAsset of 12 gives "...with its closest point in 12
                 // minutes, ...". The distance and speed are also formatted with the current
                 // culture.
-                var description = $"{logging.TypeOfVessel.GetDescription()}, {logging.Name}, in position {logging.Latitude.DecimalDegreesToDegreesDecimalMinutes(LatOrLon.Latitude).Item1} - {logging.Longitude.DecimalDegreesToDegreesDecimalMinutes(LatOrLon.Longitude).Item1}, with a course of {logging.TargetCourseOverGround}°, and a speed of {logging.TargetSpeedOverGround}kts, The target was {logging.DistanceToAsset.ToString()} nautical miles from the asset with its closest point in {logging.TcpaToAsset} minutes, {logging.Description})";
+                var description = $"{logging.TypeOfVessel.GetDescription()}, {logging.Name}, in position {Geographic.DecimalDegreesToDegreesDecimalMinutes(logging.Latitude, LatOrLon.Lat).Item1} - {Geographic.DecimalDegreesToDegreesDecimalMinutes(logging.Longitude, LatOrLon.Lon).Item1}, with a course of {logging.TargetCourseOverGround}°, and a speed of {logging.TargetSpeedOverGround}kts, The target was {logging.DistanceToAsset.ToString()} nautical miles from the asset with its closest point in {logging.TcpaToAsset} minutes, {logging.Description})";
                 // -1 and -2 are flag values, not times. -1 swaps the time phrase for "moving
                 // away". -2 drops the distance as well and says CPA was not calculated. The two
                 // checks cannot both match, so their order does not matter. Each branch rebuilds
@@ -309,12 +309,12 @@ namespace WatchfulCore.Reports.WS_EXCEL
                 // all three.
                 if (logging.TcpaToAsset == -1)
                 {
-                    description = $"{logging.TypeOfVessel.GetDescription()}, {logging.Name}, in position {logging.Latitude.DecimalDegreesToDegreesDecimalMinutes(LatOrLon.Latitude).Item1} - {logging.Longitude.DecimalDegreesToDegreesDecimalMinutes(LatOrLon.Longitude).Item1}, with a course of {logging.TargetCourseOverGround}°, and a speed of {logging.TargetSpeedOverGround}kts, The target was {logging.DistanceToAsset.ToString()} nautical miles from the asset and moving away, {logging.Description})";
+                    description = $"{logging.TypeOfVessel.GetDescription()}, {logging.Name}, in position {Geographic.DecimalDegreesToDegreesDecimalMinutes(logging.Latitude, LatOrLon.Lat).Item1} - {Geographic.DecimalDegreesToDegreesDecimalMinutes(logging.Longitude, LatOrLon.Lon).Item1}, with a course of {logging.TargetCourseOverGround}°, and a speed of {logging.TargetSpeedOverGround}kts, The target was {logging.DistanceToAsset.ToString()} nautical miles from the asset and moving away, {logging.Description})";
                 }
 
                 if (logging.TcpaToAsset == -2)
                 {
-                    description = $"{logging.TypeOfVessel.GetDescription()}, {logging.Name}, in position {logging.Latitude.DecimalDegreesToDegreesDecimalMinutes(LatOrLon.Latitude).Item1} - {logging.Longitude.DecimalDegreesToDegreesDecimalMinutes(LatOrLon.Longitude).Item1}, with a course of {logging.TargetCourseOverGround}°, and a speed of {logging.TargetSpeedOverGround}kts, The target CPA was not calculated due to lack of movement, {logging.Description})";
+                    description = $"{logging.TypeOfVessel.GetDescription()}, {logging.Name}, in position {Geographic.DecimalDegreesToDegreesDecimalMinutes(logging.Latitude, LatOrLon.Lat).Item1} - {Geographic.DecimalDegreesToDegreesDecimalMinutes(logging.Longitude, LatOrLon.Lon).Item1}, with a course of {logging.TargetCourseOverGround}°, and a speed of {logging.TargetSpeedOverGround}kts, The target CPA was not calculated due to lack of movement, {logging.Description})";
                 }
 
                 writer.WriteStartElement("Cell", urn_ss);
@@ -325,7 +325,7 @@ namespace WatchfulCore.Reports.WS_EXCEL
                 writer.WriteEndElement();
                 writer.WriteEndElement();
 
-                var positionOwn = $"{logging.OwnLatitude.DecimalDegreesToDegreesDecimalMinutes(LatOrLon.Latitude)} - {logging.OwnLongitude.DecimalDegreesToDegreesDecimalMinutes(LatOrLon.Longitude)}";
+                var positionOwn = $"{Geographic.DecimalDegreesToDegreesDecimalMinutes(logging.OwnLatitude, LatOrLon.Lat).Item1} - {Geographic.DecimalDegreesToDegreesDecimalMinutes(logging.OwnLongitude, LatOrLon.Lon).Item1}";
                 writer.WriteStartElement("Cell", urn_ss);
                 writer.WriteAttributeString("ss", "StyleID", urn_ss, "baseLine");
                 writer.WriteStartElement("Data", urn_ss);

@@ -7,6 +7,7 @@ using iText.Layout.Properties;
 
 namespace WatchfulCore.Reports.WS_PDF
 {
+    using Utilities = WatchfulModels.Utilities;
     public static class DPR_Vessels
     {
         /// <summary>

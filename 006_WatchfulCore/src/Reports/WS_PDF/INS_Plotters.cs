@@ -1,5 +1,4 @@
 using WatchfulModels;
-using WatchfulModels.WatchfulCore;
 
 using iText.Kernel.Pdf;
 using iText.Kernel.Colors;
