@@ -114,14 +114,14 @@ public class IntakeTests
 
         var own = host.Get<OwnVesselService>();
         Assert.True(await CoreIntakeHost.Eventually(() =>
-            StaticState.Vessels.TryGetValue(aisTarget.MMSI, out var v) && v.Name == "CLOSING" && v.AlarmState == (int)AlarmState.ALARM
+            StaticState.Vessels.TryGetValue(aisTarget.MMSI, out var v) && v.Name == "CLOSING" && v.DimensionToBow == 30 && v.AlarmState == (int)AlarmState.ALARM
             && StaticState.Vessels.Values.Any(a => a.IsARPA) && own.OwnVessel!.TrueHeading == 12 && own.OwnVessel.Latitude != 0));
         stop.Cancel();
 
         Assert.Equal(50.55, own.OwnVessel!.Latitude, 3);
         Assert.Equal(-1.2, own.OwnVessel.Longitude, 3);
         var target = StaticState.Vessels[aisTarget.MMSI];
-        Assert.Equal((30u, 10u), (target.DimensionToBow, target.DimensionToStern));
+        Assert.Equal(10u, target.DimensionToStern);
         Assert.Equal(180, target.CourseOverGround, 1);
         Assert.Equal("RADAR1", StaticState.Vessels.Values.Single(v => v.IsARPA).Name);
         Assert.False(StaticState.Vessels.ContainsKey(235000666));

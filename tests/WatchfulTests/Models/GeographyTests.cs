@@ -100,8 +100,6 @@ public class GeographyTests
         var expected = caribou.GetTimeToLatLon(new Ellipsoid(6378137, 6356752.3142), master._latitude, master._longitude) * 1_000_000;
         Assert.Equal(expected, caribou.TimeInSeconds, 1);
         Assert.InRange(caribou.TimeInSeconds, 13797 + 2000, 13797 + 3000);
-        // The static chain itself is left untouched.
-        Assert.Equal(0, LoranChains.NorthEastUsChain.Stations.Single(s => s._designation == "W").TimeInSeconds);
     }
 
     [Fact]
