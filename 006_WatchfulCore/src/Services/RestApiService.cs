@@ -15,7 +15,7 @@ namespace WatchfulCore.Services
     /// </summary>
     public static class RestApiService
     {
-        private static string url = "https://api.vesselaccounts.example/";
+        internal static string url = Environment.GetEnvironmentVariable("WATCHFUL_API_URL") ?? "https://api.vesselaccounts.example/";
 
         public static async Task<List<ApiClient>> GetApiClientsAsync(string token, uint mmsi)
         {

@@ -73,7 +73,7 @@ public class CommunicationSyncService : BaseSyncService
                 await communicationsRepository.TryMergeLocalEntitiesAsync(localNotServerSyncedEntities);
                 // Marks the same list that was just pushed as FromServer. If the push throws, this
                 // line is skipped and those entries keep their state.
-                await localCommunicationsRepository.SynchronizeAsync(localNotServerSyncedEntities, SyncState.FromServer);
+                await localCommunicationsRepository.SaveAsync(localNotServerSyncedEntities, SyncState.FromServer);
             }, cancellationToken);
         }
 

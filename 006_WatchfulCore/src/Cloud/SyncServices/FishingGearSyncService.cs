@@ -67,7 +67,7 @@ public class FishingGearSyncService : BaseSyncService
                 var localNotServerSyncedEntities = await localFishingGearRepository.GetLocalOnlyEntities(projectId.Value);
                 await fishingGearRepository.TryMergeLocalEntitiesAsync(localNotServerSyncedEntities);
                 // Skipped if the push throws, so those entries keep their local state.
-                await localFishingGearRepository.SynchronizeAsync(localNotServerSyncedEntities,
+                await localFishingGearRepository.SaveAsync(localNotServerSyncedEntities,
                     SyncState.FromServer);
             }, cancellationToken);
 

@@ -76,7 +76,7 @@ public class HealthSafetyEnvironmentEventSyncService : BaseSyncService
                 await healthSafetyEnvironmentEventRepository.TryMergeLocalEntitiesAsync(localNotServerSyncedEntities);
                 // Marks the pushed list as FromServer. If the push above throws, this is skipped
                 // and the entries keep their state.
-                await localHealthSafetyEnvironmentEventRepository.SynchronizeAsync(localNotServerSyncedEntities,
+                await localHealthSafetyEnvironmentEventRepository.SaveAsync(localNotServerSyncedEntities,
                     SyncState.FromServer);
             }, cancellationToken);
         }
