@@ -14,7 +14,7 @@ public partial class ObservableLog : ObservableObject
     public ObservableLog()
     {
         var specialFolder = Environment.SpecialFolder.LocalApplicationData;
-        folderPath = Path.Join(Environment.GetFolderPath(specialFolder), @"Watchful\Logs");
+        folderPath = Path.Join(Environment.GetFolderPath(specialFolder), "Watchful", "Logs");
 
         // ensure the directory for the log file path exists
         Directory.CreateDirectory(folderPath);
@@ -23,7 +23,7 @@ public partial class ObservableLog : ObservableObject
     /// <summary>
     /// The date is read on each access, so messages go to a new file each day.
     /// </summary>
-    public string FilePath => Path.Join(folderPath, @"\" + DateTime.Now.ToString("yyyy_MM_dd") + "_logs.txt");
+    public string FilePath => Path.Join(folderPath, DateTime.Now.ToString("yyyy_MM_dd") + "_logs.txt");
 
     public void AddMessage(LogLevel logLevel, string message)
     {

@@ -6,9 +6,9 @@ public static class CrashLogger
     {
         // Runs first so the resource snapshot is taken before the crash entry is written.
         DiagnosticsLogger.WriteMemoryUsageLog("BEFORE_CRASH");
-        var createDirectory = Directory.CreateDirectory(Path.Join(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Watchful\\Logs"));
+        var createDirectory = Directory.CreateDirectory(Path.Join(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Watchful", "Logs"));
         // One file per local calendar day; later crashes that day append to it.
-        var path = Path.Combine(FolderInfo.GetAppDataFolder(), "logs", $"{DateTime.Now:yyyy_MM_dd}_logs_crash.txt");
+        var path = Path.Combine(FolderInfo.GetAppDataFolder(), "Logs", $"{DateTime.Now:yyyy_MM_dd}_logs_crash.txt");
         if (!File.Exists(path))
         {
             File.Create(path).Dispose();

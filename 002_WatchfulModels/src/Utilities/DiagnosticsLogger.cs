@@ -65,7 +65,7 @@ public class DiagnosticsLogger
 
     public static void WriteMemoryUsageLog(string tag)
     {
-        var createDirectory = Directory.CreateDirectory(Path.Join(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Watchful\\Logs"));
+        var createDirectory = Directory.CreateDirectory(Path.Join(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Watchful", "Logs"));
         // One diagnostics file per local day; every call appends a block to it.
         var path = Path.Combine(FolderInfo.GetAppDataFolder(), "Logs", $"{DateTime.Now:yyyy_MM_dd}_diagnostics.txt");
         if (!File.Exists(path))

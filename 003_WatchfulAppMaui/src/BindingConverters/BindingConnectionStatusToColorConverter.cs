@@ -18,15 +18,15 @@ namespace WatchfulAppMaui.BindingConverters
 
             if (value is ConnectionStatus status)
             {
-                // Green means a TCP connection, orange a partial connection, and red no internet.
-                // An undefined enum value throws.
+                // Green means connected, orange on the way or blocked, and red not connected. An
+                // undefined enum value throws.
                 return status switch
                 {
-                    ConnectionStatus.TCP_OK => Colors.Green,
-                    ConnectionStatus.AdapterConnection => Colors.Orange,
-                    ConnectionStatus.WifiAccess => Colors.Orange,
-                    ConnectionStatus.InernetAccess => Colors.Orange,
-                    ConnectionStatus.InternetNone => Colors.Red,
+                    ConnectionStatus.Connected => Colors.Green,
+                    ConnectionStatus.Connecting => Colors.Orange,
+                    ConnectionStatus.Reconnecting => Colors.Orange,
+                    ConnectionStatus.SerialPortStillOpen => Colors.Orange,
+                    ConnectionStatus.NotConnected => Colors.Red,
                     _ => throw new InvalidOperationException("Invalid ConnectionStatus value.")
                 };
             }

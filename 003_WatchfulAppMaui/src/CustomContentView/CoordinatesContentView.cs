@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
 using WatchfulAppMaui.Helpers;
 using WatchfulModels.Utilities;
+using Measurements = WatchfulModels.Utilities.Measurements;
 
 namespace WatchfulAppMaui.CustomContentView
 {
@@ -120,7 +121,7 @@ namespace WatchfulAppMaui.CustomContentView
         /// 10 becomes 10 of the new unit, so the target moves and the number is not converted.
         /// </summary>
         public static readonly BindableProperty MeasurementUnitProperty =
-            BindableProperty.Create(nameof(MeasurementUnit), typeof(Measurements.MeasurementUnits), typeof(CoordinatesContentView), Measurements.MeasurementUnits.Metric, BindingMode.TwoWay, propertyChanged: HandleBearingDistanceChanged);
+            BindableProperty.Create(nameof(MeasurementUnit), typeof(Measurements.MeasurementUnits), typeof(CoordinatesContentView), Measurements.MeasurementUnits.Meters, BindingMode.TwoWay, propertyChanged: HandleBearingDistanceChanged);
 
         /// <summary>
         /// Runs when Bearing, Distance or MeasurementUnit changes. The vessel position stays fixed

@@ -4,7 +4,6 @@ using CommunityToolkit.Maui.Markup;
 
 using Mapsui.Extensions;
 
-using WatchfulAppMaui.Utilities;
 
 using WatchfulModels.Enums;
 using WatchfulModels.Utilities;

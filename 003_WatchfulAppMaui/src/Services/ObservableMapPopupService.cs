@@ -145,9 +145,9 @@ public partial class ObservableMapPopupService : ObservableObject
                 IsPopupOpen = true;
                 if (e.MapEntity is Vessel vessel)
                 {
-                    // For a vessel, any mode other than vesselViewPopupModel opens the
+                    // For a vessel, any mode other than ViewVessel opens the
                     // logged-vessel edit popup, seeded from that vessel.
-                    if (e.MapPopupMode == MapPopupMode.vesselViewPopupModel)
+                    if (e.MapPopupMode == MapPopupMode.ViewVessel)
                     {
                         // The selection is set before MapPopup changes. Listeners of the MapPopup
                         // change then find the popup's data already in place.
@@ -168,7 +168,7 @@ public partial class ObservableMapPopupService : ObservableObject
                     this.selectedLoggedVesselViewModel.TrySetSelected(loggedVessel);
                     // In this and the following branches, any mode other than the matching view
                     // mode falls through to the edit popup.
-                    if (e.MapPopupMode == MapPopupMode.loggedVesselViewPopupModel)
+                    if (e.MapPopupMode == MapPopupMode.ViewLoggedVessel)
                     {
                         MapPopup = loggedVesselViewPopup;
                     }
@@ -181,7 +181,7 @@ public partial class ObservableMapPopupService : ObservableObject
                 if (e.MapEntity is FishingGear fishingGear)
                 {
                     this.selectedFishingGearViewModel.TrySetSelected(fishingGear);
-                    if (e.MapPopupMode == MapPopupMode.fishingGearViewPopupModel)
+                    if (e.MapPopupMode == MapPopupMode.ViewFishingGear)
                     {
                         MapPopup = fishingGearViewPopup;
                     }
@@ -194,7 +194,7 @@ public partial class ObservableMapPopupService : ObservableObject
                 if (e.MapEntity is Communication communication)
                 {
                     this.selectedCommunicationViewModel.TrySetSelected(communication);
-                    if (e.MapPopupMode == MapPopupMode.communicationViewPopupModel)
+                    if (e.MapPopupMode == MapPopupMode.ViewCommunication)
                     {
                         MapPopup = communicationViewPopup;
                     }
@@ -208,7 +208,7 @@ public partial class ObservableMapPopupService : ObservableObject
                 if (e.MapEntity is WatchfulModels.Wildlife.Wildlife wildlife)
                 {
                     this.selectedWildlifeViewModel.TrySetSelected(wildlife);
-                    if (e.MapPopupMode == MapPopupMode.wildlifeViewPopupModel)
+                    if (e.MapPopupMode == MapPopupMode.ViewWildlife)
                     {
                         MapPopup = wildlifeViewPopup;
                     }
@@ -221,7 +221,7 @@ public partial class ObservableMapPopupService : ObservableObject
                 if (e.MapEntity is WeatherEvent weatherEvent)
                 {
                     this.selectedWeatherEventViewModel.TrySetSelected(weatherEvent);
-                    if (e.MapPopupMode == MapPopupMode.weatherEventViewPopupModel)
+                    if (e.MapPopupMode == MapPopupMode.ViewWeatherEvent)
                     {
                         MapPopup = weatherEventViewPopup;
                     }
@@ -234,7 +234,7 @@ public partial class ObservableMapPopupService : ObservableObject
                 if (e.MapEntity is HealthSafetyEnvironmentEvent healthSafetyEnvironmentEvent)
                 {
                     this.selectedHealthSafetyEnvironmentEventViewModel.TrySetSelected(healthSafetyEnvironmentEvent);
-                    if (e.MapPopupMode == MapPopupMode.healthSafetyEnvironmentEventViewPopupModel)
+                    if (e.MapPopupMode == MapPopupMode.ViewHealthSafetyEnvironmentEvent)
                     {
                         MapPopup = healthSafetyEnvironmentEventViewPopup;
                     }
@@ -273,21 +273,21 @@ public partial class ObservableMapPopupService : ObservableObject
             {
                 IsPopupOpen = true;
                 // Modes are checked one by one, and the first match wins.
-                if (e.MapPopupMode == MapPopupMode.loggedVesselEditPopupModel)
+                if (e.MapPopupMode == MapPopupMode.EditLoggedVessel)
                 {
                     this.selectedLoggedVesselViewModel.TrySetSelected(e.Latitude, e.Longitude);
                     MapPopup = loggedVesselEditPopup;
                     return;
                 }
 
-                if (e.MapPopupMode == MapPopupMode.fishingGearEditPopupModel)
+                if (e.MapPopupMode == MapPopupMode.EditFishingGear)
                 {
                     this.selectedFishingGearViewModel.TrySetSelected(e.Latitude, e.Longitude);
                     MapPopup = fishingGearEditPopup;
                     return;
                 }
 
-                if (e.MapPopupMode == MapPopupMode.communicationEditPopupModel)
+                if (e.MapPopupMode == MapPopupMode.EditCommunication)
                 {
                     this.selectedCommunicationViewModel.TrySetSelected(e.Latitude, e.Longitude);
                     MapPopup = communicationEditPopup;
@@ -295,27 +295,27 @@ public partial class ObservableMapPopupService : ObservableObject
                 }
                 // Same popup as the plain communication case, but the selection is seeded through
                 // TrySetSelectedSecuritee instead.
-                if (e.MapPopupMode == MapPopupMode.communicationsecuriteeEditPopupModel)
+                if (e.MapPopupMode == MapPopupMode.EditCommunicationSecuritee)
                 {
                     this.selectedCommunicationViewModel.TrySetSelectedSecuritee(e.Latitude, e.Longitude);
                     MapPopup = communicationEditPopup;
                     return;
                 }
-                if (e.MapPopupMode == MapPopupMode.wildlifeEditPopupModel)
+                if (e.MapPopupMode == MapPopupMode.EditWildlife)
                 {
                     this.selectedWildlifeViewModel.TrySetSelected(e.Latitude, e.Longitude);
                     MapPopup = wildlifeEditPopup;
                     return;
                 }
 
-                if (e.MapPopupMode == MapPopupMode.weatherEventEditPopupModel)
+                if (e.MapPopupMode == MapPopupMode.EditWeatherEvent)
                 {
                     this.selectedWeatherEventViewModel.TrySetSelected(e.Latitude, e.Longitude);
                     MapPopup = weatherEventEditPopup;
                     return;
                 }
 
-                if (e.MapPopupMode == MapPopupMode.healthSafetyEnvironmentEventEditPopupModel)
+                if (e.MapPopupMode == MapPopupMode.EditHealthSafetyEnvironmentEvent)
                 {
                     this.selectedHealthSafetyEnvironmentEventViewModel.TrySetSelected(e.Latitude, e.Longitude);
                     MapPopup = healthSafetyEnvironmentEventEditPopup;

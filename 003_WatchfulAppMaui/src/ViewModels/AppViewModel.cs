@@ -12,7 +12,7 @@ namespace WatchfulAppMaui.ViewModels;
 /// </summary>
 public class AppViewModel : BaseViewModel
 {
-    public AppViewModel(UserState userState, DataStreamReaderManager dataStreamReaderManager, AppEventHub appEventHub) : base(userState, dataStreamReaderManager, appEventHub)
+    public AppViewModel(UserState userState, DataStreamReaderManager dataStreamReaderManager, AppEventHub appEventHub) : base(userState, dataStreamReaderManager, appEventHub, string.Empty)
     {
     }
 }

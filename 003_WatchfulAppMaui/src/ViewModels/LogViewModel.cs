@@ -4,7 +4,6 @@ using Microsoft.Extensions.Logging;
 using WatchfulCore.EventHubs.AppEvents;
 using WatchfulCore.Services;
 using WatchfulModels;
-using WatchfulCore.EventHubs.WatchfulEvents;
 
 namespace WatchfulAppMaui.ViewModels;
 

@@ -12,7 +12,6 @@ using WatchfulAppMaui.Services;
 using WatchfulCore.Email;
 using WatchfulCore.EventHubs.AppEvents;
 using WatchfulCore.Reports;
-using WatchfulCore.Resources;
 using WatchfulCore.Services;
 using WatchfulLocalSqliteDatabase.Repositories;
 using WatchfulMapsui;
@@ -266,7 +265,7 @@ public partial class ReportsViewModel : BaseViewModel
                 using var dailyProgressReportStream = await reportService.GenerateXMLDailyProgressReport(start, end, client.Id, project.Id, user.Token, user.OwnVesselMmsi, user.OwnVesselName, project.Name, IsMapVisible, defaultExtent, activeArea);
                 {
                     var fileName = $"{DailyReportDate.ToString("yyyy_MM_dd")}_{user.OwnVesselName}_daily_progress_report";
-                    var result = await FileSaver.Default.SaveAsync($"{fileName}.pdf", dailyProgressReportStream, cancellationToken);
+                    var result = await FileSaver.Default.SaveAsync($"{fileName}.xml", dailyProgressReportStream, cancellationToken);
                     result.EnsureSuccess();
                     Application.Current?.MainPage?.DisplayAlert("Success", $"File is saved to '{result.FilePath}.'", "Ok");
                 }

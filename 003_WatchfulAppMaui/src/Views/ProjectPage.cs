@@ -2,7 +2,6 @@ using CommunityToolkit.Maui.Converters;
 using CommunityToolkit.Maui.Markup;
 using CommunityToolkit.Maui.Markup.LeftToRight;
 using WatchfulAppMaui.BindingConverters;
-using WatchfulAppMaui.Controls;
 using WatchfulAppMaui.ViewModels;
 using static CommunityToolkit.Maui.Markup.GridRowsColumns;
 

@@ -6,7 +6,7 @@ using WatchfulAppMaui.BindingConverters;
 using WatchfulAppMaui.Helpers;
 using WatchfulAppMaui.Services;
 using WatchfulAppMaui.ViewModels;
-using WatchfulModels.DTOs;
+using WatchfulModels.Connections;
 using WatchfulModels.Utilities;
 using static CommunityToolkit.Maui.Markup.GridRowsColumns;
 
@@ -116,7 +116,7 @@ public class StreamConnectionsPage : FooterPage
     }
 
     /// <summary>
-    /// Each row's BindingContext is a StreamConnectionDetailsDto, not the page's view model. The
+    /// Each row's BindingContext is an IStreamConnection, not the page's view model. The
     /// path "." in the first label shows the item's ToString() text. The Remove button passes the
     /// item itself as its command parameter. It reaches RemoveConnectionCommand through the first
     /// ancestor whose BindingContext is a StreamConnectionsViewModel, because a plain path would
@@ -145,7 +145,7 @@ public class StreamConnectionsPage : FooterPage
                     .CenterVertical()
                     .Left(),
                 new Label()
-                    .Bind(Label.TextProperty, nameof(StreamConnectionDetailsDto.Description))
+                    .Bind(Label.TextProperty, nameof(IStreamConnection.Description))
                     .Column(1)
                     .CenterVertical()
                     .Left(),

@@ -2,7 +2,7 @@ using System.Globalization;
 using WatchfulAppMaui.Validations.ValidationRules;
 using WatchfulModels.Extensions;
 
-namespace WatchfulAppMaui.Validations.ValidationsRules
+namespace WatchfulAppMaui.Validations.ValidationRules
 {
     public class IsDecimalValueValidRule<T> : IValidationRule<T>
     {

@@ -166,7 +166,7 @@ public partial class SelectedCommunicationViewModel : MapPopupViewModel
         Communication? selectedCopy = selectedCommunication;
 
         // Editing reopens the popup through the event hub in edit mode with the current entity.
-        await appEventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(WatchfulModels.Enums.MapPopupMode.EditSelectedEntity, selectedCopy));
+        await appEventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(WatchfulModels.Enums.MapPopupMode.EditCommunication, selectedCopy));
     }
 
     public override void TrySetSelected(double latitude, double longitude)

@@ -502,8 +502,8 @@ public partial class SelectedLoggedVesselViewModel : MapPopupViewModel
     public async Task Edit()
     {
         var loggedVesselCopy = selectedLoggedVessel;
-        // Reopens the popup in View mode with the currently selected record.
-        await appEvents.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.View, loggedVesselCopy));
+        // Reopens the currently selected record in the edit popup.
+        await appEvents.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditLoggedVessel, loggedVesselCopy));
     }
 
     /// <summary>

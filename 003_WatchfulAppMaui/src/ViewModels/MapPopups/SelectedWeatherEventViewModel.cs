@@ -204,9 +204,9 @@ public partial class SelectedWeatherEventViewModel : MapPopupViewModel
     public async Task Edit()
     {
         var mapEntityToEdit = selectedWeatherEvent;
-        // Editing reopens the popup in weather-event mode with the same entity, through the event
+        // Editing reopens the popup in edit mode with the same entity, through the event
         // hub channel.
-        await AppEventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.WeatherEvents, mapEntityToEdit!));
+        await AppEventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditWeatherEvent, mapEntityToEdit!));
     }
 
     public override void TrySetSelected(double latitude, double longitude)

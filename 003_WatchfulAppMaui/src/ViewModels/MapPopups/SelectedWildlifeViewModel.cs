@@ -301,7 +301,7 @@ public partial class SelectedWildlifeViewModel : MapPopupViewModel
 	{
 		var entityToEdit = selectedWildlife;
 		// This reopens the popup in edit mode on the same entity through the event hub.
-		await appEventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.Edit, entityToEdit));
+		await appEventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditWildlife, entityToEdit));
 	}
 
 	[RelayCommand]

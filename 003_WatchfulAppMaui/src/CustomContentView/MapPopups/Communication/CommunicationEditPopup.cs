@@ -4,14 +4,14 @@ using System.Windows;
 using WatchfulAppMaui.Behaviors;
 using WatchfulAppMaui.BindingConverters;
 using WatchfulAppMaui.ViewModels.MapPopups;
-using WatchfulModels.Entities;
+using WatchfulAppMaui.Validations;
 using WatchfulModels.Enums;
 
 namespace WatchfulAppMaui.CustomContentView.MapPopups.Communication;
 
 /// <summary>
 /// Popup for editing a communication. Every field binds to a "&lt;view model
-/// property&gt;.&lt;FormInput member&gt;" path, resolved against the popup's binding context when
+/// property&gt;.&lt;ValidatableObject member&gt;" path, resolved against the popup's binding context when
 /// it is shown.
 /// </summary>
 public class CommunicationEditPopup : MapPopup
@@ -37,14 +37,14 @@ public class CommunicationEditPopup : MapPopup
     /// nameof(viewModel.Description) joined with valueString gives "Description.Value". Renaming a
     /// member changes the path, so the XAML-free bindings still match.
     /// </summary>
-    private string valueString = nameof(FormInput<object>.Value);
+    private string valueString = nameof(ValidatableObject<object>.Value);
     /// <summary>
     /// The pickers bind their SelectedIndex to this member, not to Value, so the view model's
     /// BindableValue must be a position in the picker's item list.
     /// </summary>
-    private string bindableValue = nameof(SelectedCommunicationTypeViewModel.BindableValue);
-    private string isValidString = nameof(FormInput<object>.IsValid);
-    private string errorString = nameof(FormInput<object>.Errors);
+    private string bindableValue = nameof(ValidatableEnumPickerItem<CommunicationType>.BindableValue);
+    private string isValidString = nameof(ValidatableObject<object>.IsValid);
+    private string errorString = nameof(ValidatableObject<object>.Errors);
     public CommunicationEditPopup(SelectedCommunicationViewModel viewModel)
         : base(viewModel)
     {
@@ -177,7 +177,7 @@ public class CommunicationEditPopup : MapPopup
         return new FormControlLayout(timeLabel, timePicker, null, StackOrientation.Vertical, 5);
     }
     /// <summary>
-    /// EditorValidationBehavior's IsValid is bound to the FormInput's IsValid at bindingPath.
+    /// EditorValidationBehavior's IsValid is bound to the ValidatableObject's IsValid at bindingPath.
     /// </summary>
     private Behavior[] CreateListOfEditorBehaviors(string bindingPath)
     {

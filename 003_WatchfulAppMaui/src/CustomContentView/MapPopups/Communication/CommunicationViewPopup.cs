@@ -1,7 +1,7 @@
 using CommunityToolkit.Maui.Markup;
 using WatchfulAppMaui.BindingConverters;
 using WatchfulAppMaui.ViewModels.MapPopups;
-using WatchfulModels.Entities;
+using WatchfulAppMaui.Validations;
 using WatchfulModels.Enums;
 
 
@@ -65,7 +65,7 @@ public class CommunicationViewPopup : MapPopup
     /// </summary>
     private static FormControlLayout CreateFormControlLayout(Style keyStyle, Style valueStyle, string label, string property, IValueConverter? converter = null)
     {
-        string valueString = nameof(FormInput<object>.Value);
+        string valueString = nameof(ValidatableObject<object>.Value);
 
         Label keyLabel = new Label { Style = keyStyle, Text = label };
         // Binds to "<property>.Value". For example, "SelectedCallType.Value" is run through

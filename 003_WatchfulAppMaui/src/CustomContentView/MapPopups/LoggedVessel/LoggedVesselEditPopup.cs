@@ -12,7 +12,7 @@ using WatchfulModels.Enums;
 using Application = Microsoft.Maui.Controls.Application;
 using Label = Microsoft.Maui.Controls.Label;
 using StackOrientation = Microsoft.Maui.Controls.StackOrientation;
-using TextAlignment = Microsoft.Maui.Controls.TextAlignment;
+using TextAlignment = Microsoft.Maui.TextAlignment;
 using View = Microsoft.Maui.Controls.View;
 
 namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel

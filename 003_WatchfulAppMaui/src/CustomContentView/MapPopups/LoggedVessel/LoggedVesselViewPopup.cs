@@ -4,7 +4,6 @@ using Microsoft.Maui.Layouts;
 using System;
 using System.Collections.Generic;
 using WatchfulAppMaui.BindingConverters;
-using WatchfulAppMaui.Enums;
 using WatchfulAppMaui.Helpers;
 using WatchfulAppMaui.ViewModels.MapPopups;
 using WatchfulModels.Enums;

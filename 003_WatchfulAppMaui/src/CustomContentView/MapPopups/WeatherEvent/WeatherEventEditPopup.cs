@@ -6,13 +6,14 @@ using Microsoft.Maui.Controls;
 using System.Collections.Generic;
 using System.Globalization;
 
-using ViewModels = WatchfulAppMaui.ViewModels.MapPopups;
 using WatchfulAppMaui.BindingConverters;
 using static Microsoft.Maui.Controls.Button;
 using WatchfulAppMaui.Helpers;
 using WatchfulModels.Enums;
 
 namespace WatchfulAppMaui.CustomContentView.MapPopups.WeatherEvent;
+using ViewModels = WatchfulAppMaui.ViewModels.MapPopups;
+using WatchfulAppMaui.Validations;
 
 /// <summary>
 /// Edit form for a weather observation. Each picker revalidates its field whenever the selection
@@ -42,10 +43,10 @@ public class WeatherEventEditPopup : MapPopup
     /// "Value", "BindableValue", "IsValid" and "Errors", which are joined into paths such as
     /// "SelectedSeaState.IsValid".
     /// </summary>
-    string value = nameof(Validatable<int>.Value);
-    string bindableValue = nameof(Validatable<int>.BindableValue);
-    string isValidString = nameof(Validatable.IsValid);
-    string errorString = nameof(Validatable.Errors);
+    string value = nameof(ValidatableEnumPickerItem<WindStrength>.Value);
+    string bindableValue = nameof(ValidatableEnumPickerItem<WindStrength>.BindableValue);
+    string isValidString = nameof(IValidity.IsValid);
+    string errorString = nameof(IValidity.Errors);
 
     public WeatherEventEditPopup(ViewModels.SelectedWeatherEventViewModel viewModel) : base(viewModel)
     {
