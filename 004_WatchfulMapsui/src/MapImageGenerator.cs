@@ -1,5 +1,5 @@
 using System.IO;
-using WatchfulCore.Reports.PDF;
+using static WatchfulCore.Reports.PDF;
 using Mapsui;
 using Mapsui.Layers;
 using Mapsui.Extensions;
@@ -23,10 +23,10 @@ public class MapImageGenerator
         var fetchInfo = new FetchInfo(viewport.ToSection());
         // Data has to be requested for this exact viewport and awaited before rendering. Otherwise
         // the tiles and features still loading would be missing from the image.
-        map.RefreshData(fetchInfo);
+        await map.RefreshDataAsync(viewport);
         await map.Layers.WaitForLoadingAsync();
         
-        MemoryStream? bitmapStream = renderer.RenderToBitmapStream(viewport, map.Layers, Mapsui.Styles.Color.Gray, pixelDensity);
+        MemoryStream? bitmapStream = renderer.RenderToBitmapStream(viewport, map.Layers, map.RenderService, Mapsui.Styles.Color.Gray, pixelDensity);
         if (bitmapStream == null) throw new InvalidOperationException("The renderer bitmap may not be null");    
         return new MapImage(imageWidth, imageHeight, bitmapStream);
     }

@@ -17,6 +17,9 @@ public class MapControl : ContentView, IMapControl
 
     readonly PointerGestureRecognizer pointerGesture = new();
 
+    /// <summary>As Mapsui's own controls do, registers the renderer that layers (RasterizingLayer) create.</summary>
+    static MapControl() => DefaultRendererFactory.Create = () => new MapRenderer();
+
     public MapControl()
     {
         pointerGesture.PointerMoved += (s, e) =>

@@ -17,7 +17,6 @@ public static class CalloutLayerBuilder
         {
             DataSource = new ProjectingProvider(provider) { CRS = "EPSG:3857" },
             Style = CreateCalloutStyle(),
-            IsMapInfoLayer = true
         };
     }
 
@@ -38,10 +37,10 @@ public static class CalloutLayerBuilder
             TitleFont = { FontFamily = null, Size = 12, Italic = false, Bold = true },
             TitleFontColor = Color.Gray,
             MaxWidth = 250,
-            RectRadius = 10,
-            ShadowWidth = 4,
+            BalloonDefinition = new CalloutBalloonDefinition { RectRadius = 10,
+            ShadowWidth = 4 },
             Enabled = true,
-            SymbolOffset = new Offset(0, SymbolStyle.DefaultHeight * 0.3)
+            Offset = new Offset(0, SymbolStyle.DefaultHeight * 0.3)
         };
     }
 }

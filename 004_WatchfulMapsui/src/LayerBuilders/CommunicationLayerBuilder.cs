@@ -21,7 +21,6 @@ public class CommunicationLayerBuilder
         {
             DataSource = new ProjectingProvider(communicationProvider) { CRS = "EPSG:3857" },
             Style = CreateStyle(mapEntityFiltersService),
-            IsMapInfoLayer = true
         };
     }
 
@@ -35,7 +34,7 @@ public class CommunicationLayerBuilder
                 var wea= (WatchfulModels.Communication)wf.Entity;
                 // The icon id is looked up each time the theme runs for a feature, not once per
                 // style.
-                int svgId = SvgHelper.LoadSvgId(typeof(CommunicationLayerBuilder), "Resources.Images.communication.svg");
+                var svgId = SvgHelper.LoadSvgId(typeof(CommunicationLayerBuilder), "Resources.Images.communication.svg");
                 return new Mapsui.Styles.StyleCollection
                 {
                     Styles =
@@ -47,11 +46,11 @@ public class CommunicationLayerBuilder
                             Outline = null,
                             Fill = new Brush { Color = Color.FromString(RgbaString.TransparentSolidBackground) }
                         },
-                        new SymbolStyle
+                        new ImageStyle
                         {
-                            BitmapId = svgId,
+                            Image = svgId,
                             SymbolScale = .6,
-                            SymbolOffset = new RelativeOffset(0,0)
+                            RelativeOffset = new RelativeOffset(0,0)
                         }
                     }
                 };

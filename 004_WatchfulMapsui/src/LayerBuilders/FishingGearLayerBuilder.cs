@@ -4,7 +4,6 @@ using Mapsui.Providers;
 using Mapsui.Styles;
 using Mapsui.Styles.Thematics;
 using Mapsui.Utilities;
-using WatchfulCore.State;
 using WatchfulModels.Utilities;
 using WatchfulCore.Services;
 using WatchfulMapsui.Features;
@@ -21,7 +20,6 @@ public class FishingGearLayerBuilder
         {
             DataSource = new ProjectingProvider(fishingGearProvider) { CRS = "EPSG:3857" },
             Style = CreateStyle(mapEntityFiltersService, isForMainMap),
-            IsMapInfoLayer = true
         };
     }
 
@@ -42,12 +40,12 @@ public class FishingGearLayerBuilder
                     // opacity; other maps always draw it opaque.
                     opacity = mapEntityFiltersService.IsInDateRange(fgc.DateTime) ? opacity : .3f;
                 }
-                return new SymbolStyle
+                return new ImageStyle
                 {
                     Opacity = opacity,
-                    BitmapId = svgId,
+                    Image = svgId,
                     SymbolScale = 0.25,
-                    SymbolOffset = new RelativeOffset(0, .5),
+                    RelativeOffset = new RelativeOffset(0, .5),
 
                 };
             }

@@ -3,7 +3,6 @@ using Mapsui.Layers;
 using Mapsui.Providers;
 using Mapsui.Styles;
 using Mapsui.Styles.Thematics;
-using WatchfulCore.State;
 using WatchfulMapsui.Providers;
 
 namespace WatchfulMapsui.LayerBuilders;
@@ -26,7 +25,7 @@ public class GuardAreaCPALayerBuilder
             var type = f["type"];
             // Red only when "vessel" holds a Vessel in Alarm. A missing or non-Vessel value falls
             // through to green.
-            var alarmState = (f["vessel"] as WatchfulModels.Vessel)?.AlarmState == WatchfulModels.AlarmState.Alarm ? Color.Red : Color.Green;
+            var alarmState = (f["vessel"] as WatchfulModels.Vessel)?.AlarmState == (int)WatchfulModels.AlarmState.ALARM ? Color.Red : Color.Green;
             switch (type as string)
             {
                 case "CPAPoint":

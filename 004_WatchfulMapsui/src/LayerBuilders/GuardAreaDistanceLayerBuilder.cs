@@ -3,7 +3,6 @@ using Mapsui.Layers;
 using Mapsui.Providers;
 using Mapsui.Styles;
 using Mapsui.Styles.Thematics;
-using WatchfulCore.State;
 using WatchfulMapsui.Providers;
 
 namespace WatchfulMapsui.LayerBuilders;
@@ -26,7 +25,7 @@ public class GuardAreaDistanceLayerBuilder
         {
             var type = f["type"];
             // Red only when "vessel" holds a Vessel in Alarm; otherwise the line is yellow.
-            var alarmState = (f["vessel"] as WatchfulModels.Vessel)?.AlarmState == WatchfulModels.AlarmState.Alarm ? Color.Red : Color.Yellow;
+            var alarmState = (f["vessel"] as WatchfulModels.Vessel)?.AlarmState == (int)WatchfulModels.AlarmState.ALARM ? Color.Red : Color.Yellow;
             return new VectorStyle
             {
                 Line = new Pen(alarmState, 4) { PenStrokeCap = Mapsui.Styles.PenStrokeCap.Round }

@@ -23,7 +23,6 @@ public class HealthSafetyEnvironmentEventLayerBuilder
         {
             DataSource = new ProjectingProvider(healthSafetyEnvironmentEventProvider) { CRS = "EPSG:3857" },
             Style = CreateStyle(mapEntityFiltersService),
-            IsMapInfoLayer = true
         };
     }
 
@@ -37,7 +36,7 @@ public class HealthSafetyEnvironmentEventLayerBuilder
                 // entities.
                 var hse = (WatchfulModels.HealthSafetyEnvironmentEvent)wf.Entity;
                 // The icon id is looked up each time the theme runs for a feature.
-                int svgId = SvgHelper.LoadSvgId(typeof(HealthSafetyEnvironmentEventLayerBuilder), "Resources.Images.hse.svg");
+                var svgId = SvgHelper.LoadSvgId(typeof(HealthSafetyEnvironmentEventLayerBuilder), "Resources.Images.hse.svg");
                 return new Mapsui.Styles.StyleCollection
                 {
                     Styles =
@@ -49,11 +48,11 @@ public class HealthSafetyEnvironmentEventLayerBuilder
                             Outline = null,
                             Fill = new Brush { Color = Color.FromString(RgbaString.TransparentSolidBackground) }
                         },  
-                        new SymbolStyle
+                        new ImageStyle
                         {
-                            BitmapId = svgId,
+                            Image = svgId,
                             SymbolScale = .6,
-                            SymbolOffset = new RelativeOffset(0,0)
+                            RelativeOffset = new RelativeOffset(0,0)
                         },                     
                     }
                 };

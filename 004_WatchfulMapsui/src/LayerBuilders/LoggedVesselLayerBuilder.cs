@@ -3,7 +3,6 @@ using Mapsui.Layers;
 using Mapsui.Providers;
 using Mapsui.Styles;
 using Mapsui.Styles.Thematics;
-using WatchfulCore.State;
 using WatchfulModels;
 using WatchfulCore.Services;
 using WatchfulMapsui.Features;
@@ -23,7 +22,6 @@ public class LoggedVesselLayerBuilder
         {
             DataSource = new ProjectingProvider(vesselProvider) { CRS = "EPSG:3857" },
             Style = CreateStyle(mapEntityFiltersService),
-            IsMapInfoLayer = true
         };
     }
 

@@ -18,7 +18,6 @@ namespace WatchfulMapsui.LayerBuilders
             {
                 DataSource = new ProjectingProvider(vesselProvider) { CRS = "EPSG:3857" },
                 Style = CreateStyle(),
-                IsMapInfoLayer = true,
             };
         }
 

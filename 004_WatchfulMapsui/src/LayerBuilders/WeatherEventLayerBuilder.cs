@@ -10,10 +10,8 @@ using WatchfulMapsui.Resources;
 using WatchfulMapsui.Features;
 using WatchfulMapsui.Providers;
 using WatchfulModels;
-using WatchfulModels.Weather;
 using LinearColor = Mapsui.
 Styles.Color;
-using Range = Mapsui.Styles.Thematics.Range;
 
 
 namespace WatchfulMapsui.LayerBuilders
@@ -26,7 +24,6 @@ namespace WatchfulMapsui.LayerBuilders
             {
                 DataSource = new ProjectingProvider(weatherEventProvider) { CRS = "EPSG:3857" },
                 Style = CreateStyle(mapEntityFiltersService),
-                IsMapInfoLayer = true,
             };
         }
 
@@ -49,7 +46,7 @@ namespace WatchfulMapsui.LayerBuilders
                                 Outline = null,
                                 Fill = new Brush {Color = Color.FromString(RgbaString.TransparentSolidBackground)}
                                 },
-                            new SymbolStyle {BitmapId = weatherEventSymbol, SymbolScale = 0.6, SymbolOffset = new RelativeOffset(0  , 0.1)}
+                            new ImageStyle {Image = weatherEventSymbol, SymbolScale = 0.6, RelativeOffset = new RelativeOffset(0  , 0.1)}
             }};
 
                     return result;

@@ -8,7 +8,6 @@ using WatchfulModels.Wildlife;
 using WatchfulMapsui.Features;
 using WatchfulMapsui.Services;
 using WatchfulCore.Services;
-using Range = Mapsui.Styles.Thematics.Range;
 
 namespace WatchfulMapsui.LayerBuilders
 {
@@ -20,7 +19,6 @@ namespace WatchfulMapsui.LayerBuilders
             {
                 DataSource = new ProjectingProvider(wildlifeProvider) { CRS = "EPSG:3857" },
                 Style = CreateStyle(selectedWildlifeService, mapEntityFiltersService),
-                IsMapInfoLayer = true,
             };
         }
 
@@ -59,32 +57,32 @@ namespace WatchfulMapsui.LayerBuilders
         /// Seabird and any unlisted type share the seabird icon. A zero offset centres each icon on
         /// its point.
         /// </summary>
-        private static SymbolStyle CreateSymbolStyle(WildlifeType type)
+        private static ImageStyle CreateSymbolStyle(WildlifeType type)
         {
-            SymbolStyle symalStyle;
+            ImageStyle symalStyle;
 
             switch (type)
             {
                 case WildlifeType.Dolphin:
                     var dolphinSymbol = SvgHelper.LoadSvgId(typeof(WildlifeLayerBuilder), "Resources.Images.dolphin.svg");
-                    symalStyle = new SymbolStyle { BitmapId = dolphinSymbol, SymbolScale = 0.4, SymbolOffset = new RelativeOffset(0, 0) };
+                    symalStyle = new ImageStyle { Image = dolphinSymbol, SymbolScale = 0.4, RelativeOffset = new RelativeOffset(0, 0) };
                     break;
                 case WildlifeType.Turtle:
                     var turtleSymbol = SvgHelper.LoadSvgId(typeof(WildlifeLayerBuilder), "Resources.Images.turtle.svg");
-                    symalStyle = new SymbolStyle { BitmapId = turtleSymbol, SymbolScale = 0.4, SymbolOffset = new RelativeOffset(0, 0) };
+                    symalStyle = new ImageStyle { Image = turtleSymbol, SymbolScale = 0.4, RelativeOffset = new RelativeOffset(0, 0) };
                     break;
                 case WildlifeType.Whale:
                     var whaleSymbol = SvgHelper.LoadSvgId(typeof(WildlifeLayerBuilder), "Resources.Images.whale.svg");
-                    symalStyle = new SymbolStyle { BitmapId = whaleSymbol, SymbolScale = 0.65, SymbolOffset = new RelativeOffset(0, 0) };
+                    symalStyle = new ImageStyle { Image = whaleSymbol, SymbolScale = 0.65, RelativeOffset = new RelativeOffset(0, 0) };
                     break;
                 case WildlifeType.Seal:
                     var sealSymbol = SvgHelper.LoadSvgId(typeof(WildlifeLayerBuilder), "Resources.Images.seal.svg");
-                    symalStyle = new SymbolStyle { BitmapId = sealSymbol, SymbolScale = 0.4, SymbolOffset = new RelativeOffset(0, 0) };
+                    symalStyle = new ImageStyle { Image = sealSymbol, SymbolScale = 0.4, RelativeOffset = new RelativeOffset(0, 0) };
                     break;
-                case WildlifeType.Seabird:
+                case WildlifeType.Bird:
                 default:
                     var seabirdSymbol = SvgHelper.LoadSvgId(typeof(WildlifeLayerBuilder), "Resources.Images.seabird.svg");
-                    symalStyle = new SymbolStyle { BitmapId = seabirdSymbol, SymbolScale = 0.4, SymbolOffset = new RelativeOffset(0, 0) };
+                    symalStyle = new ImageStyle { Image = seabirdSymbol, SymbolScale = 0.4, RelativeOffset = new RelativeOffset(0, 0) };
                     break;
             }
             return symalStyle;

@@ -81,7 +81,7 @@ public class CommunicationProvider : IProvider
     {
       // The filter is checked before login, so an inactive filter returns empty without touching
       // user state.
-      if (mapEntityFiltersService.IsFilterActive(MapEntityFilter.Communication))
+      if (mapEntityFiltersService.IsFilterActive(MapEntityFilter.CommunicationsSelected))
       {
         if (!userState.IsLoggedIn)
         {

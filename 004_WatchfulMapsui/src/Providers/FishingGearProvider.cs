@@ -69,7 +69,7 @@ public class FishingGearProvider : IProvider
     try
     {
       // This ignores the filter's from/to dates and always uses its own fixed window.
-      if (mapEntityFiltersService.IsFilterActive(MapEntityFilter.FishingGear))
+      if (mapEntityFiltersService.IsFilterActive(MapEntityFilter.FishingGearSelected))
       {
         if (!userState.IsLoggedIn)
         {

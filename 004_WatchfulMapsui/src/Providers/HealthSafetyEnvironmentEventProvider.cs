@@ -2,7 +2,6 @@ using Mapsui;
 using Mapsui.Layers;
 using Mapsui.Providers;
 using Microsoft.Extensions.Logging;
-using WatchfulCore.EventHubs.MapEvents;
 using WatchfulCore.Services;
 using WatchfulLocalSqliteDatabase.Repositories;
 using WatchfulMapsui.Features;
@@ -66,7 +65,7 @@ namespace WatchfulMapsui.Providers
             try
             {
                 // With the HSE filter off the layer is empty without touching the database.
-                var isActiveFilterActive = mapEntityFiltersService.IsFilterActive(MapEntityFilter.HSE);
+                var isActiveFilterActive = mapEntityFiltersService.IsFilterActive(MapEntityFilter.HealthSafetyEnvironmentEventSelected);
                 if (isActiveFilterActive)
                 {
                     // No user means no client or project scope, so nothing is shown.

@@ -67,7 +67,7 @@ namespace WatchfulMapsui.Providers
             try
             {
                 // With the LV filter off the layer is empty and the database is not read.
-                var isActiveFilterActive = mapEntityFiltersService.IsFilterActive(MapEntityFilter.LV);
+                var isActiveFilterActive = mapEntityFiltersService.IsFilterActive(MapEntityFilter.LoggedVesselsSelected);
                 if (isActiveFilterActive)
                 {
                     // No user means no client or project scope, so nothing is shown.

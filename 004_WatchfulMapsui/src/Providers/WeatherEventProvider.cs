@@ -64,7 +64,7 @@ namespace WatchfulMapsui.Providers
             {
                 // The layer toggle is checked before login or ids, so a hidden layer never touches
                 // the repository.
-                if(!mapEntityFiltersService.IsFilterActive(MapEntityFilter.WeatherEvents))
+                if(!mapEntityFiltersService.IsFilterActive(MapEntityFilter.WeatherEventSelected))
                     return Enumerable.Empty<IFeature>();
 
                 if (!userState.IsLoggedIn)

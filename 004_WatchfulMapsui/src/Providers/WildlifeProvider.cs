@@ -61,7 +61,7 @@ namespace WatchfulMapsui.Providers
             try
             {
                 // Checked before login, so a hidden layer never queries the repository.
-                if(!mapEntityFiltersService.IsFilterActive(MapEntityFilter.WildlifeReports))
+                if(!mapEntityFiltersService.IsFilterActive(MapEntityFilter.WildlifeSelected))
                     return Enumerable.Empty<IFeature>();
 
                 if (!userState.IsLoggedIn)

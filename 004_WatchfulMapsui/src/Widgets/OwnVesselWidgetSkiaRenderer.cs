@@ -6,7 +6,7 @@ using Mapsui.Widgets;
 namespace WatchfulMapsui.Widgets;
 public class OwnVesselWidgetSkiaRenderer : ISkiaWidgetRenderer
 {
-  public void Draw(SkiaSharp.SKCanvas canvas, Mapsui.Viewport viewport, IWidget widget, float layerOpacity)
+  public void Draw(SkiaSharp.SKCanvas canvas, Mapsui.Viewport viewport, IWidget widget, Mapsui.Rendering.RenderService renderService, float layerOpacity)
   {
     if (!viewport.HasSize()) return;
     var w = (OwnVesselWidget)widget;

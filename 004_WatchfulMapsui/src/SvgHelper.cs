@@ -1,0 +1,21 @@
+using System.Reflection;
+
+namespace WatchfulMapsui;
+
+/// <summary>
+/// Loads a symbol embedded in an assembly (here Resources/Images). Mapsui 5 refers to a symbol by
+/// its image source, so the id handed back is an "svg-content://" source holding the SVG; it is
+/// registered with Mapsui, as Mapsui 4 registered the bitmap, so the next data refresh loads it.
+/// </summary>
+public static class SvgHelper
+{
+    public static string LoadSvgId(Type assemblyAnchor, string resourceSuffix)
+    {
+        var assembly = assemblyAnchor.Assembly;
+        var name = assembly.GetManifestResourceNames().First(n => n.EndsWith("." + resourceSuffix, StringComparison.Ordinal));
+        using var reader = new StreamReader(assembly.GetManifestResourceStream(name)!);
+        var source = "svg-content://" + reader.ReadToEnd();
+        _ = new Mapsui.Styles.Image { Source = source };
+        return source;
+    }
+}
