@@ -85,7 +85,7 @@ public static class MauiProgram
         // The factory is a singleton so the singleton repositories below can depend on it. A
         // DbContext is not thread-safe, so a long-lived service should create a short-lived
         // context from the factory for each unit of work rather than keep one.
-        builder.Services.AddDbContextFactory<LocalSqliteDbContext>(ServiceLifetime.Singleton);
+        builder.Services.AddDbContextFactory<LocalSqliteDbContext>(lifetime: ServiceLifetime.Singleton);
 
         builder.Services.AddSingleton<LocalUserSettingsRepository>();
         builder.Services.AddSingleton<LocalClientsRepository>();
@@ -118,7 +118,7 @@ public static class MauiProgram
 
         // Same lifetime rule as the local factory: singleton cloud repositories need a singleton
         // factory.
-        builder.Services.AddDbContextFactory<CloudPostgresDbContext>(ServiceLifetime.Singleton);
+        builder.Services.AddDbContextFactory<CloudPostgresDbContext>(lifetime: ServiceLifetime.Singleton);
 
         // Adding cloud database repositories
         builder.Services.AddSingleton<ProjectsRepository>();

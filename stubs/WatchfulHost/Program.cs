@@ -50,7 +50,9 @@ namespace WatchfulHost
                 };
 
                 var application = (Microsoft.Maui.Controls.Application)mauiApp.Services.GetRequiredService<IApplication>();
-                var window = (Window)((IApplication)application).CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
+                var mauiContext = new MauiContext(mauiApp.Services);
+                var window = (Window)((IApplication)application).CreateWindow(new ActivationState(mauiContext));
+                window.Handler = new HostWindowHandler(mauiContext);
                 ((IWindow)window).Created();
                 ((IWindow)window).Activated();
                 Invoke(application, "SendStart");
@@ -59,8 +61,11 @@ namespace WatchfulHost
                 var shell = (Shell)window.Page!;
                 var content = shell.CurrentItem.CurrentItem.CurrentItem;
                 var page = ((IShellContentController)content).GetOrCreateContent();
+                // With the window's handler in place the page raises Loaded itself as it joins the
+                // window.
                 Invoke(page, "SendAppearing");
-                Invoke(page, "SendLoaded");
+                if (!page.IsLoaded)
+                    Invoke(page, "SendLoaded");
 
                 return new HostedApp { MauiApp = mauiApp, Application = application, Window = window, FirstPage = page, Dispatcher = dispatcher };
             });
@@ -72,7 +77,14 @@ namespace WatchfulHost
             return true;
         });
 
-        private static void Invoke(object target, string method) =>
-            target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, Type.EmptyTypes)!.Invoke(target, null);
+        private static void Invoke(object target, string method)
+        {
+            for (var type = target.GetType(); type is not null; type = type.BaseType)
+                if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, Type.EmptyTypes) is { } found)
+                {
+                    found.Invoke(target, null);
+                    return;
+                }
+        }
     }
 }

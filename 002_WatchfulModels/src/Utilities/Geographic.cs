@@ -380,7 +380,7 @@ namespace WatchfulModels.Utilities
         /// Returns the formatted text (which starts with a space), the hemisphere, the degrees, the
         /// whole minutes and the minute decimals as text.
         /// </summary>
-        public static (string, CardinalDirection, string, string, string) DecimalDegreesToDegreesDecimalMinutes(double decimalDegrees, LatOrLon latOrLon, int numberOfDecimals = 3)
+        public static (string text, CardinalDirection hemisphere, string degrees, string minutes, string decimalMinutes) DecimalDegreesToDegreesDecimalMinutes(double decimalDegrees, LatOrLon latOrLon, int numberOfDecimals = 3)
         {
             var hemisphereLabel = GetHemisphere(decimalDegrees, latOrLon);
 

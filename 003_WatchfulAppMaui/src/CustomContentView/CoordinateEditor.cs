@@ -48,8 +48,8 @@ namespace WatchfulAppMaui.CustomContentView
         /// </summary>
         public CoordinateEditor()
         {
-            latitudeEditor = new DdmEditor(LatOrLon.Latitude, 2);
-            longitudeEditor = new DdmEditor(LatOrLon.Longitude, 3);
+            latitudeEditor = new DdmEditor(LatOrLon.Lat, 2);
+            longitudeEditor = new DdmEditor(LatOrLon.Lon, 3);
 
             // Source is this control, not the inherited BindingContext, so each editor follows
             // this control's own Latitude and Longitude whatever context the page sets.

@@ -171,7 +171,7 @@ namespace WatchfulAppMaui.CustomContentView
 
         private IntNumericOnlyEntry CreateNumericOnlyEntry(Style style)
         {
-            return new IntNumericOnlyEntry(minValue: 0)
+            return new IntNumericOnlyEntry(minValue: 0, maxValue: null)
             {
                 Style = style,
                 Text = MeasurementUnits.Feet.ToString(),

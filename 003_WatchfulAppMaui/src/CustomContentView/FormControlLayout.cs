@@ -6,7 +6,7 @@ public class FormControlLayout : ContentView
     /// Children are stacked as header, then control, then the warning label if one is given; a null
     /// warning label adds nothing.
     /// </summary>
-    public FormControlLayout(Microsoft.Maui.Controls.Label headerLabel, IView control, Microsoft.Maui.Controls.Label? controlWarningLabel = null, StackOrientation orientation = StackOrientation.Vertical, double spacing=5)
+    public FormControlLayout(Microsoft.Maui.Controls.Label lable, IView control, Microsoft.Maui.Controls.Label? controlWarningLabel = null, StackOrientation orientation = StackOrientation.Vertical, double spacing=5)
     {
         StackLayout formControlLayout = new StackLayout() 
         { 
@@ -14,7 +14,7 @@ public class FormControlLayout : ContentView
             Orientation = orientation
         };
 
-        formControlLayout.Children.Add(headerLabel);
+        formControlLayout.Children.Add(lable);
         formControlLayout.Children.Add(control);
         if (controlWarningLabel != null)
             formControlLayout.Children.Add(controlWarningLabel);

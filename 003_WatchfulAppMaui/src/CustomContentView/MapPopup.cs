@@ -109,7 +109,7 @@ namespace WatchfulAppMaui.CustomContentView
                                     Padding = 5,
                                     FontSize = 12,
                                     TextColor = Colors.White,
-                                }.Bind(Label.TextProperty, nameof(MapPopups.MapPopupViewModel.HeaderTitle)).Column(0).Start().CenterVertical(),
+                                }.Bind(Label.TextProperty, nameof(ViewModels.MapPopups.MapPopupViewModel.HeaderTitle)).Column(0).Start().CenterVertical(),
 
                                 new Button()
                                 {
@@ -117,7 +117,7 @@ namespace WatchfulAppMaui.CustomContentView
                                     Padding = 5,
                                     TextColor = Colors.White,
                                     Text = "Close",
-                                }.BindCommand(nameof(MapPopups.MapPopupViewModel.ClosePopupCommand)).Column(1).End().CenterVertical()
+                                }.BindCommand(nameof(ViewModels.MapPopups.MapPopupViewModel.ClosePopupCommand)).Column(1).End().CenterVertical()
                             }
                         }.Row(0).Column(0).FillHorizontal(),
 

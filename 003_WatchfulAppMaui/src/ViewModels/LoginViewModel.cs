@@ -20,7 +20,7 @@ public partial class LoginViewModel : BaseViewModel
         UserState userState,
         ILogger<LoginViewModel> logger,
         DataStreamReaderManager dataStreamReaderManager,
-        AppEventHub appEventHub) : base(userState:userState, dataStreamReaderManager:dataStreamReaderManager, appEventHub:appEventHub, pageTitle:pageTitle)
+        AppEventHub appEventHub) : base(userState:userState, dataStreamReaderManager:dataStreamReaderManager, appEventHub:appEventHub, title:pageTitle)
     {
         this.usersController = usersController;
         this.logger = logger;
@@ -29,7 +29,7 @@ public partial class LoginViewModel : BaseViewModel
         // in step with later sign-in changes.
         appEventHub.Subscribe<LoggedInStatusChangedEvent>(e =>
         {
-            AssignUserState(e.UserState);
+            AssignUserState(((LoggedInStatusChangedEvent)e).UserState);
         });
     }
 

@@ -26,8 +26,8 @@ public partial class MapEntityFiltersViewModel
     {
         this.appEventHub = appEventHub;
         this.mapEntityFiltersService = mapEntityFiltersService;
-        appEventHub.Subscribe<MapEntityFilterStateChanged>(m => HandleMapEntityFilterStateChangedEvent(m));
-        appEventHub.Subscribe<MapEntityFiltersReset>(m => HandleMapEntityFiltersResetEvent(m));
+        appEventHub.Subscribe<MapEntityFilterStateChanged>(m => HandleMapEntityFilterStateChangedEvent((MapEntityFilterStateChanged)m));
+        appEventHub.Subscribe<MapEntityFiltersReset>(m => HandleMapEntityFiltersResetEvent((MapEntityFiltersReset)m));
         // This list is built once, and every wrapper starts inactive until a filter event arrives.
         this.filters = CreateFilterCollection();
     }
@@ -120,9 +120,9 @@ public partial class MapEntityFiltersViewModel
         {
             return;
         }
-        // The None entry stands for the date ranges, so deactivating it clears date ranges rather
+        // The DateRangeNotDefault entry stands for the date ranges, so deactivating it clears date ranges rather
         // than a type filter.
-        if (wrapper.Filter == MapEntityFilter.None)
+        if (wrapper.Filter == MapEntityFilter.DateRangeNotDefault)
         {
             this.mapEntityFiltersService.DeactivateDateRanges(typeof(MapEntityFiltersViewModel));
             return;

@@ -178,7 +178,7 @@ public partial class MapEntityListViewModel : ObservableObject
             return;
         }
 
-        if (e.Filter == MapEntityFilter.dateRange)
+        if (e.Filter == MapEntityFilter.DateRangeNotDefault)
         {
             // Suppresses OnFromDateChanged and OnToDateChanged, so both assignments lead to a
             // single request below. Without it there would be two, and the first would use half

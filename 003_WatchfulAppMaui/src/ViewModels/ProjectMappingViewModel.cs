@@ -88,10 +88,8 @@ namespace WatchfulAppMaui.ViewModels
         private Mapsui.Map CreateMap()
         {
             Mapsui.Map map = snapshotMapBuilder.Create();
-            // The lambda reads the defaultExtent field each time Home runs, not the value held
-            // when the map was created. A later reread of the field changes where an existing map
-            // goes home.
-            map.Home = n => { n.ZoomToBox(defaultExtent); };
+            // The navigator holds the zoom until the map's viewport has a size.
+            map.Navigator.ZoomToBox(defaultExtent);
 
             return map;
         }

@@ -83,7 +83,7 @@ namespace WatchfulAppMaui.ViewModels
             {
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
-                    HandleLoggedInStatusEvent(e.UserState.IsLoggedIn);
+                    HandleLoggedInStatusEvent(((LoggedInStatusChangedEvent)e).UserState.IsLoggedIn);
                 });
             });
             ChangeFormState(userState.IsLoggedIn);

@@ -15,6 +15,7 @@ using WatchfulCore.Reports;
 using WatchfulCore.Services;
 using WatchfulLocalSqliteDatabase.Repositories;
 using WatchfulMapsui;
+using WatchfulAppMaui.Views;
 using WatchfulModels;
 
 namespace WatchfulAppMaui.ViewModels;

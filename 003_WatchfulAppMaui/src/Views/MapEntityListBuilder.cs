@@ -265,8 +265,8 @@ internal class MapEntityListBuilder
 				}.Bind(EventToCommandBehavior.CommandParameterProperty)
 			)
 			.Bind(CheckBox.IsCheckedProperty,
-				getter: (FilterMapEntityViewModel fm) => fm.IsActive,
-				setter: (FilterMapEntityViewModel fm, bool b) => fm.IsActive = b,
+				getter: (Observables.ObservableMapEntityFilterWrapper fm) => fm.IsActive,
+				setter: (Observables.ObservableMapEntityFilterWrapper fm, bool b) => fm.IsActive = b,
 				mode: BindingMode.TwoWay),
 
 			new Label
@@ -277,7 +277,7 @@ internal class MapEntityListBuilder
 			.Column(1)
 			.CenterVertical()
 			.Bind(Label.TextProperty,
-				getter: (FilterMapEntityViewModel fme) => fme.Description)
+				getter: (Observables.ObservableMapEntityFilterWrapper fme) => fme.Description)
 			);
 	}
 

@@ -28,6 +28,7 @@ using WatchfulModels.Utilities;
 using WatchfulModels.Utilities.LoranCFunctions;
 using Color = Microsoft.Maui.Graphics.Color;
 using IWatchfulFeature = WatchfulMapsui.Features.IWatchfulFeature;
+using MapBuilder = WatchfulMapsui.MapBuilder;
 
 namespace WatchfulAppMaui.Views;
 
@@ -152,11 +153,11 @@ public partial class MapPage : FooterPage
 
     private void HandleUserOrProjectChangedEvent()
     {
-        // Zooming needs a viewport with a size. Before layout, the zoom is attached to Map.Home
-        // instead and runs 500 ms after Home hands over the navigator.
+        // Zooming needs a viewport with a size. Before layout, the zoom is asked for 500 ms later,
+        // and the navigator holds it until the viewport has its size.
         if (!mapControl.Map.Navigator.Viewport.HasSize())
         {
-            mapControl.Map.Home += n =>
+            var n = mapControl.Map.Navigator;
             {
                 Task.Delay(500)
                 .ContinueWith(t =>
@@ -204,7 +205,7 @@ public partial class MapPage : FooterPage
         // ScreenToWorld yields Spherical Mercator coordinates. After ToLonLat, X is longitude and
         // Y is latitude.
         var mouseScreenPosition = mapControl.Map.Navigator.Viewport.ScreenToWorld(e.ScreenPosition.X, e.ScreenPosition.Y);
-        lonLatPosition = mouseScreenPosition.ToLonLat();
+        lonLatPosition = SphericalMercator.ToLonLat(mouseScreenPosition);
 
         // Latitude comes first, both in degrees and decimal minutes with 3 decimals.
         string formattedLatLon = Geographic.LatitudeDDM(lonLatPosition.Y, 3) + ", " + Geographic.LongitudeDDM(lonLatPosition.X, 3);
@@ -237,7 +238,7 @@ public partial class MapPage : FooterPage
             // The shared flyout is cleared on each right tap so items do not pile up. It is then
             // refilled for the tapped position.
             menuFlyout.Clear();
-            var lonLatPosition = mapControl.Map.Navigator.Viewport.ScreenToWorld(mousePosition.Value.X, mousePosition.Value.Y).ToLonLat();
+            var lonLatPosition = SphericalMercator.ToLonLat(mapControl.Map.Navigator.Viewport.ScreenToWorld(mousePosition.Value.X, mousePosition.Value.Y));
             AddDefaultMenuFlyoutItems(lonLatPosition.Y, lonLatPosition.X);
         }
     }
@@ -375,7 +376,7 @@ public partial class MapPage : FooterPage
         if (mapControl.Map != null)
         {
             // Renders the current viewport with every layer, as currently shown.
-            var bitmapStream = mapControl.Renderer.RenderToBitmapStream(mapControl.Map.Navigator.Viewport, mapControl.Map.Layers);
+            var bitmapStream = mapControl.Renderer.RenderToBitmapStream(mapControl.Map.Navigator.Viewport, mapControl.Map.Layers, mapControl.Map.RenderService);
             if (bitmapStream != null)
             {
                 System.IO.File.WriteAllBytes(screenshotPath ?? "", bitmapStream.ToArray());

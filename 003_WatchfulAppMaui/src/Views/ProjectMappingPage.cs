@@ -1,7 +1,6 @@
 using Mapsui.UI.Maui;
 using CommunityToolkit.Maui.Converters;
 using CommunityToolkit.Maui.Markup;
-using Microsoft.Maui.Controls.PlatformConfiguration.WindowsSpecific;
 using WatchfulAppMaui.ViewModels;
 using MapControl = Mapsui.UI.Maui.MapControl;
 using ScrollView = Microsoft.Maui.Controls.ScrollView;

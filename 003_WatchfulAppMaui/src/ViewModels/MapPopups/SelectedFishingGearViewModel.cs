@@ -192,7 +192,7 @@ public partial class SelectedFishingGearViewModel : MapPopupViewModel
         // set by TrySetSelected.
         FishingGear fishingGear = this.selectedFishingGear!;
 
-        await this.AppEventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(WatchfulModels.Enums.MapPopupMode.EditFishingGear, fishingGear));
+        await this.eventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(WatchfulModels.Enums.MapPopupMode.EditFishingGear, fishingGear));
     }
 
     [RelayCommand]

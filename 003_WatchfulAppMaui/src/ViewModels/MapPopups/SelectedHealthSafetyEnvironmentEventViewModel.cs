@@ -176,7 +176,7 @@ namespace WatchfulAppMaui.ViewModels.MapPopups
         {
             // Edit does not change mode here. It asks the hub to reopen the popup in edit mode
             // with the current event.
-            await appEventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditHealthSafetyEnvironmentEvent, selectedHseEvent));
+            await eventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditHealthSafetyEnvironmentEvent, selectedHseEvent));
         }
 
         public override void TrySetSelected(double latitude, double longitude)

@@ -503,7 +503,7 @@ public partial class SelectedLoggedVesselViewModel : MapPopupViewModel
     {
         var loggedVesselCopy = selectedLoggedVessel;
         // Reopens the currently selected record in the edit popup.
-        await appEvents.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditLoggedVessel, loggedVesselCopy));
+        await eventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditLoggedVessel, loggedVesselCopy));
     }
 
     /// <summary>
@@ -648,11 +648,11 @@ public partial class SelectedLoggedVesselViewModel : MapPopupViewModel
             // The method follows the source of the track: ARPA when flagged, otherwise AIS.
             if (vessel.IsARPA)
             {
-                loggedVessel.TargetMethod = TargetMethod.ARPA;
+                loggedVessel.TargetMethod = TargetMethod.Arpa;
             }
             else
             {
-                loggedVessel.TargetMethod = TargetMethod.AIS;
+                loggedVessel.TargetMethod = TargetMethod.Ais;
             }
 
             HeaderTitle = "Logging " + vessel.Name;

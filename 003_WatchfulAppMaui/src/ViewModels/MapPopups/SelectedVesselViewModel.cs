@@ -72,7 +72,7 @@ public partial class SelectedVesselViewModel : MapPopupViewModel
         {
             // The app receives this through the event hub and opens the logging form with the same
             // vessel.
-            await appEventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditLoggedVessel, SelectedItem));
+            await eventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditLoggedVessel, SelectedItem));
         }
     }
 

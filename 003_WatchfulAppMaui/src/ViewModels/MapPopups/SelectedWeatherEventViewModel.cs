@@ -28,7 +28,7 @@ public partial class SelectedWeatherEventViewModel : MapPopupViewModel
     /// </summary>
     [ObservableProperty] private bool isDeleteButtonVisible;
 
-    public ValidatableEnumPickerItem<CardinalDirection> SelectedWindDirection { get; set; } = new (CardinalDirection.North);
+    public ValidatableEnumPickerItem<CardinalDirection> SelectedWindDirection { get; set; } = new (CardinalDirection.N);
 
     public ValidatableEnumPickerItem<SeaState> SelectedSeaState { get; set; } = new (SeaState.None);
 
@@ -206,7 +206,7 @@ public partial class SelectedWeatherEventViewModel : MapPopupViewModel
         var mapEntityToEdit = selectedWeatherEvent;
         // Editing reopens the popup in edit mode with the same entity, through the event
         // hub channel.
-        await AppEventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditWeatherEvent, mapEntityToEdit!));
+        await eventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditWeatherEvent, mapEntityToEdit!));
     }
 
     public override void TrySetSelected(double latitude, double longitude)
@@ -226,7 +226,7 @@ public partial class SelectedWeatherEventViewModel : MapPopupViewModel
 
                 DateTime = DateTime.UtcNow,
                 WindStrength = WindStrength.None,
-                WindDirection = CardinalDirection.North,
+                WindDirection = CardinalDirection.N,
                 SeaSwell = SeaSwell.None,
                 SeaState = SeaState.None,
                 SeaVisibility = SeaVisibility.None,

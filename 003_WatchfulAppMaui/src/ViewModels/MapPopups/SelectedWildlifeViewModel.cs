@@ -47,7 +47,7 @@ public partial class SelectedWildlifeViewModel : MapPopupViewModel
 
 	public ValidatableEnumPickerItem<WildlifeAction> SelectedWildlifeAction { get; set; } = new(WildlifeAction.WithinProximity);
 
-	public ValidatableEnumPickerItem<CardinalDirection> SelectedDirectionOfTravel { get; set; } = new(CardinalDirection.North);
+	public ValidatableEnumPickerItem<CardinalDirection> SelectedDirectionOfTravel { get; set; } = new(CardinalDirection.N);
 	public ValidatableObject<DateOnly> SelectedDate { get; set; } = new();
 
 	public ValidatableObject<TimeOnly> SelectedTime { get; set; } = new();
@@ -301,7 +301,7 @@ public partial class SelectedWildlifeViewModel : MapPopupViewModel
 	{
 		var entityToEdit = selectedWildlife;
 		// This reopens the popup in edit mode on the same entity through the event hub.
-		await appEventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditWildlife, entityToEdit));
+		await eventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(MapPopupMode.EditWildlife, entityToEdit));
 	}
 
 	[RelayCommand]
@@ -338,7 +338,7 @@ public partial class SelectedWildlifeViewModel : MapPopupViewModel
 
 				WildlifeAction = WildlifeAction.WithinProximity,
 				WildlifeType = WildlifeType.Dolphin,
-				DirectionOfTravel = CardinalDirection.North,
+				DirectionOfTravel = CardinalDirection.N,
 				Species = localDolphinSpeciesRepository.GetEntityList().First().Name,
 				LoggedByMmsi = ownVessel.MMSI,
 				OwnLatitude = ownVessel.Latitude,

@@ -70,8 +70,8 @@ public class HealthSafetyEnvironmentEventEditPopup : MapPopup {
             .BindCommand("DeleteCommand"),
         };
 
-        // Save fills the main button slot and Delete the separate deleteButton slot.
-        Content = CreateMapPopupLayout(contentView, btnList[0], deleteButton: btnList[1]);
+        // Save fills the main button slot and Delete the fourth one.
+        Content = CreateMapPopupLayout(contentView, btnList[0], mapPopupActionButton4: btnList[1]);
 
         
     }

@@ -106,7 +106,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                 .BindCommand(nameof(viewModel.DeleteCommand));
             
             // assign View to the Content property
-            Content = CreateMapPopupLayout(mainContentView,saveButton,deleteButton: deleteButton);
+            Content = CreateMapPopupLayout(mainContentView,saveButton,mapPopupActionButton4: deleteButton);
         }
 
 
@@ -202,7 +202,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                     .Bind(Label.TextProperty, path: $"{nameof(viewModel.SelectedTargetMethod)}.{valueString}", mode: BindingMode.OneWay,
                     converter: new BindingEnumToStringConverter<TargetMethod>(TargetMethodExtensions.GetDescription)
                 ),
-                lableWidth: 5
+                spacing: 5
             );
         }
 
@@ -217,7 +217,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                 }.Text("MMSI:"),
                 control: new Label()
                     .Bind(Label.TextProperty, path: $"{nameof(viewModel.MMSI)}.{valueString}", mode: BindingMode.OneWay),
-                lableWidth: 5
+                spacing: 5
             );
         }
 
@@ -246,7 +246,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                 }
                 .Bind(Label.TextProperty, path: $"{nameof(viewModel.VesselName)}.{errorString}", converter: firstValidationErrorConverter)
                 .Bind(IsVisibleProperty, path: $"{nameof(viewModel.VesselName)}.{isValidString}", converter: inverseBoolConverter),
-            lableWidth: 5
+            spacing: 5
             );
         }
 
@@ -271,7 +271,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                 }
                 .Bind(Label.TextProperty, path:$"{nameof(viewModel.MMSI)}.{errorString}", converter: firstValidationErrorConverter)
                 .Bind(IsVisibleProperty, path:$"{nameof(viewModel.MMSI)}.{isValidString}", converter: inverseBoolConverter),
-                lableWidth: 5
+                spacing: 5
             );
         }
 
@@ -303,7 +303,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                 }
                 .Bind(Label.TextProperty, path: $"{nameof(viewModel.Description)}.{errorString}", converter: firstValidationErrorConverter)
                 .Bind(IsVisibleProperty, path: $"{nameof(viewModel.Description)}.{isValidString}", converter: inverseBoolConverter),
-                lableWidth: 5
+                spacing: 5
                 );
         }
 
@@ -332,7 +332,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                 }
                 .Bind(Label.TextProperty, path:$"{nameof(viewModel.TargetCourseOverGround)}.{errorString}", converter: firstValidationErrorConverter)
                 .Bind(IsVisibleProperty, path:$"{nameof(viewModel.TargetCourseOverGround)}.{isValidString}", converter: inverseBoolConverter),
-                lableWidth: 5
+                spacing: 5
             );
         }
 
@@ -358,7 +358,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                 }
                 .Bind(Label.TextProperty, path:$"{nameof(viewModel.TargetSpeedOverGround)}.{errorString}", converter: firstValidationErrorConverter)
                 .Bind(IsVisibleProperty, path:$"{nameof(viewModel.TargetSpeedOverGround)}.{isValidString}", converter: inverseBoolConverter),
-                lableWidth: 5
+                spacing: 5
             );
         }
 
@@ -386,7 +386,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                 }
                 .Bind(Label.TextProperty, path:$"{nameof(viewModel.OwnCourseOverGround)}.{errorString}", converter: firstValidationErrorConverter)
                 .Bind(IsVisibleProperty, path:$"{nameof(viewModel.OwnCourseOverGround)}.{isValidString}", converter: inverseBoolConverter),
-                lableWidth: 5
+                spacing: 5
             );
         }
 
@@ -412,7 +412,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                 }
                 .Bind(Label.TextProperty, path:$"{nameof(viewModel.OwnSpeedOverGround)}.{errorString}", converter: firstValidationErrorConverter)
                 .Bind(IsVisibleProperty, path:$"{nameof(viewModel.OwnSpeedOverGround)}.{isValidString}", converter: inverseBoolConverter),
-                lableWidth: 5
+                spacing: 5
             );
         }
 
@@ -437,7 +437,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                     }
                     .Bind(DatePicker.MaximumDateProperty, path:$"{nameof(viewModel.CurrentDay)}")
                     .Bind(DatePicker.DateProperty, path:$"{nameof(viewModel.SelectedDate)}.{valueString}", converter: dateOnlyConverter),
-                lableWidth: 5
+                spacing: 5
             );
         }
 
@@ -461,7 +461,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                     Format = CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern
                 }
                     .Bind(TimePicker.TimeProperty, path: $"{nameof(viewModel.SelectedTime)}.{valueString}", converter: timeOnlyConverter),
-                lableWidth: 5
+                spacing: 5
             )
             .Bind(IsVisibleProperty, path:nameof(viewModel.IsCpaAndTcpaVisible));
         }
@@ -486,7 +486,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                     Style = smLabelStyle
                 }
                     .Bind(Label.TextProperty, path:$"{pathToProperty}.{valueString}"),
-                lableWidth: 5
+                spacing: 5
             )
             .Bind(IsVisibleProperty, path:nameof(viewModel.IsCpaAndTcpaVisible));
         }
@@ -503,7 +503,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                 {
                     Style = smBoldLabelStyle
                 }.Text(text: "Type of Vessel:"),
-                control: new InvalidOptionPicker<TypeOfVessel>(invalidOptionString: "Please select a Value")
+                control: new InvalidOptionPicker<TypeOfVessel>(invalidOptionMessage: "Please select a Value")
                 {
                     Style = smPickerStyle,  
                     ItemsSource = TypeOfVesselExtensions.GetDescriptionList()
@@ -516,7 +516,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
             }
                 .Bind(Label.TextProperty, path: $"{nameof(viewModel.SelectedTypeOfVessel)}.{errorString}", converter: firstValidationErrorConverter)
                 .Bind(IsVisibleProperty, path: $"{nameof(viewModel.SelectedTypeOfVessel)}.{isValidString}", converter: inverseBoolConverter),
-                lableWidth : 5
+                spacing : 5
             );
         }
 
@@ -530,7 +530,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                 {
                     Style = smBoldLabelStyle
                 }.Text(text: "Threat Rating:"),
-                control: new InvalidOptionPicker<ThreatRating>(invalidOptionString: "Please select a Value")
+                control: new InvalidOptionPicker<ThreatRating>(invalidOptionMessage: "Please select a Value")
                 {
                     Style = smPickerStyle,
                     ItemsSource = ThreatRatingExtensions.GetDescriptionList()
@@ -543,7 +543,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
             }
                 .Bind(Label.TextProperty, path:$"{nameof(viewModel.SelectedThreatRating)}.{errorString}", converter: firstValidationErrorConverter)
                 .Bind(IsVisibleProperty, path: $"{nameof(viewModel.SelectedThreatRating)}.{isValidString}", converter: inverseBoolConverter),
-                lableWidth: 5
+                spacing: 5
                 );
         }
 

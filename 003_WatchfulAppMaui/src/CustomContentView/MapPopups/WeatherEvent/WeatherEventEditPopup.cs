@@ -65,7 +65,7 @@ public class WeatherEventEditPopup : MapPopup
             .Bind(VisualElement.IsVisibleProperty, "IsDeleteButtonVisible")
                         .BindCommand("DeleteCommand");
 
-        Content = CreateMapPopupLayout(mainContentView, saveButton, deleteButton: deleteButton);
+        Content = CreateMapPopupLayout(mainContentView, saveButton, mapPopupActionButton4: deleteButton);
     }
 
     ContentView CreateMainContentView()

@@ -61,7 +61,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.Wildlife
                 .Text("Delete")
                 .Bind(IsVisibleProperty, nameof(this.viewModel.IsDeleteButtonVisible))
                 .BindCommand(nameof(this.viewModel.DeleteCommand));
-            Content = CreateMapPopupLayout(mainContentView, saveButton, deleteButtonContent: deleteButton);
+            Content = CreateMapPopupLayout(mainContentView, saveButton, mapPopupActionButton4: deleteButton);
         }
 
         private ContentView CreateMainContentView()
@@ -76,7 +76,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.Wildlife
         {
             ScrollView scrollView = new();
             // The order of the children is the order of the fields on screen.
-            VerticalStackLayout contentVerticalStackLayout = new()
+            VerticalStackLayout contentVerticalStackLayout = new VerticalStackLayout()
             {
                 Spacing = 15,
                 Children =
@@ -268,7 +268,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.Wildlife
             // MaximumDate follows CurrentDay, so no later day can be picked. The display format
             // follows the current culture's short date pattern. Date and time have no error label
             // and no validate trigger.
-            DatePicker datePicker = new()
+            DatePicker datePicker = new DatePicker()
             {
                 Format = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern,
                 Style = this.smDatePickerStyle,
@@ -289,7 +289,7 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.Wildlife
             }.Text("Time:");
             // The format follows the current culture's short time pattern, and the value passes
             // through timeOnlyConverter on its way to SelectedTime.Value.
-            TimePicker timePicker = new()
+            TimePicker timePicker = new TimePicker()
             {
                 Format = CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern,
                 Style = this.smTimePickerStyle,
