@@ -2,7 +2,7 @@
 // cannot build here: it does the head's part and no more. It gives the app a UI thread dispatcher,
 // calls MauiProgram.CreateMauiApp(), creates the App's window, raises what the platform raises at
 // start (the window created and activated, App.OnStart, the first tab's page appearing and
-// loaded), prints the app's log lines, and runs until it is stopped (Ctrl+C or SIGTERM).
+// loaded), answers its dialogs, prints the app's log lines, and runs until it is stopped (Ctrl+C or SIGTERM).
 using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
@@ -32,6 +32,7 @@ namespace WatchfulHost
         public required Window Window { get; init; }
         public required Page FirstPage { get; init; }
         public required HostDispatcher Dispatcher { get; init; }
+        public required HostDialogs Dialogs { get; init; }
 
         public static HostedApp Start(Action<string>? logLine = null)
         {
@@ -50,9 +51,12 @@ namespace WatchfulHost
                 };
 
                 var application = (Microsoft.Maui.Controls.Application)mauiApp.Services.GetRequiredService<IApplication>();
-                var mauiContext = new MauiContext(mauiApp.Services);
+                var dialogs = new HostDialogs(logLine);
+                var mauiContext = new MauiContext(dialogs.Services(mauiApp.Services));
                 var window = (Window)((IApplication)application).CreateWindow(new ActivationState(mauiContext));
                 window.Handler = new HostWindowHandler(mauiContext);
+                // The window's page gets a handler too, which is when MAUI wires the dialogs.
+                window.Page!.Handler = new HostWindowHandler(mauiContext);
                 ((IWindow)window).Created();
                 ((IWindow)window).Activated();
                 Invoke(application, "SendStart");
@@ -67,7 +71,7 @@ namespace WatchfulHost
                 if (!page.IsLoaded)
                     Invoke(page, "SendLoaded");
 
-                return new HostedApp { MauiApp = mauiApp, Application = application, Window = window, FirstPage = page, Dispatcher = dispatcher };
+                return new HostedApp { MauiApp = mauiApp, Application = application, Window = window, FirstPage = page, Dispatcher = dispatcher, Dialogs = dialogs };
             });
         }
 
