@@ -12,8 +12,8 @@ namespace WatchfulCore.Email
     {
         static string Address = "reports@mail.example";
         static string Password = "<SMTP_PASSWORD>";
-        static int SMTPPort = int.TryParse(Environment.GetEnvironmentVariable("WATCHFUL_SMTP_PORT"), out var port) ? port : 587;
-        static string SMTPHost = Environment.GetEnvironmentVariable("WATCHFUL_SMTP_HOST") ?? "smtp.mail.example";
+        static int SMTPPort => int.TryParse(Environment.GetEnvironmentVariable("WATCHFUL_SMTP_PORT"), out var port) ? port : 587;
+        static string SMTPHost => Environment.GetEnvironmentVariable("WATCHFUL_SMTP_HOST") ?? "smtp.mail.example";
         public static void SendReportEmail(ILogger logger,
                                            string subject,
                                            string body,

@@ -25,14 +25,26 @@ public static class CloudProject
         return project;
     }
 
+    private static readonly Lazy<Task<Project>> Shared = new(CreateAsync);
+
+    /// <summary>The project the report and export jobs work on, chosen unless it is the current one.</summary>
+    public static async Task<Project> ChosenAsync(this RunningApp app)
+    {
+        var project = await Shared.Value;
+        if (app.Get<IClientProjectService>().ClientProjectUser?.ProjectId != project.Id)
+            await app.ChooseAsync(project);
+        return project;
+    }
+
     public static async Task<ProjectViewModel> ChooseAsync(this RunningApp app, Project project)
     {
         app.OnMainThread(() => app.Get<ProjectPage>());
         var page = app.Get<ProjectViewModel>();
         var clientProject = app.Get<IClientProjectService>();
         Assert.True(await RunningApp.Eventually(() => page.ClientSelectionEnabled && page.ClientCollection.Any(c => c.Key == 1)));
-        if (page.SelectedClient?.Key != 1)
-            app.Set(() => page.SelectedClient = page.ClientCollection.First(c => c.Key == 1));
+        // Choosing the client again fetches its projects again.
+        app.Set(() => page.SelectedClient = null);
+        app.Set(() => page.SelectedClient = page.ClientCollection.First(c => c.Key == 1));
         Assert.True(await RunningApp.Eventually(() => page.ProjectCollection.Any(p => p.Key == project.Id)));
         app.Set(() => page.SelectedProject = page.ProjectCollection.First(p => p.Key == project.Id));
         Assert.True(await RunningApp.Eventually(() => page.IsClientAndProjectSelected && clientProject.ClientProjectUser?.Project?.Id == project.Id && page.ActivatableAreas.Count == 2));
