@@ -132,7 +132,7 @@ namespace WatchfulAppMaui.ViewModels
 
                         //READ ME
                         using MemoryStream? readmePdfData = WatchfulCore.Reports.PDF.CreatePlotterInstructions("timezero");
-                        using Stream? pdfStream = zipArchive.CreateEntry("READ_ME.pdf", CompressionLevel.Optimal).Open();
+                        using (Stream? pdfStream = zipArchive.CreateEntry("READ_ME.pdf", CompressionLevel.Optimal).Open())
                         readmePdfData.CopyTo(pdfStream);
 
                         using MemoryStream? gpxdata = WatchfulCore.Reports.GPX.CreateGPX(project);
@@ -140,17 +140,17 @@ namespace WatchfulAppMaui.ViewModels
                         // can carry two dates. The project name goes in as it stands: a project
                         // "Bay" yields "GPX_<yyyy-MM-dd>_Bay.gpx".
                         projectFolder = $"GPX_{DateTime.UtcNow:yyyy-MM-dd}_{project.Name}.gpx";
-                        using Stream? entryStream_gpx = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open();
+                        using (Stream? entryStream_gpx = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open())
                         gpxdata.CopyTo(entryStream_gpx);
 
                         using MemoryStream? kmlData = WatchfulCore.Reports.KML.CreateProjectKML(project);
                         projectFolder = $"KML_{DateTime.UtcNow:yyyy-MM-dd}_{project.Name}.kml";
-                        using Stream? entryStream_kml = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open();
+                        using (Stream? entryStream_kml = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open())
                         kmlData.CopyTo(entryStream_kml);
 
                         using MemoryStream? textData = WatchfulCore.Reports.TEXT.CreateText(project);
                         projectFolder = $"Text_{DateTime.UtcNow:yyyy-MM-dd}_{project.Name}.txt";
-                        using Stream? entryStream_txt = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open();
+                        using (Stream? entryStream_txt = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open())
                         textData.CopyTo(entryStream_txt);
 
                         // Every stream yielded here is written under the same entry name, so more
@@ -226,7 +226,7 @@ namespace WatchfulAppMaui.ViewModels
 
                         //READ ME
                         using MemoryStream? readmePdfData = WatchfulCore.Reports.PDF.CreatePlotterInstructions("olex");
-                        using Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.pdf", CompressionLevel.Optimal).Open();
+                        using (Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.pdf", CompressionLevel.Optimal).Open())
                         readmePdfData.CopyTo(pdfStream);
 
                        
@@ -296,7 +296,7 @@ namespace WatchfulAppMaui.ViewModels
 
                         //READ ME
                         using MemoryStream readmePdfData = WatchfulCore.Reports.PDF.CreatePlotterInstructions("windplots");
-                        using Stream pdfStream = zipArchive.CreateEntry($"READ_ME.PDF", CompressionLevel.Optimal).Open();
+                        using (Stream pdfStream = zipArchive.CreateEntry($"READ_ME.PDF", CompressionLevel.Optimal).Open())
                         readmePdfData.CopyTo(pdfStream);
 
                         //GUARD AREAS
@@ -380,7 +380,7 @@ namespace WatchfulAppMaui.ViewModels
 
                         //READ ME
                         using MemoryStream? readmePdfData = WatchfulCore.Reports.PDF.CreatePlotterInstructions("navnet");
-                        using Stream pdfStream = zipArchive.CreateEntry($"READ_ME.pdf", CompressionLevel.Optimal).Open();
+                        using (Stream pdfStream = zipArchive.CreateEntry($"READ_ME.pdf", CompressionLevel.Optimal).Open())
                         readmePdfData.CopyTo(pdfStream);
 
                         // All streams from one generator share a single entry name in their
@@ -441,7 +441,7 @@ namespace WatchfulAppMaui.ViewModels
 
                         //READ ME
                         using MemoryStream? readmePdfData = WatchfulCore.Reports.PDF.CreatePlotterInstructions("haiyang");
-                        using Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.PDF", CompressionLevel.Optimal).Open();
+                        using (Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.PDF", CompressionLevel.Optimal).Open())
                         readmePdfData.CopyTo(pdfStream);
 
                         using MemoryStream? bsbData = WatchfulCore.Reports.Haiyang.CreateMrk(project);
@@ -495,32 +495,32 @@ namespace WatchfulAppMaui.ViewModels
 
                         //READ ME
                         using MemoryStream? readmePdfData = WatchfulCore.Reports.PDF.CreatePlotterInstructions("sodena");
-                        using Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.PDF", CompressionLevel.Optimal).Open();
+                        using (Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.PDF", CompressionLevel.Optimal).Open())
                         readmePdfData.CopyTo(pdfStream);
 
                         using MemoryStream? folder = WatchfulCore.Reports.SODENA.CreateFolder(project);
                         projectFolder = $"{zipFileName}/N_Folder.dat";
-                        using Stream? folderStream = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open();
+                        using (Stream? folderStream = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open())
                         folder.CopyTo(folderStream);
 
                         using MemoryStream? marq = WatchfulCore.Reports.SODENA.CreateMarq(project);
                         projectFolder = $"{zipFileName}/N_Marq.dat";
-                        using Stream? marqStream = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open();
+                        using (Stream? marqStream = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open())
                         marq.CopyTo(marqStream);
 
                         using MemoryStream? plan = WatchfulCore.Reports.SODENA.CreatePlan(project).Item1;
                         projectFolder = $"{zipFileName}/N_Plan.dat";
-                        using Stream? planStream = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open();
+                        using (Stream? planStream = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open())
                         plan.CopyTo(planStream);
 
                         using MemoryStream? plan2 = WatchfulCore.Reports.SODENA.CreatePlan(project).Item2;
                         projectFolder = $"{zipFileName}/N_Plan.fil";
-                        using Stream? plan2Stream = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open();
+                        using (Stream? plan2Stream = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open())
                         plan2.CopyTo(plan2Stream);
 
                         using MemoryStream? zone = WatchfulCore.Reports.SODENA.CreateZone(project).Item1;
                         projectFolder = $"{zipFileName}/N_Zone.dat";
-                        using Stream? zoneStream = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open();
+                        using (Stream? zoneStream = zipArchive.CreateEntry(projectFolder, CompressionLevel.Optimal).Open())
                         zone.CopyTo(zoneStream);
 
                         using MemoryStream? zone2 = WatchfulCore.Reports.SODENA.CreateZone(project).Item2;
@@ -565,7 +565,7 @@ namespace WatchfulAppMaui.ViewModels
 
                         //READ ME
                         using MemoryStream? readmePdfData = WatchfulCore.Reports.PDF.CreatePlotterInstructions("hondex");
-                        using Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.pdf", CompressionLevel.Optimal).Open();
+                        using (Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.pdf", CompressionLevel.Optimal).Open())
                         readmePdfData.CopyTo(pdfStream);
 
                         foreach (MemoryStream memoryStream in WatchfulCore.Reports.HONDEX_CSV.CreateWaypoints(project))
@@ -617,7 +617,7 @@ namespace WatchfulAppMaui.ViewModels
 
                         //READ ME
                         using MemoryStream? readmePdfData = WatchfulCore.Reports.PDF.CreatePlotterInstructions("ecdis");
-                        using Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.pdf", CompressionLevel.Optimal).Open();
+                        using (Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.pdf", CompressionLevel.Optimal).Open())
                         readmePdfData.CopyTo(pdfStream);
 
                         using MemoryStream? rtzdata = WatchfulCore.Reports.RTZ.CreateRtz(project);
@@ -664,7 +664,7 @@ namespace WatchfulAppMaui.ViewModels
 
                         //READ ME
                         using MemoryStream? readmePdfData = WatchfulCore.Reports.PDF.CreatePlotterInstructions("ecdis");
-                        using Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.pdf", CompressionLevel.Optimal).Open();
+                        using (Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.pdf", CompressionLevel.Optimal).Open())
                         readmePdfData.CopyTo(pdfStream);
 
                         string projectFolder = "";
@@ -713,7 +713,7 @@ namespace WatchfulAppMaui.ViewModels
 
                         //READ ME
                         using MemoryStream? readmePdfData = WatchfulCore.Reports.PDF.CreatePlotterInstructions("ecdis");
-                        using Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.pdf", CompressionLevel.Optimal).Open();
+                        using (Stream? pdfStream = zipArchive.CreateEntry($"READ_ME.pdf", CompressionLevel.Optimal).Open())
                         readmePdfData.CopyTo(pdfStream);
 
 
