@@ -41,6 +41,8 @@ public class ProjectJobTests(RunningApp app)
         user.Token = token;
         await app.Tap(() => page.RetryCommand.ExecuteAsync(null));
         Assert.Equal((2, true, false), (page.ClientCollection.Count, page.ClientSelectionEnabled, page.RetryButtonEnabled));
+        // The client picker lets go of the earlier choice when its list is refilled (the view
+        // model then saves no client), so the user chooses again.
         await app.ChooseAsync(project);
     }
 }
