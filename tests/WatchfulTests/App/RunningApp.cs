@@ -29,6 +29,14 @@ public sealed class RunningApp : IDisposable
     public ConcurrentQueue<string> LogLines { get; } = new();
     public HostedApp Host { get; }
 
+    /// <summary>
+    /// What the NMEA source behind the saved connection sends every half second to each reader
+    /// that connects, so the reopened reader never falls silent.
+    /// </summary>
+    public ConcurrentQueue<string> NmeaSentences { get; } = new();
+
+    private readonly CancellationTokenSource stopFeeding = new();
+
     public RunningApp()
     {
         _ = CoreApp.ApiUrl;
@@ -41,6 +49,7 @@ public sealed class RunningApp : IDisposable
         Environment.SetEnvironmentVariable("WATCHFUL_SMTP_PORT", Smtp.Port.ToString());
 
         NmeaSource.Start();
+        _ = Task.Run(FeedAsync);
         var database = new AppDatabase(Path.Combine(DataFolder, "Watchful", "database.db3"));
         new LocalTcpSocketConnectionRepository(database, NullLogger<LocalTcpSocketConnectionRepository>.Instance)
             .Save(new TcpSocketConnection((IPEndPoint)NmeaSource.LocalEndpoint) { Description = "bridge" });
@@ -63,8 +72,38 @@ public sealed class RunningApp : IDisposable
         return condition();
     }
 
+    private async Task FeedAsync()
+    {
+        while (!stopFeeding.IsCancellationRequested)
+        {
+            var client = await NmeaSource.AcceptTcpClientAsync(stopFeeding.Token);
+            _ = Task.Run(async () =>
+            {
+                using (client)
+                {
+                    try
+                    {
+                        while (!stopFeeding.IsCancellationRequested)
+                        {
+                            var batch = string.Concat(NmeaSentences.Select(s => s + "\r\n"));
+                            await client.GetStream().WriteAsync(System.Text.Encoding.ASCII.GetBytes(batch.Length > 0 ? batch : "\r\n"), stopFeeding.Token);
+                            await Task.Delay(500, stopFeeding.Token);
+                        }
+                    }
+                    catch (Exception) when (stopFeeding.IsCancellationRequested || !client.Connected)
+                    {
+                    }
+                    catch (IOException)
+                    {
+                    }
+                }
+            });
+        }
+    }
+
     public void Dispose()
     {
+        stopFeeding.Cancel();
         Get<WatchfulCore.Users.UsersController>().CancelUserSensitiveServices();
         Host.Stop();
         Smtp.Dispose();

@@ -1,6 +1,5 @@
 using Microsoft.Maui.Controls;
 using System.Reflection;
-using System.Text;
 using WatchfulAppMaui;
 using WatchfulAppMaui.ViewModels;
 using WatchfulAppMaui.Views;
@@ -35,16 +34,11 @@ public class StartUpTests(RunningApp app)
     public async Task StartUpReopensTheSavedConnectionAndSignsTheLastUserInAgain()
     {
         // The saved connection is opened again: its sentences reach the own vessel.
-        using var client = await app.NmeaSource.AcceptTcpClientAsync().WaitAsync(TimeSpan.FromSeconds(30));
-        var stream = client.GetStream();
         var own = app.Get<OwnVesselService>();
         var target = new VesselSimulator { MMSI = 235000321, Name = "STARTUP", Latitude = 50.6, Longitude = -1.3, SpeedOverGround = 5 };
-        Assert.True(await RunningApp.Eventually(() =>
-        {
-            stream.Write(Encoding.ASCII.GetBytes(CompassSimulator.HDT(90) + "\r\n" + AisSimulator.message_1(target) + "\r\n"));
-            Thread.Sleep(200);
-            return own.OwnVessel?.TrueHeading == 90 && StaticState.Vessels.ContainsKey(target.MMSI);
-        }));
+        app.NmeaSentences.Enqueue(CompassSimulator.HDT(90));
+        app.NmeaSentences.Enqueue(AisSimulator.message_1(target));
+        Assert.True(await RunningApp.Eventually(() => own.OwnVessel?.TrueHeading == 90 && StaticState.Vessels.ContainsKey(target.MMSI)));
 
         var userState = app.Get<UserState>();
         Assert.Equal(257123450u, userState.User!.OwnVesselMmsi);
