@@ -34,7 +34,7 @@ namespace WatchfulAppMaui.CustomContentView
         {
             var control = (DistanceBearingEditor)bindable;
             control.updatingFromCode = true;
-            control.bearingEntry.Text = newValue.ToString();
+            control.bearingEntry.Text = ((double)newValue).ToString("0");
             control.updatingFromCode = false;
         }
 
@@ -42,7 +42,7 @@ namespace WatchfulAppMaui.CustomContentView
         {
             var control = (DistanceBearingEditor)bindable;
             control.updatingFromCode = true;
-            control.distanceEntry.Text = newValue.ToString();
+            control.distanceEntry.Text = ((double)newValue).ToString("0");
             control.updatingFromCode = false;
         }
 

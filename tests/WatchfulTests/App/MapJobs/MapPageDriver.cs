@@ -1,0 +1,180 @@
+using System.Reflection;
+using Mapsui;
+using Mapsui.Extensions;
+using Mapsui.Projections;
+using Mapsui.UI.Maui;
+using Microsoft.Maui.Controls;
+using NetTopologySuite.Geometries;
+using WatchfulAppMaui.CustomContentView;
+using WatchfulAppMaui.Services;
+using WatchfulAppMaui.Views;
+using WatchfulCore.DataInput;
+using WatchfulCore.DataInput.Stream;
+using WatchfulCore.DataInput.Stream.Simulator.Classes;
+using WatchfulCore.EventHubs.AppEvents;
+using WatchfulCore.Services;
+using WatchfulLocalSqliteDatabase.Repositories;
+using WatchfulModels;
+using WatchfulModels.Interfaces;
+using WatchfulModels.ProjectAreas;
+using WatchfulModels.Relational;
+using WatchfulTests.CloudDatabase;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui.Graphics;
+using Point = Microsoft.Maui.Graphics.Point;
+
+namespace WatchfulTests.App.MapJobs;
+
+/// <summary>
+/// Drives the running app's map page as a user does: a client and project chosen (as the project
+/// page leaves them), the own vessel's position from the NMEA intake, and clicks on the map control,
+/// laid out on a window of 1000 x 800 over the test area (50.5-50.7 N, 1.4-1.2 W).
+/// </summary>
+internal static class MapPageDriver
+{
+    private static readonly GeometryFactory Wgs84 = new(new PrecisionModel(), 4326);
+    private static Project? project;
+
+    /// <summary>Client 1 and the map jobs' project chosen, with a guard area as the active area.</summary>
+    public static async Task<ClientProjectUser> ChooseProjectAsync(RunningApp app)
+    {
+        if (project is null)
+        {
+            var cloudProject = new Project { Id = CloudDb.NewId(), Name = "Map jobs" };
+            await CloudDb.AddAsync(cloudProject, new ClientProject { ClientId = 1, ProjectId = cloudProject.Id });
+            project = await app.Get<LocalProjectsRepository>().SaveAndReturnEntityAsync(new Project { Id = cloudProject.Id, Name = cloudProject.Name });
+        }
+        var user = app.Get<IClientProjectService>().ClientProjectUser!;
+        user.Client = await app.Get<LocalClientsRepository>().SaveAndReturnEntityAsync(new Client { Id = 1, Name = "North Sea Cable Survey" });
+        (user.ClientId, user.Project, user.ProjectId) = (1, project, project.Id);
+        await app.Get<LocalClientProjectUsersRepository>().Save(user);
+        var line = Wgs84.CreateLineString(new[] { new Coordinate(-1.35, 50.55), new Coordinate(-1.25, 50.65) });
+        user.ActiveArea = new GuardArea(line, 1, project.Id) { Name = "Route", InnerBufferZoneMeters = 100, OuterBufferZoneMeters = 500 };
+        await app.Get<AppEventHub>().Events.Writer.WriteAsync(new ClientProjectStateChanged(user));
+        return user;
+    }
+
+    /// <summary>A GPS fix of the own vessel, through the app's intake.</summary>
+    public static async Task OwnVesselAtAsync(RunningApp app, double latitude, double longitude)
+    {
+        var fix = new WatchfulCore.DataInput.Stream.Simulator.Classes.OwnVessel { Latitude = latitude, Longitude = longitude, SpeedOverGround = 4, CourseOverGround = 90 };
+        await app.Get<StreamDataProcessor>().StreamDataChannel.Writer.WriteAsync(new StreamDataReceived("MapJobs", GpsSimulator.RMC(fix)));
+        var own = app.Get<OwnVesselService>();
+        Assert.True(await RunningApp.Eventually(() => Math.Abs(own.OwnVessel!.Latitude - latitude) < 1e-4 && Math.Abs(own.OwnVessel.Longitude - longitude) < 1e-4));
+    }
+
+    public static MapPage Page(RunningApp app) => (MapPage)app.Host.FirstPage;
+
+    /// <summary>The page's map control, laid out over the test area.</summary>
+    public static MapControl Map(RunningApp app) => app.OnMainThread(() =>
+    {
+        var control = (MapControl)((Grid)Page(app).Content).Children[0];
+        if (control.Width <= 0)
+        {
+            control.Layout(new Rect(0, 0, 1000, 800));
+        }
+        var (southWest, northEast) = (SphericalMercator.FromLonLat(-1.4, 50.5), SphericalMercator.FromLonLat(-1.2, 50.7));
+        control.Map.Navigator.ZoomToBox(new MRect(southWest.x, southWest.y, northEast.x, northEast.y));
+        return control;
+    });
+
+    public static Point ScreenPoint(MapControl control, double latitude, double longitude)
+    {
+        var (x, y) = SphericalMercator.FromLonLat(longitude, latitude);
+        var screen = control.Map.Navigator.Viewport.WorldToScreen(x, y);
+        return new Point(screen.X, screen.Y);
+    }
+
+    /// <summary>A click on the map control with the given mouse button, at a position.</summary>
+    public static void Click(RunningApp app, ButtonsMask button, double latitude, double longitude)
+    {
+        var control = Map(app);
+        app.OnMainThread(() =>
+        {
+            var point = ScreenPoint(control, latitude, longitude);
+            var tap = control.GestureRecognizers.OfType<TapGestureRecognizer>().Single(g => g.Buttons == button);
+            typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .Invoke(tap, new object?[] { control, (Func<Microsoft.Maui.IElement?, Point?>)(_ => point) });
+            return true;
+        });
+    }
+
+    /// <summary>A right click at a position and the context menu item chosen (in the "At Own Vessel" submenu when asked).</summary>
+    public static void ContextMenu(RunningApp app, double latitude, double longitude, string item, bool atOwnVessel = false)
+    {
+        Click(app, ButtonsMask.Secondary, latitude, longitude);
+        app.OnMainThread(() =>
+        {
+            var menu = (MenuFlyout)FlyoutBase.GetContextFlyout(Map(app));
+            IEnumerable<IMenuElement> items = atOwnVessel ? menu.OfType<MenuFlyoutSubItem>().Single() : menu;
+            items.OfType<MenuFlyoutItem>().Single(i => i.Text == item).Command.Execute(null);
+            return true;
+        });
+    }
+
+    /// <summary>Waits for the popup of the given kind to be shown.</summary>
+    public static async Task<TPopup> PopupAsync<TPopup>(RunningApp app) where TPopup : MapPopup
+    {
+        var service = app.Get<ObservableMapPopupService>();
+        Assert.True(await RunningApp.Eventually(() => service.MapPopup is TPopup), $"No {typeof(TPopup).Name} shown; {service.MapPopup?.GetType().Name} is.");
+        return (TPopup)service.MapPopup;
+    }
+
+    /// <summary>The row of the entry list that holds the entity chosen, as a user clicks it.</summary>
+    public static void ChooseInList(RunningApp app, Func<IMapEntity, bool> entry) => app.OnMainThread(() =>
+    {
+        var list = Page(app).GetVisualTreeDescendants().OfType<CollectionView>().Single(c => c.ItemsSource is IEnumerable<IMapEntity>);
+        list.SelectedItem = ((IEnumerable<IMapEntity>)list.ItemsSource).Single(entry);
+        return true;
+    });
+
+    /// <summary>Waits for a popup whose type name ends so ("EditPopup", "ViewPopup") and hands its view model.</summary>
+    public static async Task<TForm> PopupAsync<TForm>(RunningApp app, string kind)
+    {
+        var service = app.Get<ObservableMapPopupService>();
+        Assert.True(await RunningApp.Eventually(() => service.MapPopup?.GetType().Name.EndsWith(kind) == true && service.MapPopup.BindingContext is TForm),
+            $"No {kind} of {typeof(TForm).Name} shown; {service.MapPopup?.GetType().Name} is.");
+        return (TForm)service.MapPopup.BindingContext;
+    }
+
+    /// <summary>A button of the popup shown pressed, waiting for its command to end.</summary>
+    public static Task PressAsync(RunningApp app, string text) => app.OnMainThread(() =>
+    {
+        var button = app.Get<ObservableMapPopupService>().MapPopup.GetVisualTreeDescendants().OfType<Button>().Single(b => b.Text == text);
+        return button.Command is CommunityToolkit.Mvvm.Input.IAsyncRelayCommand command ? command.ExecuteAsync(null) : Task.Run(() => button.Command.Execute(null));
+    });
+
+    /// <summary>
+    /// Logs an entry from the map's context menu at a position, then chooses it in the entry list,
+    /// edits it and deletes it, as a user does. Hands back the entry as saved and as edited.
+    /// </summary>
+    public static async Task<(T Saved, T Edited)> LogEditDeleteAsync<TForm, T>(RunningApp app, string menuItem, double latitude, double longitude,
+        Action<TForm> fill, Action<TForm> edit, Func<Task<List<T>>> stored) where T : BaseModel, IMapEntity
+    {
+        ContextMenu(app, latitude, longitude, menuItem);
+        var form = await PopupAsync<TForm>(app, "EditPopup");
+        app.OnMainThread(() => { fill(form); return true; });
+        await PressAsync(app, "Save");
+        var saved = Assert.Single(await stored(), e => Math.Abs(e.Latitude - latitude) < 1e-6 && Math.Abs(e.Longitude - longitude) < 1e-6);
+
+        async Task OpenFromListAsync()
+        {
+            var list = app.Get<WatchfulAppMaui.ViewModels.MapEntityListViewModel>();
+            Assert.True(await RunningApp.Eventually(() => app.OnMainThread(() => list.MapEntitiesList.Any(e => e is T t && t.Guid == saved.Guid))));
+            ChooseInList(app, e => e is T t && t.Guid == saved.Guid);
+            await PopupAsync<TForm>(app, "ViewPopup");
+            await PressAsync(app, "Edit");
+            await PopupAsync<TForm>(app, "EditPopup");
+        }
+        await OpenFromListAsync();
+        app.OnMainThread(() => { edit(form); return true; });
+        await PressAsync(app, "Save");
+        var edited = Assert.Single(await stored(), e => e.Guid == saved.Guid);
+
+        await OpenFromListAsync();
+        await PressAsync(app, "Delete");
+        Assert.DoesNotContain(await stored(), e => e.Guid == saved.Guid);
+        return (saved, edited);
+    }
+}
