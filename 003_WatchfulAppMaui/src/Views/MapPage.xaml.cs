@@ -218,7 +218,7 @@ public partial class MapPage : FooterPage
         if (mousePosition is null) { return; }
         // Hit-tests the tapped point. Only features implementing IWatchfulFeature open a popup.
         // Empty map and other features are ignored.
-        var feature = mapControl.GetMapInfo(new MPoint(mousePosition.Value.X, mousePosition.Value.Y))?.Feature as IWatchfulFeature;
+        var feature = mapControl.GetMapInfo(new MPoint(mousePosition.Value.X, mousePosition.Value.Y))?.MapInfoRecords.Select(r => r.Feature).OfType<IWatchfulFeature>().FirstOrDefault();
         if (feature is not null)
         {
             await appEventHub.Events.Writer.WriteAsync(new MapPopupOpenWithEntityRequest(feature.Entity.ViewMode, feature.Entity));

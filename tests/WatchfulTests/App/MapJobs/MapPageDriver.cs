@@ -59,9 +59,16 @@ internal static class MapPageDriver
     public static async Task OwnVesselAtAsync(RunningApp app, double latitude, double longitude)
     {
         var fix = new WatchfulCore.DataInput.Stream.Simulator.Classes.OwnVessel { Latitude = latitude, Longitude = longitude, SpeedOverGround = 4, CourseOverGround = 90 };
-        await app.Get<StreamDataProcessor>().StreamDataChannel.Writer.WriteAsync(new StreamDataReceived("MapJobs", GpsSimulator.RMC(fix)));
+        await SendAsync(app, GpsSimulator.RMC(fix));
         var own = app.Get<OwnVesselService>();
         Assert.True(await RunningApp.Eventually(() => Math.Abs(own.OwnVessel!.Latitude - latitude) < 1e-4 && Math.Abs(own.OwnVessel.Longitude - longitude) < 1e-4));
+    }
+
+    /// <summary>Sentences received from a source, as the app's readers hand them on.</summary>
+    public static async Task SendAsync(RunningApp app, params string[] sentences)
+    {
+        foreach (var sentence in sentences.SelectMany(s => s.Split("\r\n")))
+            await app.Get<StreamDataProcessor>().StreamDataChannel.Writer.WriteAsync(new StreamDataReceived("MapJobs", sentence));
     }
 
     public static MapPage Page(RunningApp app) => (MapPage)app.Host.FirstPage;
@@ -138,6 +145,15 @@ internal static class MapPageDriver
         return (TForm)service.MapPopup.BindingContext;
     }
 
+    /// <summary>The popup shown, if any, closed with its close button.</summary>
+    public static async Task CloseAsync(RunningApp app)
+    {
+        var service = app.Get<ObservableMapPopupService>();
+        if (service.MapPopup?.BindingContext is WatchfulAppMaui.ViewModels.MapPopups.MapPopupViewModel open)
+            await open.ClosePopupCommand.ExecuteAsync(null);
+        Assert.True(await RunningApp.Eventually(() => service.MapPopup is null));
+    }
+
     /// <summary>A button of the popup shown pressed, waiting for its command to end.</summary>
     public static Task PressAsync(RunningApp app, string text) => app.OnMainThread(() =>
     {
@@ -152,6 +168,7 @@ internal static class MapPageDriver
     public static async Task<(T Saved, T Edited)> LogEditDeleteAsync<TForm, T>(RunningApp app, string menuItem, double latitude, double longitude,
         Action<TForm> fill, Action<TForm> edit, Func<Task<List<T>>> stored) where T : BaseModel, IMapEntity
     {
+        await CloseAsync(app);
         ContextMenu(app, latitude, longitude, menuItem);
         var form = await PopupAsync<TForm>(app, "EditPopup");
         app.OnMainThread(() => { fill(form); return true; });
