@@ -1,7 +1,7 @@
 namespace WatchfulModels.Enums;
 
 /// <summary>
-/// The logged-entity filters listed in MapEntityFilterExtensions, then the vessel filters of MapEntityFiltersService.
+/// The filters listed in MapEntityFilterExtensions.
 /// </summary>
 public enum MapEntityFilter
 {
@@ -11,12 +11,5 @@ public enum MapEntityFilter
   WildlifeSelected,
   WeatherEventSelected,
   CommunicationsSelected,
-  HealthSafetyEnvironmentEventSelected,
-  AIS,
-  ARPA,
-  LOST,
-  ACTIVE,
-  INACTIVE,
-  HISTORY,
-  OFF_MAP
+  HealthSafetyEnvironmentEventSelected
 }

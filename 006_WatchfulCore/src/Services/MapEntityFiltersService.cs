@@ -157,14 +157,14 @@ public class MapEntityFiltersService
     /// </summary>
     public void ResetFilters()
     {
-        Filters[MapEntityFilter.AIS] = true;
-        Filters[MapEntityFilter.ARPA] = true;
-        Filters[MapEntityFilter.LOST] = true;
-        Filters[MapEntityFilter.ACTIVE] = true;
-        Filters[MapEntityFilter.INACTIVE] = true;
-        Filters[MapEntityFilter.HISTORY] = true;
-        // Only a full reset forces OFF_MAP off; ResetTypeFilters leaves it unchanged.
-        Filters[MapEntityFilter.OFF_MAP] = false;
+        Filters[MapEntityFilter.FishingGearSelected] = true;
+        Filters[MapEntityFilter.LoggedVesselsSelected] = true;
+        Filters[MapEntityFilter.WildlifeSelected] = true;
+        Filters[MapEntityFilter.WeatherEventSelected] = true;
+        Filters[MapEntityFilter.CommunicationsSelected] = true;
+        Filters[MapEntityFilter.HealthSafetyEnvironmentEventSelected] = true;
+        // Only a full reset forces DateRangeNotDefault off; ResetTypeFilters leaves it unchanged.
+        Filters[MapEntityFilter.DateRangeNotDefault] = false;
 
         var currentFiltersCopy = Filters;
         /// Publish an event so the Map Renderer (Widget) can re-render all elements
@@ -179,12 +179,12 @@ public class MapEntityFiltersService
     /// </summary>
     public void ResetTypeFilters()
     {
-        Filters[MapEntityFilter.AIS] = true;
-        Filters[MapEntityFilter.ARPA] = true;
-        Filters[MapEntityFilter.LOST] = true;
-        Filters[MapEntityFilter.ACTIVE] = true;
-        Filters[MapEntityFilter.INACTIVE] = true;
-        Filters[MapEntityFilter.HISTORY] = true;
+        Filters[MapEntityFilter.FishingGearSelected] = true;
+        Filters[MapEntityFilter.LoggedVesselsSelected] = true;
+        Filters[MapEntityFilter.WildlifeSelected] = true;
+        Filters[MapEntityFilter.WeatherEventSelected] = true;
+        Filters[MapEntityFilter.CommunicationsSelected] = true;
+        Filters[MapEntityFilter.HealthSafetyEnvironmentEventSelected] = true;
 
         var currentFiltersCopy = Filters;
         /// Publish an event so the Map Renderer (Widget) can re-render all elements
@@ -247,15 +247,15 @@ public class MapEntityFiltersService
     /// Creates a Dictionary of map entity filters.
     /// </summary>
     /// <returns>A Dictionary of MapEntityFilters with a bool value
-    /// initializated to true, except OFF_MAP.</returns>
+    /// initializated to true, except DateRangeNotDefault.</returns>
     private Dictionary<MapEntityFilter, bool> CreateMapEntityFilterDictionary()
     {
         var dictionary = new Dictionary<MapEntityFilter, bool>();
 
         foreach (var option in MapEntityFilterExtensions.GetCollection())
         {
-            // OFF_MAP starts off, and every other filter starts on.
-            if (option != MapEntityFilter.OFF_MAP)
+            // DateRangeNotDefault starts off, and every other filter starts on.
+            if (option != MapEntityFilter.DateRangeNotDefault)
                 dictionary.Add(option, true);
             else dictionary.Add(option, false);
         }

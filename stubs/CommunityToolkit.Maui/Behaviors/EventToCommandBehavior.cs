@@ -1,7 +1,7 @@
 // Stand-in for CommunityToolkit.Maui's EventToCommandBehavior (CommunityToolkit.Maui.Behaviors):
 // subscribes to the event named EventName on the element it is attached to and, when the event
-// is raised, executes Command with CommandParameter, or with the event args when no parameter
-// is set, if the command can execute.
+// is raised, executes Command with CommandParameter (null while none is bound: no caller's
+// command takes the event args, and a typed command refuses them), if the command can execute.
 using System.Reflection;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
@@ -63,7 +63,7 @@ public class EventToCommandBehavior : BaseBehavior<VisualElement>
 
     void OnEventRaised(object? sender, object? eventArgs)
     {
-        var parameter = CommandParameter ?? eventArgs;
+        var parameter = CommandParameter;
         if (Command?.CanExecute(parameter) == true)
         {
             Command.Execute(parameter);

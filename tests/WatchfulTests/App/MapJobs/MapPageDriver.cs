@@ -6,6 +6,7 @@ using Mapsui.UI.Maui;
 using Microsoft.Maui.Controls;
 using NetTopologySuite.Geometries;
 using WatchfulAppMaui.CustomContentView;
+using WatchfulAppMaui.Observables;
 using WatchfulAppMaui.Services;
 using WatchfulAppMaui.Views;
 using WatchfulCore.DataInput;
@@ -15,6 +16,7 @@ using WatchfulCore.EventHubs.AppEvents;
 using WatchfulCore.Services;
 using WatchfulLocalSqliteDatabase.Repositories;
 using WatchfulModels;
+using WatchfulModels.Enums;
 using WatchfulModels.Interfaces;
 using WatchfulModels.ProjectAreas;
 using WatchfulModels.Relational;
@@ -194,4 +196,25 @@ internal static class MapPageDriver
         Assert.DoesNotContain(await stored(), e => e.Guid == saved.Guid);
         return (saved, edited);
     }
+
+    private static (RunningApp App, Dictionary<MapEntityFilter, CheckBox> Boxes)? typeFilters;
+
+    /// <summary>
+    /// The entry list's type filter check boxes, made from its item template as the platform's
+    /// collection view makes them (the host draws no items).
+    /// </summary>
+    public static Dictionary<MapEntityFilter, CheckBox> TypeFilters(RunningApp app) => app.OnMainThread(() =>
+    {
+        if (typeFilters?.App != app)
+        {
+            var list = Page(app).GetVisualTreeDescendants().OfType<CollectionView>().Single(c => c.ItemsSource is IEnumerable<ObservableMapEntityFilterWrapper>);
+            typeFilters = (app, ((IEnumerable<ObservableMapEntityFilterWrapper>)list.ItemsSource).ToDictionary(f => f.Filter, f =>
+            {
+                var row = (View)list.ItemTemplate.CreateContent();
+                row.BindingContext = f;
+                return row.GetVisualTreeDescendants().OfType<CheckBox>().Single();
+            }));
+        }
+        return typeFilters.Value.Boxes;
+    });
 }
