@@ -31,7 +31,7 @@ namespace WatchfulTests.App.MapJobs;
 /// <summary>
 /// Drives the running app's map page as a user does: a client and project chosen (as the project
 /// page leaves them), the own vessel's position from the NMEA intake, and clicks on the map control,
-/// laid out on a window of 1000 x 800 over the test area (50.5-50.7 N, 1.4-1.2 W).
+/// laid out on a window of 1000 x 800, first over the test area (50.5-50.7 N, 1.4-1.2 W).
 /// </summary>
 internal static class MapPageDriver
 {
@@ -82,9 +82,9 @@ internal static class MapPageDriver
         if (control.Width <= 0)
         {
             control.Layout(new Rect(0, 0, 1000, 800));
+            var (southWest, northEast) = (SphericalMercator.FromLonLat(-1.4, 50.5), SphericalMercator.FromLonLat(-1.2, 50.7));
+            control.Map.Navigator.ZoomToBox(new MRect(southWest.x, southWest.y, northEast.x, northEast.y));
         }
-        var (southWest, northEast) = (SphericalMercator.FromLonLat(-1.4, 50.5), SphericalMercator.FromLonLat(-1.2, 50.7));
-        control.Map.Navigator.ZoomToBox(new MRect(southWest.x, southWest.y, northEast.x, northEast.y));
         return control;
     });
 
@@ -217,4 +217,17 @@ internal static class MapPageDriver
         }
         return typeFilters.Value.Boxes;
     });
+
+    /// <summary>The mouse moved over the map control to a position.</summary>
+    public static void Hover(RunningApp app, double latitude, double longitude)
+    {
+        var control = Map(app);
+        app.OnMainThread(() =>
+        {
+            var point = ScreenPoint(control, latitude, longitude);
+            typeof(PointerGestureRecognizer).GetMethod("SendPointerMoved", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .Invoke(control.GestureRecognizers.OfType<PointerGestureRecognizer>().Single(), new object?[] { control, (Func<IElement?, Point?>)(_ => point), null, ButtonsMask.Primary });
+            return true;
+        });
+    }
 }

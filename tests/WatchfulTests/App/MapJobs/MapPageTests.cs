@@ -1,0 +1,95 @@
+using System.Text.RegularExpressions;
+using Mapsui.Projections;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using WatchfulAppMaui.CustomContentView;
+using WatchfulAppMaui.ViewModels;
+using WatchfulCore.Services;
+using WatchfulLocalSqliteDatabase.Repositories;
+using WatchfulModels;
+using WatchfulModels.Utilities;
+using WatchfulTests.CoreSync;
+
+namespace WatchfulTests.App.MapJobs;
+
+/// <summary>Jobs 16, 17 and 20: trip and vessel status, tracking the own vessel, the layer list and the cursor read-outs.</summary>
+[Collection(nameof(AppCollection))]
+public class MapPageTests(RunningApp app)
+{
+    [Fact]
+    public async Task ATripAndItsVesselStatusAreSavedResetAndPickedUpAgainAtTheNextSignIn()
+    {
+        var projectId = (await MapPageDriver.ChooseProjectAsync(app)).ProjectId!.Value;
+        await MapPageDriver.OwnVesselAtAsync(app, 50.6, -1.3);
+        var map = app.Get<MapViewModel>();
+        var (trips, statuses) = (app.Get<LocalTripRepository>(), app.Get<LocalVesselStatusRepository>());
+        VesselStatus? Latest() => trips.TryFindLatestTrip(1, projectId, CoreApp.Mmsi, out var trip) && statuses.TryFindLatestVesselStatus(1, projectId, CoreApp.Mmsi, trip!.Guid, out var status) ? status : null;
+
+        app.OnMainThread(() => { map.ToggleTripStateCommand.Execute(null); return true; });
+        Assert.True(await RunningApp.Eventually(() => map.TripText == "End Trip" && map.AbleToChangeVesselStatus));
+        Assert.Equal(VesselStatusType.Loading, Latest()!.VesselStatusType);
+
+        // A changed status is offered for saving; Reset takes it back, Save keeps it.
+        app.OnMainThread(() => map.VesselStatusType = VesselStatusType.Transit);
+        Assert.True(map.AbleToSaveState);
+        app.OnMainThread(() => { map.ResetVesselStatusCommand.Execute(null); return true; });
+        Assert.Equal((VesselStatusType.Loading, false), (map.VesselStatusType, map.AbleToSaveState));
+        app.OnMainThread(() => map.VesselStatusType = VesselStatusType.Operation);
+        await app.OnMainThread(() => map.SaveVesselStatusCommand.ExecuteAsync(null));
+        Assert.Equal((VesselStatusType.Operation, false), (Latest()!.VesselStatusType, map.AbleToSaveState));
+
+        // Signed out and in again, the trip and its status are picked up from the local database.
+        var login = app.Get<LoginViewModel>();
+        await app.OnMainThread(() => login.LogoutCommand.ExecuteAsync(null));
+        Assert.True(await RunningApp.Eventually(() => map.TripText == "Start Trip"));
+        app.OnMainThread(() => (login.Username, login.Password, login.Mmsi) = (CoreApp.Username, CoreApp.Password, CoreApp.Mmsi.ToString()));
+        await app.OnMainThread(() => login.LoginCommand.ExecuteAsync(null));
+        Assert.True(await RunningApp.Eventually(() => map.TripText == "End Trip" && map.VesselStatusType == VesselStatusType.Operation));
+
+        // Ending the trip closes it.
+        app.OnMainThread(() => { map.ToggleTripStateCommand.Execute(null); return true; });
+        Assert.True(await RunningApp.Eventually(() => map.TripText == "Start Trip" && Latest() is null));
+    }
+
+    [Fact]
+    public async Task TheMapCentreFollowsTheOwnVesselWhileTrackingIsOn()
+    {
+        await MapPageDriver.OwnVesselAtAsync(app, 50.6, -1.3);
+        var viewport = () => MapPageDriver.Map(app).Map.Navigator.Viewport;
+        bool CentredOn(double latitude, double longitude)
+        {
+            var (x, y) = SphericalMercator.FromLonLat(longitude, latitude);
+            return Math.Abs(viewport().CenterX - x) < 1 && Math.Abs(viewport().CenterY - y) < 1;
+        }
+        var track = app.OnMainThread(() => MapPageDriver.Page(app).GetVisualTreeDescendants().OfType<Button>().Single(b => b.Text == "Track Vessel"));
+
+        app.OnMainThread(() => { track.SendClicked(); return true; });
+        Assert.True(await RunningApp.Eventually(() => track.Text == "Stop Tracking" && CentredOn(50.6, -1.3)));
+        await MapPageDriver.OwnVesselAtAsync(app, 50.65, -1.25);
+        Assert.True(await RunningApp.Eventually(() => CentredOn(50.65, -1.25)));
+
+        app.OnMainThread(() => { track.SendClicked(); return true; });
+        Assert.True(await RunningApp.Eventually(() => track.Text == "Track Vessel"));
+        await MapPageDriver.OwnVesselAtAsync(app, 50.6, -1.3);
+        await Task.Delay(1000);
+        Assert.True(CentredOn(50.65, -1.25));
+    }
+
+    [Fact]
+    public async Task TheLayerListSwitchesALayerAndItsOpacityAndTheCursorReadOutsFollowTheMouse()
+    {
+        var layer = MapPageDriver.Map(app).Map.Layers.Single(l => l.Name == "Survey Lines");
+        var item = app.OnMainThread(() => MapPageDriver.Page(app).GetVisualTreeDescendants().OfType<LayerListItem>().Single(i => i.Layer == layer));
+        var (box, slider) = app.OnMainThread(() => (item.GetVisualTreeDescendants().OfType<CheckBox>().Single(), item.GetVisualTreeDescendants().OfType<Slider>().Single()));
+        app.OnMainThread(() => (box.IsChecked, slider.Value) = (false, 0.4));
+        Assert.Equal((false, 0.4), (layer.Enabled, layer.Opacity));
+        app.OnMainThread(() => (box.IsChecked, slider.Value) = (true, 1));
+        Assert.Equal((true, 1.0), (layer.Enabled, layer.Opacity));
+
+        var labels = app.OnMainThread(() => MapPageDriver.Page(app).GetVisualTreeDescendants().OfType<Border>()
+            .Select(b => b.Content).OfType<VerticalStackLayout>().Single(v => v.Children.Count == 2 && v.Children.All(c => c is Label)).Children.Cast<Label>().ToArray());
+        MapPageDriver.Hover(app, 50.61, -1.29);
+        Assert.Equal(Geographic.LatitudeDDM(50.61, 3) + ", " + Geographic.LongitudeDDM(-1.29, 3), labels[0].Text);
+        Assert.True(await RunningApp.Eventually(() => Regex.IsMatch(labels[1].Text, @"^\w+ - [\d,.-]+, \w+ - [\d,.-]+$") && labels[1].Text != "W 0, H 0"), labels[1].Text);
+    }
+}
