@@ -1,3 +1,5 @@
+using WatchfulModels.Extensions;
+
 namespace WatchfulAppMaui.Validations.ValidationRules;
 
 public class IsWithinRadiusRule<T> : IValidationRule<T>
@@ -7,6 +9,7 @@ public class IsWithinRadiusRule<T> : IValidationRule<T>
     public IsWithinRadiusRule(double maximumDistance)
     {
         ValidationMessage = "Field is required.";
+        MaximumDistance = maximumDistance;
     }
     /// <summary>
     /// The setter replaces ValidationMessage with the distance text, so any message set earlier is
@@ -36,7 +39,7 @@ public class IsWithinRadiusRule<T> : IValidationRule<T>
         }
         else
         {
-            return false;
+            return double.TryParse(Convert.ToString(value).CommaToDot(), System.Globalization.CultureInfo.InvariantCulture, out double distance) && distance <= MaximumDistance;
         }
     }
 }
