@@ -6,7 +6,7 @@ using WatchfulModels.Wildlife;
 
 namespace WatchfulTests.App.MapJobs;
 
-/// <summary>Jobs 10 to 14: each entry logged at a position from the map's context menu, edited from the entry list and deleted.</summary>
+/// <summary>Jobs 10 to 14: each entry logged from the map's context menu, edited from the entry list and deleted.</summary>
 [Collection(nameof(AppCollection))]
 public class LoggingJobsTests(RunningApp app)
 {
@@ -72,14 +72,14 @@ public class LoggingJobsTests(RunningApp app)
     }
 
     [Fact]
-    public async Task HseEventIsLoggedEditedAndDeleted()
+    public async Task HseEventIsLoggedAtTheOwnVesselEditedAndDeleted()
     {
         var projectId = await ReadyAsync();
         var repository = app.Get<LocalHealthSafetyEnvironmentEventRepository>();
-        var (saved, edited) = await MapPageDriver.LogEditDeleteAsync<SelectedHealthSafetyEnvironmentEventViewModel, HealthSafetyEnvironmentEvent>(app, "Log H.S.E. Event", 50.614, -1.314,
+        var (saved, edited) = await MapPageDriver.LogEditDeleteAsync<SelectedHealthSafetyEnvironmentEventViewModel, HealthSafetyEnvironmentEvent>(app, "Log H.S.E. Event", 50.6, -1.3,
             form => { form.SelectedHealthSafetyEnvironmentType.SetBindableValue(HealthSafetyEnvironmentType.VesselDrill); form.Description.Value = "Man overboard drill"; },
             form => form.Description.Value = "Fire drill",
-            () => repository.GetEntityListAsync(1, projectId));
+            () => repository.GetEntityListAsync(1, projectId), atOwnVessel: true);
         Assert.Equal((HealthSafetyEnvironmentType.VesselDrill, "Man overboard drill"), (saved.HealthSafetyEnvironmentType, saved.Description));
         Assert.Equal("Fire drill", edited.Description);
     }

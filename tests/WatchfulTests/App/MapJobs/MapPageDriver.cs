@@ -5,7 +5,6 @@ using Mapsui.Projections;
 using Mapsui.UI.Maui;
 using Microsoft.Maui.Controls;
 using NetTopologySuite.Geometries;
-using WatchfulAppMaui.CustomContentView;
 using WatchfulAppMaui.Observables;
 using WatchfulAppMaui.Services;
 using WatchfulAppMaui.Views;
@@ -22,7 +21,6 @@ using WatchfulModels.ProjectAreas;
 using WatchfulModels.Relational;
 using WatchfulTests.CloudDatabase;
 using Microsoft.Maui;
-using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Graphics;
 using Point = Microsoft.Maui.Graphics.Point;
 
@@ -122,14 +120,6 @@ internal static class MapPageDriver
         });
     }
 
-    /// <summary>Waits for the popup of the given kind to be shown.</summary>
-    public static async Task<TPopup> PopupAsync<TPopup>(RunningApp app) where TPopup : MapPopup
-    {
-        var service = app.Get<ObservableMapPopupService>();
-        Assert.True(await RunningApp.Eventually(() => service.MapPopup is TPopup), $"No {typeof(TPopup).Name} shown; {service.MapPopup?.GetType().Name} is.");
-        return (TPopup)service.MapPopup;
-    }
-
     /// <summary>The row of the entry list that holds the entity chosen, as a user clicks it.</summary>
     public static void ChooseInList(RunningApp app, Func<IMapEntity, bool> entry) => app.OnMainThread(() =>
     {
@@ -164,14 +154,14 @@ internal static class MapPageDriver
     });
 
     /// <summary>
-    /// Logs an entry from the map's context menu at a position, then chooses it in the entry list,
+    /// Logs an entry from the map's context menu at a position (or at the own vessel), then chooses it in the entry list,
     /// edits it and deletes it, as a user does. Hands back the entry as saved and as edited.
     /// </summary>
     public static async Task<(T Saved, T Edited)> LogEditDeleteAsync<TForm, T>(RunningApp app, string menuItem, double latitude, double longitude,
-        Action<TForm> fill, Action<TForm> edit, Func<Task<List<T>>> stored) where T : BaseModel, IMapEntity
+        Action<TForm> fill, Action<TForm> edit, Func<Task<List<T>>> stored, bool atOwnVessel = false) where T : BaseModel, IMapEntity
     {
         await CloseAsync(app);
-        ContextMenu(app, latitude, longitude, menuItem);
+        ContextMenu(app, latitude, longitude, menuItem, atOwnVessel);
         var form = await PopupAsync<TForm>(app, "EditPopup");
         app.OnMainThread(() => { fill(form); return true; });
         await PressAsync(app, "Save");
