@@ -19,8 +19,11 @@ public class EntryListTests(RunningApp app)
         var projectId = (await MapPageDriver.ChooseProjectAsync(app)).ProjectId!.Value;
         await MapPageDriver.OwnVesselAtAsync(app, 50.6, -1.3);
         var mmsi = app.Get<OwnVesselService>().OwnVessel!.MMSI;
-        var gear = new FishingGear { ClientId = 1, ProjectId = projectId, LoggedByMmsi = mmsi, DateTime = DateTime.UtcNow.AddMinutes(-5), Latitude = 50.631, Longitude = -1.331, VesselName = "Gear list", Description = "Pots" };
-        var weather = new WeatherEvent { ClientId = 1, ProjectId = projectId, LoggedByMmsi = mmsi, DateTime = DateTime.UtcNow.AddMinutes(-1), Latitude = 50.632, Longitude = -1.332 };
+        // The map and the list show the local day so far, so both entries fall within it.
+        var now = DateTime.Now;
+        var (today, sinceMidnight) = (now.Date, now.TimeOfDay);
+        var gear = new FishingGear { ClientId = 1, ProjectId = projectId, LoggedByMmsi = mmsi, DateTime = today.Add(sinceMidnight / 2).ToUniversalTime(), Latitude = 50.631, Longitude = -1.331, VesselName = "Gear list", Description = "Pots" };
+        var weather = new WeatherEvent { ClientId = 1, ProjectId = projectId, LoggedByMmsi = mmsi, DateTime = today.Add(sinceMidnight * 0.75).ToUniversalTime(), Latitude = 50.632, Longitude = -1.332 };
         var older = new HealthSafetyEnvironmentEvent { ClientId = 1, ProjectId = projectId, LoggedByMmsi = mmsi, DateTime = DateTime.UtcNow.AddDays(-5), Latitude = 50.633, Longitude = -1.333, Description = "Drill" };
         await app.Get<LocalFishingGearRepository>().SaveAsync(gear);
         await app.Get<LocalWeatherEventsRepository>().SaveAsync(weather);
