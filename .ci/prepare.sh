@@ -1,17 +1,15 @@
 # Prepares what the tests and the app need on this machine; sourced by .ci/run and start.sh.
 # Installs only what is missing and starts only what is not running, so it is safe to rerun.
-# Cloud database: PostgreSQL 15 with PostGIS from Debian's packages, started, with the user and
-# database that WATCHFUL_CLOUD_DB names. The tests apply the schema from the migration. Safe to rerun.
+# Debian's packages: PostgreSQL 15 with PostGIS for the cloud database, the DejaVu fonts the PDF
+# reports' stand-in (stubs/iText) draws with, and socat for the serial device stand-in.
 if [ "$(id -u)" -eq 0 ]; then SUDO=""; AS_POSTGRES="runuser -u postgres --"; else SUDO=sudo; AS_POSTGRES="sudo -u postgres"; fi
-if ! dpkg -s postgresql postgresql-15-postgis-3 >/dev/null 2>&1; then
+missing=$(for package in postgresql postgresql-15-postgis-3 fonts-dejavu-core socat; do dpkg -s "$package" >/dev/null 2>&1 || echo "$package"; done)
+if [ -n "$missing" ]; then
   $SUDO apt-get update -qq
-  DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y -qq postgresql postgresql-15-postgis-3 >/dev/null
+  DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y -qq $missing >/dev/null
 fi
-# The PDF reports' stand-in (stubs/iText) draws with the DejaVu fonts.
-if ! dpkg -s fonts-dejavu-core >/dev/null 2>&1; then
-  $SUDO apt-get update -qq
-  DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y -qq fonts-dejavu-core >/dev/null
-fi
+# Cloud database: started, with the user and database that WATCHFUL_CLOUD_DB names. The tests
+# apply the schema from the migration.
 pg_isready -q -h 127.0.0.1 -p 5432 || $SUDO pg_ctlcluster 15 main start
 for _ in $(seq 30); do pg_isready -q -h 127.0.0.1 -p 5432 && break; sleep 1; done
 pg() { (cd / && $AS_POSTGRES psql -v ON_ERROR_STOP=1 -qtA "$@"); }
@@ -22,7 +20,6 @@ export WATCHFUL_CLOUD_DB="Host=127.0.0.1;Port=5432;Database=watchful;Username=wa
 
 # Serial device stand-in: a pseudo-terminal pair from socat, with modem lines answered by a small
 # LD_PRELOAD library (stubs/SerialDevice).
-command -v socat >/dev/null || { $SUDO apt-get update -qq; DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y -qq socat >/dev/null; }
 mkdir -p stubs/SerialDevice/bin
 gcc -shared -fPIC -O2 -o stubs/SerialDevice/bin/modem_lines.so stubs/SerialDevice/modem_lines.c -ldl
 
