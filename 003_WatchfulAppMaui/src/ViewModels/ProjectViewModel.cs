@@ -264,13 +264,15 @@ namespace WatchfulAppMaui.ViewModels
 
         private async Task EnableProjectSelection()
         {
-            var client = clientProjectService.ClientProjectUser?.Client;
+            // The picked client: AssignNewClient, which is not awaited, stores it in the client
+            // project user only after its own save.
+            var client = SelectedClient;
 
             if (client is not null)
             {
                 try
                 {
-                    var projects = await projectsRepository.GetClientLinkedProjects(client.Id);
+                    var projects = await projectsRepository.GetClientLinkedProjects(client.Value.Key);
 
                     if (projects.Count == 0)
                     {
