@@ -2,6 +2,7 @@
 // served here). A MAUI view holding a real Mapsui Map: its laid-out size becomes the map's
 // viewport size, pointer moves over it are raised as Hovered, and hit tests and snapshots are
 // handed to Mapsui.Rendering.Skia's MapRenderer. It draws nothing on screen.
+using Mapsui.Extensions;
 using Mapsui.Layers;
 using Mapsui.Manipulations;
 using Mapsui.Rendering;
@@ -102,7 +103,10 @@ public class MapControl : ContentView, IMapControl
     {
         if (Width > 0 && Height > 0)
         {
+            var hadSize = Map.Navigator.Viewport.HasSize();
             Map.Navigator.SetSize(Width, Height);
+            if (!hadSize)
+                Map.OnViewportSizeInitialized();
         }
     }
 }

@@ -153,11 +153,12 @@ public partial class MapPage : FooterPage
 
     private void HandleUserOrProjectChangedEvent()
     {
-        // Zooming needs a viewport with a size. Before layout, the zoom is asked for 500 ms later,
-        // and the navigator holds it until the viewport has its size.
+        // Zooming needs a viewport with a size. Before layout, the zoom is attached to the map's
+        // ViewportInitialized instead and runs 500 ms after the viewport has its size.
         if (!mapControl.Map.Navigator.Viewport.HasSize())
         {
             var n = mapControl.Map.Navigator;
+            mapControl.Map.ViewportInitialized += (s, e) =>
             {
                 Task.Delay(500)
                 .ContinueWith(t =>
