@@ -1,7 +1,7 @@
 // Stand-in for the Windows head's dialogs (alerts, action sheets, prompts): there is no screen, so
-// each dialog is printed and kept, and answered as a user would: accept unless told otherwise, the
-// first choice of an action sheet, the initial text of a prompt. MAUI asks the window's services for
-// these answers under its dialog keys.
+// each dialog is printed and kept, and answered as a user would: accept, the first choice of an
+// action sheet, the initial text of a prompt. MAUI asks the window's services for these answers
+// under its dialog keys.
 using System.Collections.Concurrent;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
@@ -14,13 +14,10 @@ public sealed class HostDialogs(Action<string> print)
     /// <summary>"Title: message" of every dialog shown, oldest first.</summary>
     public ConcurrentQueue<string> Shown { get; } = new();
 
-    /// <summary>What the user answers to an alert that offers accept and cancel.</summary>
-    public bool Accept { get; set; } = true;
-
     private Task<bool> Alert(Page page, AlertArguments alert)
     {
         Show(alert.Title, alert.Message);
-        return Task.FromResult(alert.Accept is not null && Accept);
+        return Task.FromResult(alert.Accept is not null);
     }
 
     private Task<string> ActionSheet(Page page, ActionSheetArguments sheet)

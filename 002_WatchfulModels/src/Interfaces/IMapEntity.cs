@@ -13,6 +13,5 @@ public interface IMapEntity
     double Longitude { get; set; }
     DateTime DateTime { get; set; }
     MapPopupMode ViewMode { get; }
-    MapPopupMode EditMode { get; }
     SyncState SyncState { get; set; }
 }

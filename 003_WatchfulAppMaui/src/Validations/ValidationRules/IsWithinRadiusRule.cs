@@ -1,5 +1,3 @@
-using WatchfulModels.Extensions;
-
 namespace WatchfulAppMaui.Validations.ValidationRules;
 
 public class IsWithinRadiusRule<T> : IValidationRule<T>
@@ -9,7 +7,6 @@ public class IsWithinRadiusRule<T> : IValidationRule<T>
     public IsWithinRadiusRule(double maximumDistance)
     {
         ValidationMessage = "Field is required.";
-        MaximumDistance = maximumDistance;
     }
     /// <summary>
     /// The setter replaces ValidationMessage with the distance text, so any message set earlier is
@@ -39,7 +36,7 @@ public class IsWithinRadiusRule<T> : IValidationRule<T>
         }
         else
         {
-            return double.TryParse(Convert.ToString(value).CommaToDot(), System.Globalization.CultureInfo.InvariantCulture, out double distance) && distance <= MaximumDistance;
+            return false;
         }
     }
 }

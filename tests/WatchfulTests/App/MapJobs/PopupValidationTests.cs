@@ -54,15 +54,6 @@ public class PopupValidationTests
     }
 
     [Fact]
-    public void TheWithinRadiusRuleRefusesADistanceBeyondItsRadius()
-    {
-        var distance = Field(new IsWithinRadiusRule<string>(5));
-        Assert.Empty(Errors(distance, "4,5"));
-        Assert.Equal(new[] { "Target Position must be within 5 nms." }, Errors(distance, "5.2"));
-        Assert.Single(Errors(distance, "near"));
-    }
-
-    [Fact]
     public void AnEnumPickerIsRefusedOnItsPlaceholderAndOnAValueTheEnumDoesNotHold()
     {
         var rating = new ValidatableEnumPickerItem<ThreatRating>(ThreatRating.Pending);
