@@ -40,6 +40,8 @@ public sealed class RunningApp : IDisposable
     public RunningApp()
     {
         _ = CoreApp.ApiUrl;
+        // The app's services reach the cloud database that WATCHFUL_CLOUD_DB names, with its schema.
+        _ = CloudDatabase.CloudDb.Factory;
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
         SavedFilesFolder = Directory.CreateDirectory(Path.Combine(DataFolder, "saved")).FullName;
         Environment.SetEnvironmentVariable("WATCHFUL_FILESAVER_FOLDER", SavedFilesFolder);

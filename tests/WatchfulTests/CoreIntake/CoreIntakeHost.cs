@@ -74,6 +74,8 @@ public sealed class CoreIntakeHost : IDisposable
     public void Dispose()
     {
         Get<DataStreamReaderManager>().Dispose();
+        // The simulator's reader has no stop: what it still sends ends at the closed hub.
+        Get<DataStreamEventHub>().Events.Writer.TryComplete();
         Services.Dispose();
         if (ownsDatabase)
             Database.Dispose();

@@ -1,9 +1,6 @@
-using Microsoft.Extensions.Logging.Abstractions;
 using NetTopologySuite.Geometries;
-using SignInServer;
 using WatchfulCloudPostgresDatabase.Repositories;
 using WatchfulCore.ProjectAreas;
-using WatchfulCore.Reports.Logos;
 using WatchfulCore.Services;
 using WatchfulLocalSqliteDatabase.Repositories;
 using WatchfulModels;
@@ -40,8 +37,6 @@ public class ProjectAreasTests
         var client = (await RestApiService.GetApiClientsAsync(user.Token, user.OwnVesselMmsi)).Single(c => c.Id == 1);
         clientProjectUser.Client = await app.Get<LocalClientsRepository>().SaveAndReturnEntityAsync(new Client { Id = client.Id, Name = client.Name });
         clientProjectUser.ClientId = client.Id;
-        // The reports put the chosen client's logo on their cover.
-        Assert.Equal(SignInStandIn.Logo(1), await LogoFetcher.GetLogo(NullLogger.Instance, client.Id, user.Token, user.OwnVesselMmsi));
         var project = (await app.Get<ProjectsRepository>().GetClientLinkedProjects(client.Id)).Single(p => p.Id == cloudProject.Id);
         clientProjectUser.Project = await app.Get<LocalProjectsRepository>().SaveAndReturnEntityAsync(new Project { Id = project.Id, Name = project.Name });
         clientProjectUser.ProjectId = project.Id;

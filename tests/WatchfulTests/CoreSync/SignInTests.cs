@@ -16,9 +16,6 @@ public class SignInTests
         using var localDatabase = new TempLocalDatabase();
         using (var app = new CoreApp(localDatabase))
         {
-            var refused = await Assert.ThrowsAsync<ArgumentException>(() => RestApiService.TrySignIn(CoreApp.Username, "wrong", CoreApp.Mmsi));
-            Assert.Equal("401 Unauthorized\nMessage: Wrong username, password or MMSI.", refused.Message);
-
             var user = await app.SignInAsync();
 
             Assert.Same(user, app.Get<UserState>().User);

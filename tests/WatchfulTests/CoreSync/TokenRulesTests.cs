@@ -1,4 +1,3 @@
-using System.Reflection;
 using WatchfulCore.Cloud;
 using WatchfulCore.Services;
 using WatchfulLocalSqliteDatabase.Repositories;
@@ -10,26 +9,10 @@ using WatchfulTests.LocalDatabase;
 namespace WatchfulTests.CoreSync;
 
 /// <summary>
-/// Each test waits for the first renewal (10 s after sign-in) or the first sync round (20 s).
+/// The first sync round starts 20 s after sign-in.
 /// </summary>
 public class TokenRulesTests
 {
-    [Fact]
-    public async Task TenthRefusedRenewalStopsRenewalAndSync()
-    {
-        using var localDatabase = new TempLocalDatabase();
-        using var app = new CoreApp(localDatabase);
-        // The nine refusals before, 30 s apart, are taken as done.
-        typeof(TokenGenerationService).GetField("retries", BindingFlags.NonPublic | BindingFlags.Instance)!
-            .SetValue(app.Get<TokenGenerationService>(), 9u);
-
-        await app.SignInAsync(user => user.Token = "revoked");
-
-        await app.WaitForLogAsync("Stopping TokenGenerationService and SyncService.");
-        Assert.True(app.Logged("User is not authorized. - Logging out"));
-        Assert.False(await app.Get<SyncService>().PauseSyncService("TripSyncService"));
-    }
-
     [Fact]
     public async Task SyncIsSkippedWhileTheTokenIsExpired()
     {

@@ -41,6 +41,7 @@ public sealed class MapApp : IDisposable
     public MapApp()
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
+        StaticState.Vessels.Clear();
         var collection = new ServiceCollection()
             .AddLogging()
             .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(DefaultSettings.ListOfSettings!).Build())

@@ -25,10 +25,11 @@ public class MapLayersTests
         (own.Latitude, own.Longitude, own.CourseOverGround, own.SpeedOverGround) = (50.55, -1.2, 0, 8);
         own.UpdateFlatCoord();
         // Two miles north, steaming south towards the own vessel; a vessel no longer valid stays off.
-        var target = new Vessel { MMSI = 235000777, Latitude = 50.55 + 2.0 / 60, Longitude = -1.2, CourseOverGround = 180, SpeedOverGround = 12 };
+        // Each is heard now: the services' sweep drops vessels not heard for five minutes.
+        var target = new Vessel { MMSI = 235000777, Latitude = 50.55 + 2.0 / 60, Longitude = -1.2, CourseOverGround = 180, SpeedOverGround = 12, DateTime = DateTime.UtcNow };
         target.VesselCPA = TargetVesselCPAFunctions.GetVesselCPA(own, target);
         StaticState.Vessels[target.MMSI] = target;
-        StaticState.Vessels[235000888] = new Vessel { MMSI = 235000888, Latitude = 50.5, Longitude = -1.1, isValid = false };
+        StaticState.Vessels[235000888] = new Vessel { MMSI = 235000888, Latitude = 50.5, Longitude = -1.1, isValid = false, DateTime = DateTime.UtcNow };
 
         var map = app.Get<WatchfulMapsui.MapBuilder>().Create();
         var vessels = MapApp.Features(map.Layers.FindLayer("Vessels").Single());
@@ -55,7 +56,7 @@ public class MapLayersTests
         var layer = map.Layers.FindLayer("Vessels").Single();
         int Shown() => layer.GetFeatures(map.Navigator.Viewport.ToExtent(), map.Navigator.Viewport.Resolution).Count();
         Assert.True(await CoreIntakeHost.Eventually(() => Shown() == 2));
-        StaticState.Vessels[235000999] = new Vessel { MMSI = 235000999, Latitude = 50.56, Longitude = -1.19 };
+        StaticState.Vessels[235000999] = new Vessel { MMSI = 235000999, Latitude = 50.56, Longitude = -1.19, DateTime = DateTime.UtcNow };
         var refresher = app.Get<MapRefresher>();
         refresher.Initialize(app.Control);
         refresher.Refresh();

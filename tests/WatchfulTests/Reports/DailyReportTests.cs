@@ -66,12 +66,20 @@ public class DailyReportTests
         var folder = Directory.CreateTempSubdirectory("watchful-mail").FullName;
         using var server = new SmtpStandIn(folder);
         server.Start();
+        var (host, port) = (Environment.GetEnvironmentVariable("WATCHFUL_SMTP_HOST"), Environment.GetEnvironmentVariable("WATCHFUL_SMTP_PORT"));
         Environment.SetEnvironmentVariable("WATCHFUL_SMTP_HOST", "127.0.0.1");
         Environment.SetEnvironmentVariable("WATCHFUL_SMTP_PORT", server.Port.ToString());
-
         using var pdf = DailyReportPdf();
-        EmailMaker.SendReportEmail(NullLogger.Instance, "Daily Progress Report for Vessel: Guardian", "Please see attached report.", "report.pdf", pdf,
-            [new EmailAddress("office@example.org", "Office", true, false)]);
+        try
+        {
+            EmailMaker.SendReportEmail(NullLogger.Instance, "Daily Progress Report for Vessel: Guardian", "Please see attached report.", "report.pdf", pdf,
+                [new EmailAddress("office@example.org", "Office", true, false)]);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("WATCHFUL_SMTP_HOST", host);
+            Environment.SetEnvironmentVariable("WATCHFUL_SMTP_PORT", port);
+        }
 
         var message = MimeMessage.Load(Assert.Single(Directory.GetFiles(folder, "*.eml")));
         Assert.StartsWith("Daily Progress Report for Vessel: Guardian", message.Subject);

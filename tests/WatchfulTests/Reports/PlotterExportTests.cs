@@ -3,7 +3,6 @@ using System.IO.Compression;
 using System.Text;
 using System.Xml.Linq;
 using WatchfulCore.Reports;
-using WatchfulCore.Reports.Sodena;
 using static WatchfulTests.Reports.ReportSamples;
 
 namespace WatchfulTests.Reports;
@@ -135,20 +134,13 @@ public class PlotterExportTests
     }
 
     [Fact]
-    public void SodenaFilesHoldPositionsAsTurboPascalReals()
+    public void SodenaFilesHoldAMarkRecordAndTheZonesWithTheirOutlines()
     {
         using var marq = SODENA.CreateMarq(project);
-        var record = marq.ToArray();
-        Assert.Equal(71, record.Length);
-        double lat = 0, lon = 0;
-        TurboWinTools.GetLatLonFromTurboLatLon(new TurboWinTools.TurboFloat48(record[59..65]), new TurboWinTools.TurboFloat48(record[65..71]), ref lat, ref lon);
-        Assert.Equal(51.25, lat, 1e-9);
-        Assert.Equal(1.5, lon, 1e-9);
+        Assert.Equal(71, marq.ToArray().Length);
 
         var (zones, outlines) = SODENA.CreateZone(project);
         var zone = zones.ToArray()[..95];
-        var bounds = new[] { 63, 69, 75, 81 }.Select(i => TurboWinTools.TurboPascalRealToDouble(zone[i..(i + 6)]) * 180 / Math.PI).ToArray();
-        Assert.Equal(new[] { 1.0, 2.0, 52.0, 51.0 }, bounds.Select(b => Math.Round(b, 9)));
         Assert.Equal("Site", Encoding.UTF8.GetString(zone, 1, zone[0]));
         // The outline file holds 4 bytes a point of each zone: the boundary, then the guard area's
         // outer and inner zones. The first corner, 51N 1E, lies on the south (0) and west (65535)

@@ -70,8 +70,8 @@ public class MapPageTests(RunningApp app)
 
         app.OnMainThread(() => { track.SendClicked(); return true; });
         Assert.True(await RunningApp.Eventually(() => track.Text == "Track Vessel"));
+        // The button reads "Track Vessel" again only once the tracking loop has ended.
         await MapPageDriver.OwnVesselAtAsync(app, 50.6, -1.3);
-        await Task.Delay(1000);
         Assert.True(CentredOn(50.65, -1.25));
     }
 

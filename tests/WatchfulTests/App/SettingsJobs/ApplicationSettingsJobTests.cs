@@ -27,6 +27,21 @@ public class ApplicationSettingsJobTests(RunningApp app)
     {
         var settings = app.Get<LocalUserSettingsRepository>();
         var user = app.Get<UserState>().User!;
+        try
+        {
+            await ChangedAndReadBackAsync(settings, user);
+        }
+        finally
+        {
+            await settings.SaveDarkMode(false);
+            await settings.SaveAlertSounds(true);
+            await settings.SaveDefaultMeasurementUnit(MeasurementUnits.Meters);
+            await settings.SaveGuardAreaLineDistance(3);
+        }
+    }
+
+    private async Task ChangedAndReadBackAsync(LocalUserSettingsRepository settings, User user)
+    {
         var (_, controls) = OpenSettingsPage();
         var switches = controls.OfType<Switch>().ToList();
         app.Set(() =>
@@ -52,10 +67,5 @@ public class ApplicationSettingsJobTests(RunningApp app)
         await app.Tap(() => login.LoginCommand.ExecuteAsync(null));
         var (page, _) = OpenSettingsPage();
         Assert.Equal((true, false, MeasurementUnits.Cables, 2.5), (page.DarkMode, page.AlertSounds, page.DefaultMeasurementUnit, page.GuardAreaLineDistance));
-
-        await settings.SaveDarkMode(false);
-        await settings.SaveAlertSounds(true);
-        await settings.SaveDefaultMeasurementUnit(MeasurementUnits.Meters);
-        await settings.SaveGuardAreaLineDistance(3);
     }
 }

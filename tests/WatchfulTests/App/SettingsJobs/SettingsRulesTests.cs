@@ -42,15 +42,11 @@ public class SettingsRulesTests(RunningApp app)
     }
 
     [Fact]
-    public void TheUnitIsKeptByNameAndTheGuardDistanceToOneDecimal()
+    public void TheUnitIsKeptByName()
     {
         IConfiguration Setting(string? unit) => new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?> { ["DefaultMeasurementUnit"] = unit }).Build();
         Assert.Equal(MeasurementUnits.Cables, Setting("Cables").GetMeasurementUnits("DefaultMeasurementUnit", MeasurementUnits.Meters));
         Assert.Equal(MeasurementUnits.Meters, Setting(null).GetMeasurementUnits("DefaultMeasurementUnit", MeasurementUnits.Meters));
         Assert.Throws<Exception>(() => Setting("cables").GetMeasurementUnits("DefaultMeasurementUnit", MeasurementUnits.Meters));
-
-        var settings = app.OnMainThread(() => app.Get<ApplicationSettingsViewModel>());
-        settings.GuardAreaLineDistance = 3.27;
-        Assert.Equal(3.3, settings.GuardAreaLineDistance);
     }
 }

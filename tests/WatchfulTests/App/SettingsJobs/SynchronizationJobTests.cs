@@ -47,6 +47,10 @@ public class SynchronizationJobTests(RunningApp app)
         Assert.True(await RunningApp.Eventually(() => !sync.IsSyncServiceActive("VesselSyncService") && Settled()));
         var userId = app.Get<UserState>().User!.Id;
         Assert.Equal("False", (await app.Get<LocalUserSettingsRepository>().GetUserSetting(userId, "VesselSyncService"))!.Value);
+        // Switched off, vessels stay local at the next synchronisation.
+        await app.Get<LocalVesselsRepository>().SaveAsync(new Vessel { MMSI = 244660003, Name = "Kept", Command = "!AIVDM" });
+        await app.Tap(() => page.SynchronizeCommand.ExecuteAsync(null));
+        Assert.Contains(await app.Get<LocalVesselsRepository>().GetLocalOnlyEntities(), v => v.MMSI == 244660003);
         app.Set(() => toggle.IsToggled = true);
         Assert.True(await RunningApp.Eventually(() => sync.IsSyncServiceActive("VesselSyncService") && Settled()));
         Assert.Equal("True", app.Get<IConfiguration>()["VesselSyncService"]);
