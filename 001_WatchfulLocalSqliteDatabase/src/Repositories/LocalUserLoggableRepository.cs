@@ -192,6 +192,11 @@ namespace WatchfulLocalSqliteDatabase.Repositories
             }
         }
 
+        /// <summary>
+        /// The same soft delete, so the deletion reaches the cloud with the next sync.
+        /// </summary>
+        public override Task DeleteAsync(T value) => SaveDeletionToServerAsync(value);
+
         public virtual List<T> GetEntityList(IQueryable<T> query, bool getDeleted = false)
         {
             var set = query.AsNoTracking();

@@ -99,6 +99,8 @@ namespace WatchfulLocalSqliteDatabase.Repositories
 
                 // A Local or Unspecified DateTime is shifted to UTC; a UTC value is kept as is.
                 vessel.DateTime = vessel.DateTime.ToUniversalTime();
+                // The incoming vessel takes the stored row's key, so the update is of that row.
+                vessel.Id = storedEntity.Id;
                 storedEntity = vessel;
 
                 dbContext.Vessels.Update(storedEntity);

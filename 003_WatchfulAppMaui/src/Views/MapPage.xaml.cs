@@ -638,8 +638,7 @@ public partial class MapPage : FooterPage
             {
                 new Microsoft.Maui.Controls.Button()
                 {
-                    Style = buttonStyle,
-                    IsEnabled = false
+                    Style = buttonStyle
                 }
                 .Bind(
                     prop: Microsoft.Maui.Controls.Button.TextProperty,
@@ -649,7 +648,6 @@ public partial class MapPage : FooterPage
 
                 new Microsoft.Maui.Controls.Picker()
                 {
-                    IsEnabled = false,
                     WidthRequest = 250,
                     Style = pickerStyle,
                     SelectedIndex = 0,

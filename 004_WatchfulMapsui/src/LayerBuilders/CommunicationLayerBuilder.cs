@@ -17,7 +17,7 @@ public class CommunicationLayerBuilder
 {
     public static ILayer Create(Providers.CommunicationProvider communicationProvider, MapEntityFiltersService mapEntityFiltersService)
     {
-        return new Layer("Weather Events")
+        return new Layer("Communications")
         {
             DataSource = new ProjectingProvider(communicationProvider) { CRS = "EPSG:3857" },
             Style = CreateStyle(mapEntityFiltersService),

@@ -145,12 +145,9 @@ public class LocalRepositoriesTests : IDisposable
 
         var history = new LocalVesselHistoryRepository(db, db.Logger<LocalVesselHistoryRepository>());
         var vessels = new LocalVesselsRepository(db, db.Logger<LocalVesselsRepository>(), history);
-        // The live vessel object is saved again as its reports come in.
-        var vessel = new Vessel { MMSI = 235000001, Name = "TEST", Latitude = 50, Longitude = 1, DateTime = DateTime.UtcNow };
-        await vessels.SaveAsync(vessel);
-        vessel.Name = "RENAMED";
-        vessel.Latitude = 50.1;
-        await vessels.SaveAsync(vessel);
+        // A vessel seen again arrives as a new object; it updates the stored row.
+        await vessels.SaveAsync(new Vessel { MMSI = 235000001, Name = "TEST", Latitude = 50, Longitude = 1, DateTime = DateTime.UtcNow });
+        await vessels.SaveAsync(new Vessel { MMSI = 235000001, Name = "RENAMED", Latitude = 50.1, Longitude = 1, DateTime = DateTime.UtcNow });
 
         Assert.Equal("RENAMED", (await vessels.GetEntityByMmsi(235000001))!.Name);
         Assert.Equal(1, await vessels.CountLocalOnlyEntities());

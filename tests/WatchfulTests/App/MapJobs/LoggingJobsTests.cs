@@ -1,3 +1,6 @@
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using WatchfulAppMaui.Services;
 using WatchfulAppMaui.ViewModels.MapPopups;
 using WatchfulLocalSqliteDatabase.Repositories;
 using WatchfulModels;
@@ -57,18 +60,19 @@ public class LoggingJobsTests(RunningApp app)
         var projectId = await ReadyAsync();
         var repository = app.Get<LocalWeatherEventsRepository>();
         var (saved, edited) = await MapPageDriver.LogEditDeleteAsync<SelectedWeatherEventViewModel, WeatherEvent>(app, "Log Weather", 50.613, -1.313,
-            form =>
-            {
-                form.SelectedWindStrength.SetBindableValue(WindStrength.Force5);
-                form.SelectedWindDirection.SetBindableValue(CardinalDirection.N);
-                form.SelectedSeaState.SetBindableValue(SeaState.Moderate);
-                form.SelectedSeaSwell.SetBindableValue(SeaSwell.Low);
-                form.SelectedSeaVisibility.SetBindableValue(SeaVisibility.High);
-            },
-            form => form.SelectedWindStrength.SetBindableValue(WindStrength.Force7),
+            form => Pick(WindStrength.Force5.GetDescription(), CardinalDirection.N.GetDescription(), SeaState.Moderate.GetDescription(), SeaSwell.Low.GetDescription(), SeaVisibility.High.GetDescription()),
+            form => Pick(WindStrength.Force7.GetDescription()),
             () => repository.GetEntityListAsync(1, projectId));
         Assert.Equal((WindStrength.Force5, SeaState.Moderate, SeaVisibility.High), (saved.WindStrength, saved.SeaState, saved.SeaVisibility));
         Assert.Equal(WindStrength.Force7, edited.WindStrength);
+
+        // Chosen in the popup's pickers, wind strength first, as a user does.
+        void Pick(params string[] items)
+        {
+            var pickers = app.Get<ObservableMapPopupService>().MapPopup.GetVisualTreeDescendants().OfType<Picker>().ToList();
+            for (var i = 0; i < items.Length; i++)
+                pickers[i].SelectedItem = items[i];
+        }
     }
 
     [Fact]

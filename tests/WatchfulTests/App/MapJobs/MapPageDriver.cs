@@ -8,6 +8,7 @@ using NetTopologySuite.Geometries;
 using WatchfulAppMaui.Observables;
 using WatchfulAppMaui.Services;
 using WatchfulAppMaui.Views;
+using WatchfulCore.Cloud;
 using WatchfulCore.DataInput;
 using WatchfulCore.DataInput.Stream;
 using WatchfulCore.DataInput.Stream.Simulator.Classes;
@@ -71,6 +72,13 @@ internal static class MapPageDriver
             await app.Get<StreamDataProcessor>().StreamDataChannel.Writer.WriteAsync(new StreamDataReceived("MapJobs", sentence));
     }
 
+    /// <summary>The local database's rows of a vessel.</summary>
+    public static int StoredRows(RunningApp app, uint mmsi)
+    {
+        using var dbContext = app.Get<Microsoft.EntityFrameworkCore.IDbContextFactory<WatchfulLocalSqliteDatabase.LocalSqliteDbContext>>().CreateDbContext();
+        return dbContext.Vessels.Count(v => v.MMSI == mmsi);
+    }
+
     public static MapPage Page(RunningApp app) => (MapPage)app.Host.FirstPage;
 
     /// <summary>The page's map control, laid out over the test area.</summary>
@@ -132,7 +140,7 @@ internal static class MapPageDriver
     public static async Task<TForm> PopupAsync<TForm>(RunningApp app, string kind)
     {
         var service = app.Get<ObservableMapPopupService>();
-        Assert.True(await RunningApp.Eventually(() => service.MapPopup?.GetType().Name.EndsWith(kind) == true && service.MapPopup.BindingContext is TForm),
+        Assert.True(await RunningApp.Eventually(() => service.MapPopup?.GetType().Name.EndsWith(kind) == true && service.MapPopup.BindingContext is TForm && service.MapPopup.IsVisible),
             $"No {kind} of {typeof(TForm).Name} shown; {service.MapPopup?.GetType().Name} is.");
         return (TForm)service.MapPopup.BindingContext;
     }
@@ -146,11 +154,12 @@ internal static class MapPageDriver
         Assert.True(await RunningApp.Eventually(() => service.MapPopup is null));
     }
 
-    /// <summary>A button of the popup shown pressed, waiting for its command to end.</summary>
+    /// <summary>A button of the popup shown clicked, waiting for its command to end.</summary>
     public static Task PressAsync(RunningApp app, string text) => app.OnMainThread(() =>
     {
         var button = app.Get<ObservableMapPopupService>().MapPopup.GetVisualTreeDescendants().OfType<Button>().Single(b => b.Text == text);
-        return button.Command is CommunityToolkit.Mvvm.Input.IAsyncRelayCommand command ? command.ExecuteAsync(null) : Task.Run(() => button.Command.Execute(null));
+        button.SendClicked();
+        return (button.Command as CommunityToolkit.Mvvm.Input.IAsyncRelayCommand)?.ExecutionTask ?? Task.CompletedTask;
     });
 
     /// <summary>
@@ -181,9 +190,17 @@ internal static class MapPageDriver
         await PressAsync(app, "Save");
         var edited = Assert.Single(await stored(), e => e.Guid == saved.Guid);
 
+        // Synchronised, then deleted: the deletion reaches the cloud with the next synchronisation
+        // and the entry does not come back.
+        var sync = app.Get<SyncService>();
+        sync.ForceExecute(CancellationToken.None);
         await OpenFromListAsync();
         await PressAsync(app, "Delete");
         Assert.DoesNotContain(await stored(), e => e.Guid == saved.Guid);
+        sync.ForceExecute(CancellationToken.None);
+        Assert.DoesNotContain(await stored(), e => e.Guid == saved.Guid);
+        using (var cloud = CloudDb.Factory.CreateDbContext())
+            Assert.True(((IUserLoggable)cloud.Set<T>().Single(e => e.Guid == saved.Guid)).Deleted);
         return (saved, edited);
     }
 

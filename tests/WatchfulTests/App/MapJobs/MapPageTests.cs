@@ -24,31 +24,37 @@ public class MapPageTests(RunningApp app)
         var map = app.Get<MapViewModel>();
         var (trips, statuses) = (app.Get<LocalTripRepository>(), app.Get<LocalVesselStatusRepository>());
         VesselStatus? Latest() => trips.TryFindLatestTrip(1, projectId, CoreApp.Mmsi, out var trip) && statuses.TryFindLatestVesselStatus(1, projectId, CoreApp.Mmsi, trip!.Guid, out var status) ? status : null;
+        // The trip bar's controls: the trip button, the status picker, Save and Reset.
+        var controls = app.OnMainThread(() => ((Grid)MapPageDriver.Page(app).GetVisualTreeDescendants().OfType<Button>().Single(b => b.Text == "Start Trip").Parent).Children.Cast<View>().ToArray());
+        var (tripButton, status, save, reset) = ((Button)controls[0], (Picker)controls[1], (Button)controls[2], (Button)controls[3]);
+        void Click(Button button) => app.OnMainThread(() => { button.SendClicked(); return true; });
 
-        app.OnMainThread(() => { map.ToggleTripStateCommand.Execute(null); return true; });
-        Assert.True(await RunningApp.Eventually(() => map.TripText == "End Trip" && map.AbleToChangeVesselStatus));
+        Click(tripButton);
+        Assert.True(await RunningApp.Eventually(() => tripButton.Text == "End Trip" && status.IsEnabled));
         Assert.Equal(VesselStatusType.Loading, Latest()!.VesselStatusType);
 
         // A changed status is offered for saving; Reset takes it back, Save keeps it.
-        app.OnMainThread(() => map.VesselStatusType = VesselStatusType.Transit);
-        Assert.True(map.AbleToSaveState);
-        app.OnMainThread(() => { map.ResetVesselStatusCommand.Execute(null); return true; });
-        Assert.Equal((VesselStatusType.Loading, false), (map.VesselStatusType, map.AbleToSaveState));
-        app.OnMainThread(() => map.VesselStatusType = VesselStatusType.Operation);
-        await app.OnMainThread(() => map.SaveVesselStatusCommand.ExecuteAsync(null));
-        Assert.Equal((VesselStatusType.Operation, false), (Latest()!.VesselStatusType, map.AbleToSaveState));
+        app.OnMainThread(() => status.SelectedIndex = (int)VesselStatusType.Transit);
+        Assert.True(await RunningApp.Eventually(() => save.IsVisible));
+        Click(reset);
+        Assert.True(await RunningApp.Eventually(() => (map.VesselStatusType, save.IsVisible) == (VesselStatusType.Loading, false)));
+        app.OnMainThread(() => status.SelectedIndex = (int)VesselStatusType.Operation);
+        Click(save);
+        Assert.True(await RunningApp.Eventually(() => Latest()!.VesselStatusType == VesselStatusType.Operation && !save.IsVisible));
 
-        // Signed out and in again, the trip and its status are picked up from the local database.
+        // Signed out and in again, the trip and its status are picked up from the local database,
+        // and the own vessel keeps its one stored row.
         var login = app.Get<LoginViewModel>();
         await app.OnMainThread(() => login.LogoutCommand.ExecuteAsync(null));
-        Assert.True(await RunningApp.Eventually(() => map.TripText == "Start Trip"));
+        Assert.True(await RunningApp.Eventually(() => tripButton.Text == "Start Trip"));
         app.OnMainThread(() => (login.Username, login.Password, login.Mmsi) = (CoreApp.Username, CoreApp.Password, CoreApp.Mmsi.ToString()));
         await app.OnMainThread(() => login.LoginCommand.ExecuteAsync(null));
-        Assert.True(await RunningApp.Eventually(() => map.TripText == "End Trip" && map.VesselStatusType == VesselStatusType.Operation));
+        Assert.True(await RunningApp.Eventually(() => tripButton.Text == "End Trip" && status.SelectedIndex == (int)VesselStatusType.Operation));
+        Assert.Equal(1, MapPageDriver.StoredRows(app, CoreApp.Mmsi));
 
         // Ending the trip closes it.
-        app.OnMainThread(() => { map.ToggleTripStateCommand.Execute(null); return true; });
-        Assert.True(await RunningApp.Eventually(() => map.TripText == "Start Trip" && Latest() is null));
+        Click(tripButton);
+        Assert.True(await RunningApp.Eventually(() => tripButton.Text == "Start Trip" && Latest() is null));
     }
 
     [Fact]
@@ -78,6 +84,10 @@ public class MapPageTests(RunningApp app)
     [Fact]
     public async Task TheLayerListSwitchesALayerAndItsOpacityAndTheCursorReadOutsFollowTheMouse()
     {
+        // Each layer is listed once, under its own name.
+        var names = app.OnMainThread(() => MapPageDriver.Page(app).GetVisualTreeDescendants().OfType<LayerListItem>().Select(i => i.Layer.Name).ToList());
+        Assert.Equal(names.Distinct(), names);
+        Assert.Contains("Communications", names);
         var layer = MapPageDriver.Map(app).Map.Layers.Single(l => l.Name == "Survey Lines");
         var item = app.OnMainThread(() => MapPageDriver.Page(app).GetVisualTreeDescendants().OfType<LayerListItem>().Single(i => i.Layer == layer));
         var (box, slider) = app.OnMainThread(() => (item.GetVisualTreeDescendants().OfType<CheckBox>().Single(), item.GetVisualTreeDescendants().OfType<Slider>().Single()));

@@ -27,6 +27,8 @@ public class VesselJobsTests(RunningApp app)
             return StaticState.Vessels.TryGetValue(target.MMSI, out var v) && v.Name == "INSPECTED" && v.VesselCPA.Valid;
         }));
         var vessel = StaticState.Vessels[target.MMSI];
+        // Its repeated reports keep one stored row.
+        Assert.Equal(1, MapPageDriver.StoredRows(app, target.MMSI));
 
         // Clicked once the map's vessel layer has fetched it.
         var service = app.Get<ObservableMapPopupService>();
@@ -84,5 +86,9 @@ public class VesselJobsTests(RunningApp app)
         Assert.Equal(("RIB ALPHA", 235010009u, TargetMethod.Visual, ThreatRating.High, TypeOfVessel.Pleasure), (saved.Name, saved.MMSI, saved.TargetMethod, saved.ThreatRating, saved.TypeOfVessel));
         Assert.Equal((45.0, 3.5, 50.6, -1.3, new TimeOnly(10, 15)), (saved.TargetCourseOverGround, saved.TargetSpeedOverGround, saved.OwnLatitude, saved.OwnLongitude, TimeOnly.FromDateTime(saved.DateTime.ToLocalTime())));
         Assert.Equal((ThreatRating.Low, "RIB ALPHA"), (edited.ThreatRating, edited.Name));
+
+        // After a delete the popup shows again.
+        MapPageDriver.ContextMenu(app, 50.63, -1.33, "Log Vessel");
+        await MapPageDriver.PopupAsync<SelectedLoggedVesselViewModel>(app, "EditPopup");
     }
 }

@@ -95,13 +95,8 @@ namespace WatchfulAppMaui.CustomContentView.MapPopups.LoggedVessel
                 new Microsoft.Maui.Controls.Button
                 {
                     Text = "Delete"
-                }.Invoke(a =>
-                {
-                    // IsVisible here belongs to the popup, not the button, so a click on Delete
-                    // hides the whole popup. The button's own visibility is bound to
-                    // IsDeleteButtonVisible just below.
-                    a.Clicked += (s, e) => { IsVisible = false; };
-                })
+                }
+                // The delete command closes the popup once the user confirms.
                 .Bind(IsVisibleProperty, nameof(viewModel.IsDeleteButtonVisible))
                 .BindCommand(nameof(viewModel.DeleteCommand));
             

@@ -98,15 +98,14 @@ public class WeatherEventEditPopup : MapPopup
         var label = new Label { Style = smBoldLabelStyle }
         .Text("Wind Strength:");
 
-        // SelectedIndex is bound one way from BindableValue, so that value is a position in
-        // ItemsSource. The order of the description list must match what BindableValue holds, and
-        // the user's pick is not written back through this binding.
+        // SelectedIndex is bound two ways to BindableValue, so that value is a position in
+        // ItemsSource. The order of the description list must match what BindableValue holds.
         var picker = new InvalidOptionPicker<WindStrength>("Please select a Value")
         {
             Style = smPickerStyle,
             ItemsSource = WindStrengthExtensions.GetDescriptionList(),
         }.Behaviors(CreateListOfPickerBehaviors($"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedWindStrength)}.{isValidString}"))
-        .Bind(Picker.SelectedIndexProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedWindStrength)}.{bindableValue}", mode: BindingMode.OneWay);
+        .Bind(Picker.SelectedIndexProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedWindStrength)}.{bindableValue}", mode: BindingMode.TwoWay);
 
         // Visible only while IsValid is false, and shows the first entry of Errors.
         var errorSection = new Label { Style = smErrorLabelStyle }
@@ -128,7 +127,7 @@ public class WeatherEventEditPopup : MapPopup
             Style = smPickerStyle,
             ItemsSource = CardinalDirectionExtensions.GetDescriptionList(new List<CardinalDirection> { CardinalDirection.None }),
         }.Behaviors(CreateListOfPickerBehaviors($"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedWindDirection)}.{isValidString}"))
-        .Bind(Picker.SelectedIndexProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedWindDirection)}.{bindableValue}", mode: BindingMode.OneWay);
+        .Bind(Picker.SelectedIndexProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedWindDirection)}.{bindableValue}", mode: BindingMode.TwoWay);
 
         var errorSection = new Label { Style = smErrorLabelStyle }
             .Bind(VisualElement.IsVisibleProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedWindDirection)}.{isValidString}", converter: inverseBoolConverter)
@@ -147,7 +146,7 @@ public class WeatherEventEditPopup : MapPopup
             Style = smPickerStyle,
             ItemsSource = SeaStateExtensions.GetDescriptionList(),
         }.Behaviors(CreateListOfPickerBehaviors($"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedSeaState)}.{isValidString}"))
-        .Bind(Picker.SelectedIndexProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedSeaState)}.{bindableValue}", mode: BindingMode.OneWay);
+        .Bind(Picker.SelectedIndexProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedSeaState)}.{bindableValue}", mode: BindingMode.TwoWay);
 
         var errorSection = new Label { Style = smErrorLabelStyle }
             .Bind(VisualElement.IsVisibleProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedSeaState)}.{isValidString}", converter: inverseBoolConverter)
@@ -166,7 +165,7 @@ public class WeatherEventEditPopup : MapPopup
             Style = smPickerStyle,
             ItemsSource = SeaSwellExtensions.GetDescriptionList(),
         }.Behaviors(CreateListOfPickerBehaviors($"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedSeaSwell)}.{isValidString}"))
-        .Bind(Picker.SelectedIndexProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedSeaSwell)}.{bindableValue}", mode: BindingMode.OneWay);
+        .Bind(Picker.SelectedIndexProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedSeaSwell)}.{bindableValue}", mode: BindingMode.TwoWay);
 
         var errorSection = new Label { Style = smErrorLabelStyle }
             .Bind(VisualElement.IsVisibleProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedSeaSwell)}.{isValidString}", converter: inverseBoolConverter)
@@ -185,7 +184,7 @@ public class WeatherEventEditPopup : MapPopup
             Style = smPickerStyle,
             ItemsSource = SeaVisibilityExtensions.GetDescriptionList(),
         }.Behaviors(CreateListOfPickerBehaviors($"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedSeaVisibility)}.{isValidString}"))
-        .Bind(Picker.SelectedIndexProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedSeaVisibility)}.{bindableValue}", mode: BindingMode.OneWay);
+        .Bind(Picker.SelectedIndexProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedSeaVisibility)}.{bindableValue}", mode: BindingMode.TwoWay);
 
         var errorSection = new Label { Style = smErrorLabelStyle }
             .Bind(VisualElement.IsVisibleProperty, $"{nameof(ViewModels.SelectedWeatherEventViewModel.SelectedSeaVisibility)}.{isValidString}", converter: inverseBoolConverter)
