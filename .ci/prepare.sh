@@ -1,9 +1,10 @@
 # Prepares what the tests and the app need on this machine; sourced by .ci/run and start.sh.
 # Installs only what is missing and starts only what is not running, so it is safe to rerun.
 # Debian's packages: PostgreSQL 15 with PostGIS for the cloud database, the DejaVu fonts the PDF
-# reports' stand-in (stubs/iText) draws with, and socat for the serial device stand-in.
+# reports' stand-in (stubs/iText) draws with, socat for the serial device stand-in, and GPSBabel
+# that reads the Lowrance USR export back.
 if [ "$(id -u)" -eq 0 ]; then SUDO=""; AS_POSTGRES="runuser -u postgres --"; else SUDO=sudo; AS_POSTGRES="sudo -u postgres"; fi
-missing=$(for package in postgresql postgresql-15-postgis-3 fonts-dejavu-core socat; do dpkg -s "$package" >/dev/null 2>&1 || echo "$package"; done)
+missing=$(for package in postgresql postgresql-15-postgis-3 fonts-dejavu-core socat gpsbabel; do dpkg -s "$package" >/dev/null 2>&1 || echo "$package"; done)
 if [ -n "$missing" ]; then
   $SUDO apt-get update -qq
   DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y -qq $missing >/dev/null

@@ -21,11 +21,16 @@ public static class USR
         using (var writer = new BinaryWriter(ms, Encoding.UTF8, true))
         {
             writer.Write((short)2);
+            writer.Write((short)1); // data-stream version: altitude in feet
 
             var points = project.ProjectPoints.Where(p => p.Geometry != null).ToList();
             writer.Write((short)points.Count);
+            short number = 0;
             foreach (var point in points)
+            {
+                writer.Write(number++);
                 Waypoint(writer, point.Geometry.Coordinate, point.Name);
+            }
 
             var routes = project.SurveyLines.Where(l => l.Geometry != null).Select(l => (l.Name, (Geometry)l.Geometry))
                 .Concat(project.GuardAreas.Where(a => a.Geometry != null).Select(a => (a.Name, (Geometry)a.Geometry))).ToList();
@@ -33,8 +38,8 @@ public static class USR
             foreach (var (name, geometry) in routes)
             {
                 Name(writer, name);
-                writer.Write((byte)0);
                 writer.Write((short)geometry.NumPoints);
+                writer.Write((byte)0); // not reversed
                 int leg = 1;
                 foreach (var coordinate in geometry.Coordinates)
                     Waypoint(writer, coordinate, $"{name}{leg++}");
@@ -50,8 +55,13 @@ public static class USR
                 Name(writer, area.Name);
                 writer.Write((byte)1); // visible
                 writer.Write((short)area.Geometry.NumPoints);
+                writer.Write((short)area.Geometry.NumPoints); // maximum trail size
+                writer.Write((short)area.Geometry.NumPoints); // one section
                 foreach (var coordinate in area.Geometry.Coordinates)
+                {
                     Position(writer, coordinate);
+                    writer.Write((byte)1); // continuous
+                }
             }
         }
         ms.Position = 0;
@@ -61,9 +71,11 @@ public static class USR
     private static void Waypoint(BinaryWriter writer, Coordinate coordinate, string name)
     {
         Position(writer, coordinate);
+        writer.Write(0); // altitude
         Name(writer, name);
+        writer.Write(0); // no comment
         writer.Write((int)(DateTime.UtcNow - Epoch).TotalSeconds);
-        writer.Write(0); // symbol
+        writer.Write(10001); // symbol (a reader takes 0 as an extra field)
         writer.Write((short)0); // type
     }
 
@@ -76,7 +88,7 @@ public static class USR
     private static void Name(BinaryWriter writer, string name)
     {
         byte[] bytes = Encoding.UTF8.GetBytes(Geographic.OfMaxBytes(name ?? "", 13));
-        writer.Write((byte)bytes.Length);
+        writer.Write(bytes.Length);
         writer.Write(bytes);
     }
 }

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Globalization;
 using System.IO.Compression;
 using System.Text;
@@ -171,15 +172,23 @@ public class PlotterExportTests
     [Fact]
     public void LowranceUsrHoldsPositionsInLowranceMercator()
     {
-        using var usr = USR.CreateUSR(project)!;
-        var reader = new BinaryReader(usr);
+        // GPSBabel reads the file back: every waypoint, route leg and trail point within a metre.
+        var file = Path.GetTempFileName();
+        using (var usr = USR.CreateUSR(project)!)
+            File.WriteAllBytes(file, usr.ToArray());
+        using var gpsbabel = Process.Start(new ProcessStartInfo("gpsbabel", $"-i lowranceusr -f {file} -o gpx -F -") { RedirectStandardOutput = true })!;
+        var gpx = XDocument.Parse(gpsbabel.StandardOutput.ReadToEnd());
+        File.Delete(file);
 
-        Assert.Equal(2, reader.ReadInt16());
-        Assert.Equal(1, reader.ReadInt16());
-        double northing = reader.ReadInt32(), easting = reader.ReadInt32();
-        Assert.Equal("BuoyA", reader.ReadString());
-        Assert.Equal(51.25, (2 * Math.Atan(Math.Exp(northing / 6356752.3142)) - Math.PI / 2) * 180 / Math.PI, 1e-5);
-        Assert.Equal(1.5, easting / 6356752.3142 * 180 / Math.PI, 1e-5);
+        var read = gpx.Descendants().Where(e => e.Name.LocalName is "wpt" or "rtept" or "trkpt").Select(e => (lat: (double)e.Attribute("lat")!, lon: (double)e.Attribute("lon")!)).ToList();
+        var put = project.ProjectPoints.SelectMany(p => p.Geometry.Coordinates).Concat(project.SurveyLines.SelectMany(l => l.Geometry.Coordinates))
+            .Concat(project.GuardAreas.SelectMany(a => a.Geometry.Coordinates)).Concat(project.BoundaryAreas.SelectMany(a => a.Geometry.Coordinates)).ToList();
+        Assert.Equal(put.Count, read.Count);
+        foreach (var (coordinate, (lat, lon)) in put.Zip(read))
+        {
+            Assert.Equal(coordinate.Y, lat, 1e-5); // 1e-5 degrees: about a metre
+            Assert.Equal(coordinate.X, lon, 1e-5);
+        }
     }
 
     [Fact]
