@@ -2,7 +2,8 @@
 // cannot build here: it does the head's part and no more. It gives the app a UI thread dispatcher,
 // calls MauiProgram.CreateMauiApp(), creates the App's window, raises what the platform raises at
 // start (the window created and activated, App.OnStart, the first tab's page appearing and
-// loaded), answers its dialogs, prints the app's log lines, and runs until it is stopped (Ctrl+C or SIGTERM).
+// loaded), answers its dialogs, supplies its file picker, browser and clipboard, prints the app's
+// log lines, and runs until it is stopped (Ctrl+C or SIGTERM).
 using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
@@ -33,12 +34,15 @@ namespace WatchfulHost
         public required Page FirstPage { get; init; }
         public required HostDispatcher Dispatcher { get; init; }
         public required HostDialogs Dialogs { get; init; }
+        public required HostEssentials Essentials { get; init; }
 
         public static HostedApp Start(Action<string>? logLine = null)
         {
             logLine ??= Console.WriteLine;
             var dispatcher = new HostDispatcher();
             DispatcherProvider.SetCurrent(dispatcher);
+            var essentials = new HostEssentials(logLine);
+            essentials.SetAsDefaults();
 
             return dispatcher.Invoke(() =>
             {
@@ -71,7 +75,7 @@ namespace WatchfulHost
                 if (!page.IsLoaded)
                     Invoke(page, "SendLoaded");
 
-                return new HostedApp { MauiApp = mauiApp, Application = application, Window = window, FirstPage = page, Dispatcher = dispatcher, Dialogs = dialogs };
+                return new HostedApp { MauiApp = mauiApp, Application = application, Window = window, FirstPage = page, Dispatcher = dispatcher, Dialogs = dialogs, Essentials = essentials };
             });
         }
 

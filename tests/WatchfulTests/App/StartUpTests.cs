@@ -57,6 +57,12 @@ public class StartUpTests(RunningApp app)
         var label = (Label)((Grid)logPage.Content).Children[0];
         Assert.True(await RunningApp.Eventually(() => label.Text?.Contains("This is a log line on CRITICAL level") == true));
         Assert.Contains(app.LogLines, l => l.Contains("CRITICAL level"));
+        app.OnMainThread(() =>
+        {
+            ((Button)((HorizontalStackLayout)((Grid)logPage.Content).Children[1]).Children[1]).SendClicked();
+            return true;
+        });
+        Assert.True(await RunningApp.Eventually(() => app.Host.Essentials.GetTextAsync().Result == label.Text));
 
         var logs = PathUtilities.GetApplicationDataLogsFolder();
         Assert.Contains("CRITICAL level", File.ReadAllText(Directory.GetFiles(logs, "*_logs.txt").Single()));

@@ -67,7 +67,7 @@ public class OfflineChartTests
     }
 
     /// <summary>An .mbtiles file holding one red 256 by 256 PNG tile at zoom 0.</summary>
-    private static string MakeMbtiles(DirectoryInfo folder, string name)
+    internal static string MakeMbtiles(DirectoryInfo folder, string name)
     {
         using var bitmap = new SKBitmap(256, 256);
         bitmap.Erase(SKColors.Red);

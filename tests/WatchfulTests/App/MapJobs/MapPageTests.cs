@@ -12,7 +12,7 @@ using WatchfulTests.CoreSync;
 
 namespace WatchfulTests.App.MapJobs;
 
-/// <summary>Jobs 16, 17 and 20: trip and vessel status, tracking the own vessel, the layer list and the cursor read-outs.</summary>
+/// <summary>Jobs 16, 17, 19 and 20: trip and vessel status, tracking the own vessel, an offline chart, the layer list and the cursor read-outs.</summary>
 [Collection(nameof(AppCollection))]
 public class MapPageTests(RunningApp app)
 {
@@ -73,6 +73,23 @@ public class MapPageTests(RunningApp app)
         await MapPageDriver.OwnVesselAtAsync(app, 50.6, -1.3);
         await Task.Delay(1000);
         Assert.True(CentredOn(50.65, -1.25));
+    }
+
+    [Fact]
+    public async Task AChartPickedWithLoadTilefileIsShownUntilTheMapSwitchesBackOnline()
+    {
+        var chart = Maps.OfflineChartTests.MakeMbtiles(Directory.CreateTempSubdirectory(), "chart");
+        var charted = () => MapPageDriver.Map(app).Map.Layers.Any(l => l.Name == "Tile - chart");
+        var buttons = app.OnMainThread(() => MapPageDriver.Page(app).GetVisualTreeDescendants().OfType<Button>().ToList());
+        Environment.SetEnvironmentVariable("WATCHFUL_FILEPICKER_FILE", chart);
+        try { app.OnMainThread(() => { buttons.Single(b => b.Text == "Load Tilefile").SendClicked(); return true; }); }
+        finally { Environment.SetEnvironmentVariable("WATCHFUL_FILEPICKER_FILE", null); }
+        var online = buttons.Single(b => b.Text == "Switch to Online Map");
+        Assert.True(await RunningApp.Eventually(() => charted() && online.IsVisible && online.IsEnabled));
+
+        // Switching back online, accepted in the host's dialog, deletes the chart.
+        app.OnMainThread(() => { online.SendClicked(); return true; });
+        Assert.True(await RunningApp.Eventually(() => !charted() && !online.IsVisible));
     }
 
     [Fact]

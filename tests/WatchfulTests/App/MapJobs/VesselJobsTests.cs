@@ -41,6 +41,8 @@ public class VesselJobsTests(RunningApp app)
         Assert.Equal((vessel.VesselCPA.DCPAToString(), vessel.ActiveAreaDistanceBearing.DistanceToString(), vessel.ActiveAreaDistanceBearing.BearingToString()),
             (popup.Cpa, popup.DistanceToActiveArea, popup.BearingToActiveArea));
         Assert.NotEqual("", popup.Cpa);
+        await MapPageDriver.PressAsync(app, "     Open in\nMarine Traffic");
+        Assert.Contains($"[BROWSER] https://www.marinetraffic.com/en/ais/details/ships/{target.MMSI}", app.LogLines);
 
         await MapPageDriver.PressAsync(app, "Log Vessel");
         var form = await MapPageDriver.PopupAsync<SelectedLoggedVesselViewModel>(app, "EditPopup");
