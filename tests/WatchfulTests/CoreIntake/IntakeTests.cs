@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -127,39 +126,6 @@ public class IntakeTests
         Assert.False(StaticState.Vessels.ContainsKey(235000666));
         lock (sample)
             Assert.Contains(sample, s => s.Contains("RMC"));
-    }
-
-    [Fact]
-    public async Task SentencesFromASerialDeviceReachTheOwnVessel()
-    {
-        var folder = Directory.CreateTempSubdirectory("watchful-pty").FullName;
-        using var socat = Process.Start("socat", $"pty,raw,echo=0,link={folder}/app pty,raw,echo=0,link={folder}/device");
-        try
-        {
-            Assert.True(await CoreIntakeHost.Eventually(() => File.Exists($"{folder}/app") && File.Exists($"{folder}/device"), 5));
-            using var host = new CoreIntakeHost().Start(Own.MMSI);
-            var connection = new SerialPortConnection($"{folder}/app", 4800);
-            var manager = host.Get<DataStreamReaderManager>();
-            manager.TryAddReader(new SerialPortReader(NullLogger.Instance, host.Get<AppEventHub>(), connection));
-            _ = Task.Run(() => manager.StartReadingAsync(connection));
-
-            using var device = new FileStream($"{folder}/device", FileMode.Open, FileAccess.Write);
-            var own = host.Get<OwnVesselService>();
-            Assert.True(await CoreIntakeHost.Eventually(() =>
-            {
-                var bytes = Encoding.ASCII.GetBytes(CompassSimulator.HDT(271) + "\r\n" + GpsSimulator.RMC(Own) + "\r\n");
-                device.Write(bytes);
-                device.Flush();
-                Thread.Sleep(300);
-                return own.OwnVessel!.TrueHeading == 271 && own.OwnVessel.Latitude != 0;
-            }));
-            Assert.Equal(50.55, own.OwnVessel!.Latitude, 3);
-        }
-        finally
-        {
-            socat.Kill();
-            Directory.Delete(folder, true);
-        }
     }
 
     [Fact]

@@ -169,6 +169,10 @@ internal static class MapPageDriver
     public static async Task<(T Saved, T Edited)> LogEditDeleteAsync<TForm, T>(RunningApp app, string menuItem, double latitude, double longitude,
         Action<TForm> fill, Action<TForm> edit, Func<Task<List<T>>> stored, bool atOwnVessel = false) where T : BaseModel, IMapEntity
     {
+        // A synchronisation round writes back what it read: the cycle starts over (20 s to its
+        // next round), so that no round of its own runs while the entry is edited and deleted.
+        var sync = app.Get<SyncService>();
+        Assert.True(await sync.ResumeSyncService("TripSyncService"));
         await CloseAsync(app);
         ContextMenu(app, latitude, longitude, menuItem, atOwnVessel);
         var form = await PopupAsync<TForm>(app, "EditPopup");
@@ -192,7 +196,6 @@ internal static class MapPageDriver
 
         // Synchronised, then deleted: the deletion reaches the cloud with the next synchronisation
         // and the entry does not come back.
-        var sync = app.Get<SyncService>();
         sync.ForceExecute(CancellationToken.None);
         await OpenFromListAsync();
         await PressAsync(app, "Delete");

@@ -1,4 +1,7 @@
 using WatchfulAppMaui.ViewModels;
+using WatchfulCore.Cloud;
+using WatchfulCore.Services;
+using WatchfulCore.Users;
 using WatchfulModels;
 using WatchfulTests.CoreSync;
 
@@ -16,6 +19,11 @@ public class SignInJobTests(RunningApp app)
         Assert.Contains("Logging out:: Logged out successfully.", await app.Tap(() => login.LogoutCommand.ExecuteAsync(null)));
         Assert.Null(userState.User);
         Assert.True(await RunningApp.Eventually(() => !login.IsLoggedIn));
+        // Signed out, the own vessel and the sync are stopped, and a new start signs nobody in.
+        Assert.Null(app.Get<OwnVesselService>().OwnVessel);
+        Assert.False(await app.Get<SyncService>().PauseSyncService("TripSyncService"));
+        await app.Get<UsersController>().Start();
+        Assert.Null(userState.User);
 
         app.Set(() => (login.Username, login.Password, login.Mmsi) = (CoreApp.Username, CoreApp.Password, "2571234S0"));
         Assert.Equal(new[] { "Error: Please enter a valid MMSI" }, await app.Tap(() => login.LoginCommand.ExecuteAsync(null)));
