@@ -49,18 +49,16 @@ public class StartUpTests(RunningApp app)
     public async Task TheLogPageShowsTheNewestLinesAndCrashesAreLogged()
     {
         var logPage = app.Get<LogPage>();
-        app.OnMainThread(() =>
+        app.Set(() =>
         {
             ((Button)((HorizontalStackLayout)((Grid)logPage.Content).Children[1]).Children[0]).SendClicked();
-            return true;
         });
         var label = (Label)((Grid)logPage.Content).Children[0];
         Assert.True(await RunningApp.Eventually(() => label.Text?.Contains("This is a log line on CRITICAL level") == true));
         Assert.Contains(app.LogLines, l => l.Contains("CRITICAL level"));
-        app.OnMainThread(() =>
+        app.Set(() =>
         {
             ((Button)((HorizontalStackLayout)((Grid)logPage.Content).Children[1]).Children[1]).SendClicked();
-            return true;
         });
         Assert.True(await RunningApp.Eventually(() => app.Host.Essentials.GetTextAsync().Result == label.Text));
 

@@ -39,15 +39,15 @@ public class EntryListTests(RunningApp app)
             return map.Layers.FindLayer("Fishing Gear").Single().GetFeatures(map.Navigator.Viewport.ToExtent(), map.Navigator.Viewport.Resolution)
                 .OfType<FishingGearFeature>().Any(f => ((FishingGear)f.Entity).Guid == gear.Guid);
         });
-        app.OnMainThread(() => { list.RefreshCommand.Execute(null); return true; });
+        app.Set(() => list.RefreshCommand.Execute(null));
         Assert.True(await RunningApp.Eventually(() => At(gear) >= 0 && At(weather) >= 0 && GearOnMap()));
         Assert.Equal(-1, At(older));
 
         // Newest first; the headers sort by date and by description.
         Assert.True(At(weather) < At(gear));
-        app.OnMainThread(() => { list.ToggleDatetimeOrderCommand.Execute(null); return true; });
+        app.Set(() => list.ToggleDatetimeOrderCommand.Execute(null));
         Assert.True(At(weather) > At(gear));
-        app.OnMainThread(() => { list.ToggleDescriptionOrderCommand.Execute(null); return true; });
+        app.Set(() => list.ToggleDescriptionOrderCommand.Execute(null));
         var descriptions = app.OnMainThread(() => list.MapEntitiesList.Select(e => e.MapListDescription).ToList());
         Assert.Equal(descriptions.Order(StringComparer.CurrentCulture), descriptions);
 

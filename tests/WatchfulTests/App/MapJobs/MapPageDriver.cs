@@ -105,13 +105,12 @@ internal static class MapPageDriver
     public static void Click(RunningApp app, ButtonsMask button, double latitude, double longitude)
     {
         var control = Map(app);
-        app.OnMainThread(() =>
+        app.Set(() =>
         {
             var point = ScreenPoint(control, latitude, longitude);
             var tap = control.GestureRecognizers.OfType<TapGestureRecognizer>().Single(g => g.Buttons == button);
             typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic)!
                 .Invoke(tap, new object?[] { control, (Func<Microsoft.Maui.IElement?, Point?>)(_ => point) });
-            return true;
         });
     }
 
@@ -119,21 +118,19 @@ internal static class MapPageDriver
     public static void ContextMenu(RunningApp app, double latitude, double longitude, string item, bool atOwnVessel = false)
     {
         Click(app, ButtonsMask.Secondary, latitude, longitude);
-        app.OnMainThread(() =>
+        app.Set(() =>
         {
             var menu = (MenuFlyout)FlyoutBase.GetContextFlyout(Map(app));
             IEnumerable<IMenuElement> items = atOwnVessel ? menu.OfType<MenuFlyoutSubItem>().Single() : menu;
             items.OfType<MenuFlyoutItem>().Single(i => i.Text == item).Command.Execute(null);
-            return true;
         });
     }
 
     /// <summary>The row of the entry list that holds the entity chosen, as a user clicks it.</summary>
-    public static void ChooseInList(RunningApp app, Func<IMapEntity, bool> entry) => app.OnMainThread(() =>
+    public static void ChooseInList(RunningApp app, Func<IMapEntity, bool> entry) => app.Set(() =>
     {
         var list = Page(app).GetVisualTreeDescendants().OfType<CollectionView>().Single(c => c.ItemsSource is IEnumerable<IMapEntity>);
         list.SelectedItem = ((IEnumerable<IMapEntity>)list.ItemsSource).Single(entry);
-        return true;
     });
 
     /// <summary>Waits for a popup whose type name ends so ("EditPopup", "ViewPopup") and hands its view model.</summary>
@@ -176,7 +173,7 @@ internal static class MapPageDriver
         await CloseAsync(app);
         ContextMenu(app, latitude, longitude, menuItem, atOwnVessel);
         var form = await PopupAsync<TForm>(app, "EditPopup");
-        app.OnMainThread(() => { fill(form); return true; });
+        app.Set(() => fill(form));
         await PressAsync(app, "Save");
         var saved = Assert.Single(await stored(), e => Math.Abs(e.Latitude - latitude) < 1e-6 && Math.Abs(e.Longitude - longitude) < 1e-6);
 
@@ -190,7 +187,7 @@ internal static class MapPageDriver
             await PopupAsync<TForm>(app, "EditPopup");
         }
         await OpenFromListAsync();
-        app.OnMainThread(() => { edit(form); return true; });
+        app.Set(() => edit(form));
         await PressAsync(app, "Save");
         var edited = Assert.Single(await stored(), e => e.Guid == saved.Guid);
 
@@ -232,12 +229,11 @@ internal static class MapPageDriver
     public static void Hover(RunningApp app, double latitude, double longitude)
     {
         var control = Map(app);
-        app.OnMainThread(() =>
+        app.Set(() =>
         {
             var point = ScreenPoint(control, latitude, longitude);
             typeof(PointerGestureRecognizer).GetMethod("SendPointerMoved", BindingFlags.Instance | BindingFlags.NonPublic)!
                 .Invoke(control.GestureRecognizers.OfType<PointerGestureRecognizer>().Single(), new object?[] { control, (Func<IElement?, Point?>)(_ => point), null, ButtonsMask.Primary });
-            return true;
         });
     }
 }

@@ -27,7 +27,7 @@ public class MapPageTests(RunningApp app)
         // The trip bar's controls: the trip button, the status picker, Save and Reset.
         var controls = app.OnMainThread(() => ((Grid)MapPageDriver.Page(app).GetVisualTreeDescendants().OfType<Button>().Single(b => b.Text == "Start Trip").Parent).Children.Cast<View>().ToArray());
         var (tripButton, status, save, reset) = ((Button)controls[0], (Picker)controls[1], (Button)controls[2], (Button)controls[3]);
-        void Click(Button button) => app.OnMainThread(() => { button.SendClicked(); return true; });
+        void Click(Button button) => app.Set(() => button.SendClicked());
 
         Click(tripButton);
         Assert.True(await RunningApp.Eventually(() => tripButton.Text == "End Trip" && status.IsEnabled));
@@ -69,12 +69,12 @@ public class MapPageTests(RunningApp app)
         }
         var track = app.OnMainThread(() => MapPageDriver.Page(app).GetVisualTreeDescendants().OfType<Button>().Single(b => b.Text == "Track Vessel"));
 
-        app.OnMainThread(() => { track.SendClicked(); return true; });
+        app.Set(() => track.SendClicked());
         Assert.True(await RunningApp.Eventually(() => track.Text == "Stop Tracking" && CentredOn(50.6, -1.3)));
         await MapPageDriver.OwnVesselAtAsync(app, 50.65, -1.25);
         Assert.True(await RunningApp.Eventually(() => CentredOn(50.65, -1.25)));
 
-        app.OnMainThread(() => { track.SendClicked(); return true; });
+        app.Set(() => track.SendClicked());
         Assert.True(await RunningApp.Eventually(() => track.Text == "Track Vessel"));
         // The button reads "Track Vessel" again only once the tracking loop has ended.
         await MapPageDriver.OwnVesselAtAsync(app, 50.6, -1.3);
@@ -88,13 +88,13 @@ public class MapPageTests(RunningApp app)
         var charted = () => MapPageDriver.Map(app).Map.Layers.Any(l => l.Name == "Tile - chart");
         var buttons = app.OnMainThread(() => MapPageDriver.Page(app).GetVisualTreeDescendants().OfType<Button>().ToList());
         Environment.SetEnvironmentVariable("WATCHFUL_FILEPICKER_FILE", chart);
-        try { app.OnMainThread(() => { buttons.Single(b => b.Text == "Load Tilefile").SendClicked(); return true; }); }
+        try { app.Set(() => buttons.Single(b => b.Text == "Load Tilefile").SendClicked()); }
         finally { Environment.SetEnvironmentVariable("WATCHFUL_FILEPICKER_FILE", null); }
         var online = buttons.Single(b => b.Text == "Switch to Online Map");
         Assert.True(await RunningApp.Eventually(() => charted() && online.IsVisible && online.IsEnabled));
 
         // Switching back online, accepted in the host's dialog, deletes the chart.
-        app.OnMainThread(() => { online.SendClicked(); return true; });
+        app.Set(() => online.SendClicked());
         Assert.True(await RunningApp.Eventually(() => !charted() && !online.IsVisible));
     }
 

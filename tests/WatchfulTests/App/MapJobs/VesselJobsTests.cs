@@ -49,7 +49,7 @@ public class VesselJobsTests(RunningApp app)
         await MapPageDriver.PressAsync(app, "Log Vessel");
         var form = await MapPageDriver.PopupAsync<SelectedLoggedVesselViewModel>(app, "EditPopup");
         Assert.Equal(("INSPECTED", TargetMethod.Ais), (form.VesselName.Value, form.SelectedTargetMethod.Value));
-        app.OnMainThread(() => { form.Description.Value = "Crossing ahead"; form.SelectedThreatRating.SetBindableValue(ThreatRating.Medium); form.SelectedTypeOfVessel.SetBindableValue(TypeOfVessel.Cargo); return true; });
+        app.Set(() => { form.Description.Value = "Crossing ahead"; form.SelectedThreatRating.SetBindableValue(ThreatRating.Medium); form.SelectedTypeOfVessel.SetBindableValue(TypeOfVessel.Cargo); });
         await MapPageDriver.PressAsync(app, "Save");
         var logged = Assert.Single(await app.Get<LocalLoggedVesselsRepository>().GetEntityListAsync(1, project.ProjectId!.Value), l => l.MMSI == target.MMSI);
         Assert.Equal((ThreatRating.Medium, TypeOfVessel.Cargo, TargetMethod.Ais, 225.0), (logged.ThreatRating, logged.TypeOfVessel, logged.TargetMethod, logged.TargetCourseOverGround));
@@ -65,7 +65,7 @@ public class VesselJobsTests(RunningApp app)
         MapPageDriver.ContextMenu(app, 50.62, -1.32, "Log Vessel");
         var form = await MapPageDriver.PopupAsync<SelectedLoggedVesselViewModel>(app, "EditPopup");
         var shown = app.Host.Dialogs.Shown.Count;
-        app.OnMainThread(() => { (form.VesselName.Value, form.Description.Value, form.TargetSpeedOverGround.Value) = ("", "Small boat", "120"); return true; });
+        app.Set(() => (form.VesselName.Value, form.Description.Value, form.TargetSpeedOverGround.Value) = ("", "Small boat", "120"));
         await MapPageDriver.PressAsync(app, "Save");
         Assert.True(await RunningApp.Eventually(() => app.Host.Dialogs.Shown.Skip(shown).Contains("Error: Unable to save. Please review the form.")));
         Assert.Equal(new[] { "Field is required.", "Field has a minimum length of 3." }, form.VesselName.Errors);

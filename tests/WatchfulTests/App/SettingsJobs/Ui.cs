@@ -1,4 +1,4 @@
-namespace WatchfulTests.App.SettingsJobs;
+namespace WatchfulTests.App;
 
 /// <summary>
 /// Runs a page's command on the app's main thread, as a tap does, and returns the dialogs it
