@@ -87,10 +87,12 @@ public class MapPageTests(RunningApp app)
         var chart = Maps.OfflineChartTests.MakeMbtiles(Directory.CreateTempSubdirectory(), "chart");
         var charted = () => MapPageDriver.Map(app).Map.Layers.Any(l => l.Name == "Tile - chart");
         var buttons = app.OnMainThread(() => MapPageDriver.Page(app).GetVisualTreeDescendants().OfType<Button>().ToList());
+        var online = buttons.Single(b => b.Text == "Switch to Online Map");
+        // On the app's fresh app-data folder nothing is imported yet, so the map starts online.
+        Assert.False(online.IsVisible);
         Environment.SetEnvironmentVariable("WATCHFUL_FILEPICKER_FILE", chart);
         try { app.Set(() => buttons.Single(b => b.Text == "Load Tilefile").SendClicked()); }
         finally { Environment.SetEnvironmentVariable("WATCHFUL_FILEPICKER_FILE", null); }
-        var online = buttons.Single(b => b.Text == "Switch to Online Map");
         Assert.True(await RunningApp.Eventually(() => charted() && online.IsVisible && online.IsEnabled));
 
         // Switching back online, accepted in the host's dialog, deletes the chart.
