@@ -69,13 +69,13 @@ public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRep
     {
         using (var dbContext = await dbContextFactory.CreateDbContextAsync())
         {
-            // Keeps only entries whose client and project both differ, so an entry of another
+            // Keeps only entries whose client and project both match, so an entry of another
             // client with the same project number is left out.
             IQueryable<T>? entityQuery = dbContext.Set<T>()
 
-            .Where(e => e.ClientId != clientId)
+            .Where(e => e.ClientId == clientId)
 
-            .Where(e => e.ProjectId != projectId);
+            .Where(e => e.ProjectId == projectId);
             return await GetEntityListAsync(entityQuery, getDeleted);
         }
     }
