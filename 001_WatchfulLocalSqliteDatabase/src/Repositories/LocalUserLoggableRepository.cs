@@ -51,9 +51,9 @@ namespace WatchfulLocalSqliteDatabase.Repositories
             }
             catch(Exception ex)
             {
-                // Failures go only to debug output. The caller gets no exception and cannot tell
-                // the save failed.
+                // Failures are written to debug output and then passed on to the caller.
                 Debug.WriteLine(ex);
+                throw;
             }
         }
 
