@@ -102,8 +102,8 @@ public class LocalUsersRepository
 	{
 		using var dbContext = await dbContextFactory.CreateDbContextAsync();
 
-		// Here users are matched by Guid, and the incoming user's own Id and CreatedDate are
-		// written as they are, not taken from the stored row.
+		// Here users are matched by Guid; the Id is taken from the stored row, and the incoming
+		// user's own CreatedDate is written as it is.
 		var storedUser = await dbContext.Users.AsNoTracking().Where(k => k.Guid == user.Guid).FirstOrDefaultAsync();
 
 		if (storedUser == null)
@@ -113,6 +113,7 @@ public class LocalUsersRepository
 		}
 		else
 		{
+			user.Id = storedUser.Id;
 			storedUser = user;
 			storedUser.ModifiedDate = DateTime.UtcNow;
 			storedUser.LastLogin = DateTime.UtcNow;
