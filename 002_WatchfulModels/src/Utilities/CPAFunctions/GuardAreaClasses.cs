@@ -140,7 +140,7 @@ public class GuardAreaCPAFunctions
         double p3 = pt * 60.0;
         GuardAreaCPA.Time = p3 < 0.0 ? TARGET_MOVING_AWAY : p3;
         // The distance is in nautical miles.
-        GuardAreaCPA.Distance = DistGreatCircle(guardAreaClosestPoint.X, guardAreaClosestPoint.Y, targetVessel.X, targetVessel.Y);
+        GuardAreaCPA.Distance = DistGreatCircle(guardAreaClosestPoint.Y, guardAreaClosestPoint.X, targetVessel.Y, targetVessel.X);
         GuardAreaCPA.X = targetVessel.X;
         GuardAreaCPA.Y = targetVessel.Y;
         GuardAreaCPA.GuardAreaCPAX = guardAreaClosestPoint.X;
