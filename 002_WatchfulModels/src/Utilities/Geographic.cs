@@ -161,6 +161,7 @@ namespace WatchfulModels.Utilities
             switch (measurementUnit)
             {
                 case MeasurementUnits.Cables:
+                    dist *= 5280 / 600.0;
                     break;
                 case MeasurementUnits.Meters:
                     dist *= 1609.344;
@@ -198,11 +199,11 @@ namespace WatchfulModels.Utilities
 
             // Adding up the code from "sunearthtools" the Bearing method is now:
             // We do not need to switch longitude to a LON < 0 is WEST because:
-            // In asin(expr), the input is negative if long1 > long2, and it is positive if long1 < long2 => which is what is needed in the Bearing() Fx (negative output if p2 is LEFT == WEST)
+            // In sin(expr), the input is negative if long1 > long2, and it is positive if long1 < long2 => which is what is needed in the Bearing() Fx (negative output if p2 is LEFT == WEST)
             // In cos(long1 - long2), the output is in all occasions positive
             // That's why we can solely use the Longitudes derived from GPSlongitude(valueFromthe NMEA string) and DO NOT need to derive h0d first
             // This is true, since we use the math.a* functions and not the math.atan...
-            var angle = RadiansToDegrees(Math.Atan2(Math.Asin(lon2 - lon1) * Math.Cos(lat2), (Math.Cos(lat1) * Math.Sin(lat2)) - (Math.Sin(lat1) * Math.Cos(lat2) * Math.Cos(lon2 - lon1))));
+            var angle = RadiansToDegrees(Math.Atan2(Math.Sin(lon2 - lon1) * Math.Cos(lat2), (Math.Cos(lat1) * Math.Sin(lat2)) - (Math.Sin(lat1) * Math.Cos(lat2) * Math.Cos(lon2 - lon1))));
 
             // Atan2 gives -180..180 degrees. Adding 360 maps the result to 0..360, so -90 becomes
             // 270.
