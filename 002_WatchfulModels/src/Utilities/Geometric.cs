@@ -18,7 +18,11 @@ namespace WatchfulModels.Utilities
 
             if (coordinatesCollection.Count > 2)
             {
-                polyCoordinates = new LinearRing(coordinatesCollection.Select(x => new Coordinate(x[1], x[0])).ToArray());
+                Coordinate[] ringCoordinates = coordinatesCollection.Select(x => new Coordinate(x[1], x[0])).ToArray();
+                if (ringCoordinates[0].Equals2D(ringCoordinates[ringCoordinates.Length - 1]))
+                {
+                    polyCoordinates = new LinearRing(ringCoordinates);
+                }
             }
 
             if (polyCoordinates.IsClosed)
