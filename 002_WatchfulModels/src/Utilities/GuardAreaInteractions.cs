@@ -10,7 +10,7 @@ namespace WatchfulModels.Utilities
         public static bool VesselInsideOuterArea(GuardArea guardArea, Vessel vessel)
         {
             var reader = new WKTReader();
-            Geometry geographyPolyBuffer = guardArea.InnerBufferZone;
+            Geometry geographyPolyBuffer = guardArea.OuterBufferZone;
             // This point takes latitude as x and longitude as y, so the buffer zone has to use the
             // same axis order.
             Point myShipPosition = new Point(vessel.Latitude, vessel.Longitude);
