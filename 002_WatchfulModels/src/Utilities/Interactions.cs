@@ -26,7 +26,7 @@ namespace WatchfulModels.Utilities
                 closest = p1;
                 dx = pt.X - p1.X;
                 dy = pt.Y - p1.Y;
-                return Math.Sqrt(dx * dx + dy * dy);
+                return Geographic.Distance(pt.Y, pt.X, p1.Y, p1.X, units);
             }
 
             // Calculate the t that minimizes the distance.
