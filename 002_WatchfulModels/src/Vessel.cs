@@ -79,7 +79,7 @@ namespace WatchfulModels
         public void AddVesselHistory(VesselHistory vesselPosition)
         {
             foreach (var vesselPos in VesselHistory)
-                if (vesselPos.CreatedDate.Ticks <= DateTime.UtcNow.AddMinutes(-6).Ticks)
+                if (vesselPos.CreatedDate.ToUniversalTime().Ticks <= DateTime.UtcNow.AddMinutes(-6).Ticks)
                     VesselHistory.TryDequeue(out _);
 
             // A fix with either coordinate exactly 0 is not kept.
