@@ -29,6 +29,8 @@ public static class VesselStatusTypeExtensions
 			VesselStatusType.Transit => "Vessel Status - Transit",
 			VesselStatusType.Operation => "Vessel Status - Operation",
 			VesselStatusType.Mobilisation => "Vessel Status - Mobilisation",
+			VesselStatusType.Production => "Vessel Status - Production",
+			VesselStatusType.Repositioning => "Vessel Status - Repositioning",
 			VesselStatusType.Demobilisation => "Vessel Status - Demobilisation",
 			VesselStatusType.Breakdown => "Vessel Status - Breakdown",
 			VesselStatusType.WeatherStandby => "Vessel Status - Weather Standby",
