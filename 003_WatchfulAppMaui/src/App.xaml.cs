@@ -82,10 +82,7 @@ public partial class App : Application
         var exception = e.ExceptionObject;
         if (exception is Exception ex)
         {
-            MainThread.BeginInvokeOnMainThread(() =>
-            {
-                CrashLogger.WriteExceptionToCrashLog(ex);
-            });
+            CrashLogger.WriteExceptionToCrashLog(ex);
         }
     }
 }
