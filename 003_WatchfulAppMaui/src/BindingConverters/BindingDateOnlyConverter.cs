@@ -7,6 +7,10 @@ namespace WatchfulAppMaui.BindingConverters
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
+            if (value is DateOnly dateOnly)
+                return dateOnly.ToDateTime(TimeOnly.MinValue);
+            if (value == null)
+                return default(DateTime);
             return value.ToString() ?? "";
         }
 
