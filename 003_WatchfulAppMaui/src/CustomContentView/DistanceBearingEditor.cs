@@ -174,7 +174,7 @@ namespace WatchfulAppMaui.CustomContentView
             return new IntNumericOnlyEntry(minValue: 0, maxValue: null)
             {
                 Style = style,
-                Text = MeasurementUnits.Feet.ToString(),
+                Text = Distance.ToString(),
                 HorizontalOptions = LayoutOptions.Fill,
             };
         }
