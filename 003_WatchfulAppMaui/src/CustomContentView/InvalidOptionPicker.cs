@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Runtime.CompilerServices;
 
 namespace WatchfulAppMaui.CustomContentView;
@@ -16,12 +17,19 @@ public class InvalidOptionPicker<T> : Picker
     {
         if(propertyName != null)
         {
-            // The placeholder is inserted at index 0 of the assigned list itself, so real items
+            // The placeholder is inserted at index 0 of the assigned list (or of a copy when that list cannot grow), so real items
             // shift up by one. The flag skips any ItemsSource change raised during that insert.
-            if (propertyName == "ItemsSource" && !changingInCode)
+            if (propertyName == "ItemsSource" && !changingInCode && ItemsSource != null)
             {
                 changingInCode = true;
-                ItemsSource.Insert(0, invalidOptionMessage);
+                if (ItemsSource.IsFixedSize || ItemsSource.IsReadOnly)
+                {
+                    var list = new ArrayList(ItemsSource);
+                    list.Insert(0, invalidOptionMessage);
+                    ItemsSource = list;
+                }
+                else
+                    ItemsSource.Insert(0, invalidOptionMessage);
                 changingInCode = false;
             }
         }
