@@ -6,7 +6,7 @@ public class IsWithinRadiusRule<T> : IValidationRule<T>
 
     public IsWithinRadiusRule(double maximumDistance)
     {
-        ValidationMessage = "Field is required.";
+        MaximumDistance = maximumDistance;
     }
     /// <summary>
     /// The setter replaces ValidationMessage with the distance text, so any message set earlier is
