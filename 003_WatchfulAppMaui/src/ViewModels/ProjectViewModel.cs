@@ -203,6 +203,7 @@ namespace WatchfulAppMaui.ViewModels
             if (client is not null)
             {
                 ClientCollection.Add(new KeyValuePair<int, string>(client.Id, client.Name));
+                updatingInCode = true;
                 SelectedClient = ClientCollection.First();
             }
             else
@@ -333,6 +334,7 @@ namespace WatchfulAppMaui.ViewModels
             }
             else
             {
+                updatingInCode = false;
                 Application.Current?.MainPage?.DisplayAlert("Error", "No projects found. Please try again.", "Ok");
             }
         }
@@ -427,7 +429,7 @@ namespace WatchfulAppMaui.ViewModels
             ClientSelectionEnabled = true;
         }
 
-        partial void OnSelectedClientChanged(KeyValuePair<int, string>? value)
+        async partial void OnSelectedClientChanged(KeyValuePair<int, string>? value)
         {
             if (clientProjectService.ClientProjectUser is null)
             {
@@ -469,7 +471,7 @@ namespace WatchfulAppMaui.ViewModels
                     if (!updatingInCode)
                     {
                         var selectedCLient = (KeyValuePair<int, string>)value ;
-                        AssignNewClient(selectedCLient);
+                        await AssignNewClient(selectedCLient);
                     }
                     EnableProjectSelection();
                 }
