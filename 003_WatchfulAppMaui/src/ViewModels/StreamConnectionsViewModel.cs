@@ -164,6 +164,15 @@ namespace WatchfulAppMaui.ViewModels
                     Description = description
                 };
 
+                // An edit onto the endpoint of another saved connection is refused before the
+                // edited connection's reader is removed.
+                if (this.dataStreamReaderManager.FetchConnections().Any(c => c.Connection == tcpSocketConnection.Connection
+                        && c.Connection != this.SelectedStreamConnection?.Connection))
+                {
+                    Application.Current?.MainPage?.DisplayAlert("Error", "Connection has already been added.", "OK");
+                    return;
+                }
+
                 if (this.SelectedStreamConnection != null)
                 {
                     if (this.SelectedStreamConnection is TcpSocketConnection selectedTcpSocketConnection)
@@ -223,6 +232,15 @@ namespace WatchfulAppMaui.ViewModels
             if (serialPortConnection != null)
             {
                 serialPortConnection.Description = description;
+
+                // An edit onto the endpoint of another saved connection is refused before the
+                // edited connection's reader is removed.
+                if (this.dataStreamReaderManager.FetchConnections().Any(c => c.Connection == serialPortConnection.Connection
+                        && c.Connection != this.SelectedStreamConnection?.Connection))
+                {
+                    Application.Current?.MainPage?.DisplayAlert("Error", "Connection has already been added.", "OK");
+                    return;
+                }
 
                 if (this.SelectedStreamConnection != null)
                 {
