@@ -52,7 +52,11 @@ internal class MapEntityListBuilder
 							// SelectedItem changes are passed on. A null sender or a non-entity
 							// item reaches the handler as null.
 							if (e.PropertyName == "SelectedItem")
+							{
 								HandleSelectedItemChanged((s as CollectionView)?.SelectedItem as IMapEntity, appEventHub);
+								if (s is CollectionView collectionView && collectionView.SelectedItem is not null)
+									collectionView.SelectedItem = null;
+							}
 						})
 					}
 				},
@@ -67,8 +71,8 @@ internal class MapEntityListBuilder
 	private static void HandleSelectedItemChanged(IMapEntity? selectedItem, AppEventHub appEventHub)
 	{
 		// A cleared selection sends nothing, so deselecting leaves any open popup alone.
-		// SelectionMode is Single and the selection is never reset here, so tapping the already
-		// selected item again raises no change and does not reopen the popup.
+		// The caller clears the selection after each request, so tapping the same item again
+		// raises a new change and reopens the popup.
 		if (selectedItem is not null)
 		{
 			// The result of TryWrite is not checked, so a request the channel refuses is dropped
