@@ -193,28 +193,41 @@ public class ProjectPage : FooterPage
                 new Picker { Title = "Select a Client", ItemDisplayBinding = new Binding("Value") }
                     .Bind(Picker.ItemsSourceProperty, nameof(ProjectViewModel.ClientCollection))
                     .Bind(Picker.SelectedItemProperty, nameof(ProjectViewModel.SelectedClient), BindingMode.TwoWay)
-                    .Bind(VisualElement.IsEnabledProperty, nameof(ProjectViewModel.ClientSelectionEnabled))
-                    .Bind(VisualElement.IsEnabledProperty, "RefreshCommand.IsRunning", converter: new InvertedBoolConverter()),
+                    .Invoke(picker => picker.SetBinding(VisualElement.IsEnabledProperty, CreateEnabledWhenIdleBinding(nameof(ProjectViewModel.ClientSelectionEnabled)))),
                 new Label()
                     .Text("Project:"),
                 new Picker { Title = "Select a Project", ItemDisplayBinding = new Binding("Value") }
                     .Bind(Picker.ItemsSourceProperty, nameof(ProjectViewModel.ProjectCollection))
                     .Bind(Picker.SelectedItemProperty, nameof(ProjectViewModel.SelectedProject), BindingMode.TwoWay)
-                    .Bind(VisualElement.IsEnabledProperty, nameof(ProjectViewModel.ProjectSelectionEnabled))
-                    .Bind(VisualElement.IsEnabledProperty, "RefreshCommand.IsRunning", converter: new InvertedBoolConverter()),
+                    .Invoke(picker => picker.SetBinding(VisualElement.IsEnabledProperty, CreateEnabledWhenIdleBinding(nameof(ProjectViewModel.ProjectSelectionEnabled)))),
                 new Label()
                     .Text("Active Area:"),
                 new Picker { Title = "Select the Active Area", ItemDisplayBinding = new Binding("AreaName") }
                     .Bind(Picker.ItemsSourceProperty, nameof(ProjectViewModel.ActivatableAreas))
                     .Bind(Picker.SelectedItemProperty, nameof(ProjectViewModel.ActiveArea), BindingMode.TwoWay)
-                    .Bind(VisualElement.IsEnabledProperty, nameof(ProjectViewModel.ActiveAreaSelectionEnabled))
-                    .Bind(VisualElement.IsEnabledProperty, "RefreshCommand.IsRunning", converter: new InvertedBoolConverter()),
+                    .Invoke(picker => picker.SetBinding(VisualElement.IsEnabledProperty, CreateEnabledWhenIdleBinding(nameof(ProjectViewModel.ActiveAreaSelectionEnabled)))),
                 new Button { Text = "Retry" }
                     .Bind(VisualElement.IsVisibleProperty, nameof(ProjectViewModel.RetryButtonEnabled))
                     .BindCommand(nameof(ProjectViewModel.RetryCommand))
             }
         }
         .Bind(VisualElement.IsVisibleProperty, nameof(ProjectViewModel.IsLoggedIn));
+    }
+
+    /// <summary>
+    /// True only when the given view model flag is true and the refresh command is not running.
+    /// </summary>
+    private static MultiBinding CreateEnabledWhenIdleBinding(string enabledPath)
+    {
+        return new MultiBinding
+        {
+            Bindings =
+            {
+                new Binding(enabledPath),
+                new Binding("RefreshCommand.IsRunning", converter: new InvertedBoolConverter())
+            },
+            Converter = new VariableMultiValueConverter { ConditionType = MultiBindingCondition.All }
+        };
     }
 
     /// <summary>
