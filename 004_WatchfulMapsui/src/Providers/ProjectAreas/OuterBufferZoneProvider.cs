@@ -32,7 +32,7 @@ namespace WatchfulMapsui.Providers.ProjectAreas
             foreach (var feature in GetAllFeatures())
             {
                 if (extent is null) extent = feature.Extent;
-                else extent.Join(feature.Extent);
+                else extent = extent.Join(feature.Extent);
             }
 
             return extent;
