@@ -39,7 +39,7 @@ public class ProjectPointsProvider : IProvider
             }
             else
             {
-                extent.Join(feature.Extent);
+                extent = extent.Join(feature.Extent);
             }
         }
         // With no project or no points the loop never runs and null is returned, so callers must
