@@ -40,7 +40,7 @@ public class SurveyLineProvider : IProvider
             }
             else
             {
-                extent.Join(feature.Extent);
+                extent = extent.Join(feature.Extent);
             }
         }
         // With no project or no lines the loop never runs and null is returned, so callers must
