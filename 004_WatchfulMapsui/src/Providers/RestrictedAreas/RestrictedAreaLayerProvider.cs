@@ -34,7 +34,7 @@ namespace WatchfulMapsui.Providers.RestrictedAreas
             foreach (var feature in GetAllFeatures())
             {
                 if (extent is null) extent = feature.Extent;
-                else extent.Join(feature.Extent);
+                else extent = extent.Join(feature.Extent);
             }
 
             return extent;
