@@ -65,7 +65,7 @@ namespace WatchfulMapsui.Providers
                 // The own vessel is added without the isValid check applied to the others.
                 if (ownVessel != null)
                     vesselsList.Add(ownVessel);
-                var features = vesselsList.Select(ToScaledFeature);
+                var features = vesselsList.Select(ToScaledFeature).ToList();
                 return features;
             }
             catch (Exception e)
@@ -95,7 +95,9 @@ namespace WatchfulMapsui.Providers
             {
                 // Each shape entry holds latitude at index 0 and longitude at index 1; they are
                 // swapped here so that X is longitude.
-                ring = new NetTopologySuite.Geometries.LinearRing(vesselShape.Select(e => new Coordinate(e[1], e[0])).ToArray());
+                var coordinates = vesselShape.Select(e => new Coordinate(e[1], e[0])).ToArray();
+                if (coordinates.Length > 3 && coordinates[0].Equals2D(coordinates[coordinates.Length - 1]))
+                    ring = new NetTopologySuite.Geometries.LinearRing(coordinates);
             }
 
             if (ring.IsClosed)
