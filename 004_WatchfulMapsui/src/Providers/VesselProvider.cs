@@ -42,7 +42,7 @@ namespace WatchfulMapsui.Providers
                 }
                 else
                 {
-                    extent.Join(feature.Extent);
+                    extent = extent.Join(feature.Extent);
                 }
             }
             return extent;
