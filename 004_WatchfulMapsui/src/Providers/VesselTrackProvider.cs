@@ -31,7 +31,7 @@ namespace WatchfulMapsui.Providers
             foreach (var feature in GetAllFeatures())
             {
                 if (extent is null) extent = feature.Extent;
-                else extent.Join(feature.Extent);
+                else extent = extent.Join(feature.Extent);
             }
 
             return extent;
@@ -46,7 +46,7 @@ namespace WatchfulMapsui.Providers
         {
             try
             {
-                return StaticState.Vessels.Values.Where(v => v.isValid).Select(ToMultiPointFeatures);
+                return StaticState.Vessels.Values.Where(v => v.isValid).Select(ToMultiPointFeatures).ToList();
             }
             catch (Exception ex)
             {
