@@ -45,7 +45,7 @@ namespace WatchfulMapsui.Providers
             foreach (var feature in GetAllFeatures())
             {
                 if (extent is null) extent = feature.Extent;
-                else extent.Join(feature.Extent);
+                else extent = extent.Join(feature.Extent);
             }
 
             return extent;
