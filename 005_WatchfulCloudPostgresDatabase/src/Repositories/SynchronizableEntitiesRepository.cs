@@ -71,6 +71,8 @@ namespace WatchfulCloudPostgresDatabase.Repositories
             logger.LogInformation($"[SERVER] Trying to synchronize '{entities.Count}' entities " +
                 $"of type '{typeof(T).Name}'.");
 
+            var originalSyncStates = entities.Select(e => e.SyncState).ToList();
+
             try
             {
                 var duplicateEntities = 0;
@@ -124,6 +126,11 @@ namespace WatchfulCloudPostgresDatabase.Repositories
                     $" Time: {stopWatch.Elapsed.ToHoursMinutesSecondsString()} |" +
                     $" Exception: {ex.Message}");
                 await transaction.RollbackAsync();
+
+                for (var i = 0; i < entities.Count; i++)
+                {
+                    entities[i].SyncState = originalSyncStates[i];
+                }
             }
 
             return entities;
