@@ -163,9 +163,10 @@ public abstract class UserLoggableRepository<T>
                 $" Time: {sw.Elapsed.ToHoursMinutesSecondsString()} |" +
                 $" Exception: {ex.Message}");
 
-            // The exception is logged and not rethrown, so the caller gets the list back whether
-            // or not the save succeeded.
+            // The exception is logged and rethrown after the rollback, so the caller never gets
+            // the list back as synchronized when nothing was stored.
             await transaction.RollbackAsync();
+            throw;
         }
 
         return entities;
