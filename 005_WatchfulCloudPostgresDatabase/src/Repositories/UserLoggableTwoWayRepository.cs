@@ -111,9 +111,10 @@ public abstract class UserLoggableTwoWayRepository<T> : UserLoggableRepository<T
                 $" Time: {stopWatch.Elapsed.ToHoursMinutesSecondsString()} |" +
                 $" Exception: {exc.Message}");
             await transaction.RollbackAsync();
+            throw;
         }
-        // The same list is returned whether the save succeeded or failed, with SyncState as set in
-        // the loop.
+        // A failed save is rethrown after the rollback, so the caller does not mark the list as
+        // synchronized.
         return entities;
     }
 }
