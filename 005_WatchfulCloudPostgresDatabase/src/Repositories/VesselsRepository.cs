@@ -48,6 +48,7 @@ public class VesselsRepository : SynchronizableEntitiesRepository<Vessel>
 
         logger.LogInformation($"[SERVER] Trying to synchronize '{entities.Count}' entities " +
             $"of type '{typeof(Vessel).Name}'.");
+        var originalSyncStates = entities.Select(e => e.SyncState).ToList();
 
         try
         {
@@ -160,6 +161,10 @@ public class VesselsRepository : SynchronizableEntitiesRepository<Vessel>
                 $" Time: {stopWatch.Elapsed.ToHoursMinutesSecondsString()} |" +
                 $" Exception: {exc.Message}");
             await transaction.RollbackAsync();
+            for (int i = 0; i < entities.Count; i++)
+            {
+                entities[i].SyncState = originalSyncStates[i];
+            }
         }
         return entities;
     }
