@@ -20,6 +20,11 @@ public class FishingGearSyncService : BaseSyncService
     /// </summary>
     private DateTime latestModifiedDateTime;
 
+    /// <summary>
+    /// Project the current lower bound belongs to.
+    /// </summary>
+    private object? syncedProjectId;
+
 
     public List<FishingGear> MergeConflictedFishingGear { get; set; } = new();
 
@@ -49,6 +54,12 @@ public class FishingGearSyncService : BaseSyncService
         if (projectId != null)
             return Task.Run(async () =>
             {
+                if (!Equals(syncedProjectId, projectId.Value))
+                {
+                    latestModifiedDateTime = DateTime.Now.AddYears(-1);
+                    syncedProjectId = projectId.Value;
+                }
+
                 var latestServerEntityList =
                     await fishingGearRepository.GetLatestEntityListAsync(latestModifiedDateTime, projectId.Value);
 
