@@ -18,6 +18,7 @@ public class HealthSafetyEnvironmentEventSyncService : BaseSyncService
     /// entry.
     /// </summary>
     private DateTime latestModifiedDateTime;
+    private object? latestSyncFilter;
 
     public HealthSafetyEnvironmentEventSyncService(
         LocalHealthSafetyEnvironmentEventRepository localHealthSafetyEnvironmentEventRepository,
@@ -49,6 +50,12 @@ public class HealthSafetyEnvironmentEventSyncService : BaseSyncService
         if (clientId != null && projectId != null && ownVessel != null)
         {
             var ownVesselMmsi = ownVessel.MMSI;
+            var syncFilter = (clientId.Value, projectId.Value, ownVesselMmsi);
+            if (!syncFilter.Equals(latestSyncFilter))
+            {
+                latestModifiedDateTime = DateTime.Now.AddYears(-1);
+                latestSyncFilter = syncFilter;
+            }
 
             return Task.Run(async () =>
             {
