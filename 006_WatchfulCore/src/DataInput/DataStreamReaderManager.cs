@@ -115,21 +115,28 @@ public class DataStreamReaderManager : IDisposable
             else
                 return;
 
-            await reader.ReadDataAsync(async dataArray =>
+            try
             {
-                foreach (var item in dataArray)
+                await reader.ReadDataAsync(async dataArray =>
                 {
-                    if (readingOnlyCancellationToken.Value.IsCancellationRequested)
+                    foreach (var item in dataArray)
                     {
-                        // This is the only place the throwaway reader is disposed, and only when
-                        // cancellation is seen between items.
-                        reader.Dispose();
-                        return;
-                    }
+                        if (readingOnlyCancellationToken.Value.IsCancellationRequested)
+                        {
+                            // The throwaway reader is disposed here when cancellation is seen
+                            // between items, and again once the read ends.
+                            reader.Dispose();
+                            return;
+                        }
 
-                    await streamDataProcessor.StreamDataChannel.Writer.WriteAsync(new StreamDataReceived(streamConnection.Connection, item), readingOnlyCancellationToken.Value);
-                }
-            }, readingOnlyCancellationToken.Value);
+                        await streamDataProcessor.StreamDataChannel.Writer.WriteAsync(new StreamDataReceived(streamConnection.Connection, item), readingOnlyCancellationToken.Value);
+                    }
+                }, readingOnlyCancellationToken.Value);
+            }
+            finally
+            {
+                reader.Dispose();
+            }
         }
     }
 
@@ -150,14 +157,15 @@ public class DataStreamReaderManager : IDisposable
     }
 
     /// <summary>
-    /// Stops reading but keeps the reader registered. The source is not renewed, so this
-    /// connection's stored token stays cancelled for later reads.
+    /// Stops reading but keeps the reader registered. The source is renewed, so a later read of
+    /// this connection starts with a fresh token.
     /// </summary>
     public void StopReading(IStreamConnection streamConnection)
     {
         if (readers.TryGetValue(streamConnection.Connection, out var value))
         {
             value.Token.Cancel();
+            readers.TryUpdate(streamConnection.Connection, (value.Reader, new CancellationTokenSource()), value);
         }
     }
 
