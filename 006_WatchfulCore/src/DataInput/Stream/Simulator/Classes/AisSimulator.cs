@@ -141,10 +141,11 @@ namespace WatchfulCore.DataInput.Stream.Simulator.Classes
         // AIS Static report of Class B Equipment Static Report-part A/B
         public static string message_24(VesselSimulator target)
         {
-            // target is never read here. MMSI and VesselName come from whatever the last message_1
-            // or message_5 call left in the statics.
+            // MMSI and VesselName are taken from target, as in message_5.
             var aisBinMessage = "";
             MessageType = 24;
+            MMSI = (int)target.MMSI;
+            VesselName = target.Name;
             // Part number 0 selects the part A layout, which carries only the name after the
             // header.
             PartNumber = 0;
@@ -195,8 +196,7 @@ namespace WatchfulCore.DataInput.Stream.Simulator.Classes
 
         private static int PartNumber { get; set; } = 1; 
         /// <summary>
-        /// Overwritten by every message_5 call, and message_24 reuses whatever value was stored
-        /// last.
+        /// Overwritten by every message_5 and message_24 call.
         /// </summary>
         private static string VesselName { get; set; } = "WATCHFUL"; //@@@@@@@@@@@@@@@@@@@@@
 
