@@ -42,8 +42,8 @@ namespace WatchfulCore.DataInput.Stream.Simulator.Classes
             LonHemisphere = newPoint[1];
 
             // convert Speed & Course
-            Sog = self.SpeedOverGround.ToString();
-            Cog = self.CourseOverGround.ToString();
+            Sog = string.Format(CultureInfo.InvariantCulture, "{0}", self.SpeedOverGround);
+            Cog = string.Format(CultureInfo.InvariantCulture, "{0}", self.CourseOverGround);
                     
             var dt = DateTime.UtcNow;
             // UTC hours, minutes and seconds run together, e.g. 14:05:09 gives "140509".
