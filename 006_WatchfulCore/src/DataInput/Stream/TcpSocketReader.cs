@@ -15,6 +15,7 @@ namespace WatchfulCore.DataInput.Stream
     {
         private TcpClient socket;
         private NetworkStream stream;
+        private string pendingSentence = "";
         private readonly TcpSocketConnection tcpSocketConnection;
         /// <summary>
         /// Seconds waited after connecting before Connected is reported.
@@ -35,6 +36,7 @@ namespace WatchfulCore.DataInput.Stream
         protected override async Task ConnectAsync(CancellationToken cancellationToken)
         {
             timeoutSeconds = 0;
+            pendingSentence = "";
 
             logger.LogInformation("[" + streamConnection.Connection + "] - Attempting to connect...");
 
@@ -140,7 +142,7 @@ namespace WatchfulCore.DataInput.Stream
                     }
 
                     // At most 512 bytes are read per pass. A longer burst spans several passes and
-                    // may split a sentence.
+                    // may split a sentence, whose start is held until the rest arrives.
                     var buffer = new byte[512];
                     var receivedBytesLength = await stream.ReadAsync(buffer.AsMemory(0, buffer.Length));
                     // Bytes above 0x7F decode as '?'.
@@ -158,8 +160,12 @@ namespace WatchfulCore.DataInput.Stream
 
                     timeoutSeconds = 0;
 
-                    var sentences = sentencesReceived.Split("\r\n");
-                    dataReceivedCallback(sentences);
+                    var sentences = (pendingSentence + sentencesReceived).Split("\r\n");
+                    pendingSentence = sentences[^1];
+                    if (sentences.Length > 1)
+                    {
+                        dataReceivedCallback(sentences[..^1]);
+                    }
                 }
                 catch (TimeoutException e)
                 {
