@@ -86,7 +86,7 @@ namespace WatchfulCore.DataInput
                            if (ConnectionBeingReadData.Count > queueMax)
                                ConnectionBeingReadData.TryDequeue(out _);
                        }
-                       else if (ConnectionBeingReadData.Count > 0)
+                       else if (connectionBeingRead is null && ConnectionBeingReadData.Count > 0)
                        {
                            ConnectionBeingReadData.Clear();
                        }
