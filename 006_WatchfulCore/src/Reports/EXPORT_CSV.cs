@@ -98,7 +98,7 @@ namespace WatchfulCore.Reports
             templates.Add(template);
             int id = 1;
 
-            foreach (ProjectPoint point in project.ProjectPoints)
+            foreach (ProjectPoint point in project.ProjectPoints.Where(p => p.Geometry != null))
             {
                 // NetTopologySuite keeps latitude in Y and longitude in X, so Y is passed first.
                 GroupRepetitionInterval interval = WatchfulModels.Utilities.LoranCFunctions.LoranC.LatLongtoLoranC(point.Geometry.Y, point.Geometry.X, LoranChains.NorthEastUsChain);
@@ -112,8 +112,8 @@ namespace WatchfulCore.Reports
                 string usYrayTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[4].TimeInSeconds, 2));
                 Template template1 = new Template();
                 template1.r1 = id.ToString();
-                template1.r2 = point.Geometry.Y.ToString();
-                template1.r3 = point.Geometry.X.ToString();
+                template1.r2 = point.Geometry.Y.ToString(CultureInfo.InvariantCulture);
+                template1.r3 = point.Geometry.X.ToString(CultureInfo.InvariantCulture);
                 template1.r4 = point.Name.ToString();
                 template1.r5 = point.Description;
                 template1.r6 = Geographic.LatitudeDDM(point.Geometry.Y);
@@ -128,11 +128,20 @@ namespace WatchfulCore.Reports
             }
             foreach (Template template2 in templates)
             {
-                // Only the last four fields are quoted. The first seven are written as they are.
+                // The last four fields are always quoted. Name and description are quoted when they need it.
                 writer.WriteLine(string.Format("{0},{1},{2},{3},{4},{5},{6},\"{7}\",\"{8}\",\"{9}\",\"{10}\""
-                    , template2.r1, template2.r2, template2.r3, template2.r4, template2.r5, template2.r6, template2.r7, template2.r8, template2.r9, template2.r10, template2.r11));
+                    , template2.r1, template2.r2, template2.r3, CsvField(template2.r4), CsvField(template2.r5), template2.r6, template2.r7, template2.r8, template2.r9, template2.r10, template2.r11));
             }
             writer.Flush();
+        }
+
+        private static string CsvField(string value)
+        {
+            if (value != null && value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+            {
+                return "\"" + value.Replace("\"", "\"\"") + "\"";
+            }
+            return value;
         }
         /// <summary>
         /// Same layout as Waypoints, but the first column holds each point's own Id instead of a
@@ -156,7 +165,7 @@ namespace WatchfulCore.Reports
             templates.Add(template);
             int id = 1;
 
-            foreach (ProjectPoint point in project.ProjectPoints)
+            foreach (ProjectPoint point in project.ProjectPoints.Where(p => p.Geometry != null))
             {
                 GroupRepetitionInterval interval = WatchfulModels.Utilities.LoranCFunctions.LoranC.LatLongtoLoranC(point.Geometry.Y, point.Geometry.X, LoranChains.NorthEastUsChain);
 
@@ -166,8 +175,8 @@ namespace WatchfulCore.Reports
                 string usYrayTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[4].TimeInSeconds, 2));
                 Template template1 = new Template();
                 template1.r1 = point.Id.ToString();
-                template1.r2 = point.Geometry.Y.ToString();
-                template1.r3 = point.Geometry.X.ToString();
+                template1.r2 = point.Geometry.Y.ToString(CultureInfo.InvariantCulture);
+                template1.r3 = point.Geometry.X.ToString(CultureInfo.InvariantCulture);
                 template1.r4 = point.Name.ToString();
                 template1.r5 = point.Description;
                 template1.r6 = Geographic.LatitudeDDM(point.Geometry.Y);
@@ -184,7 +193,7 @@ namespace WatchfulCore.Reports
             foreach (Template template2 in templates)
             {
                 writer.WriteLine(string.Format("{0},{1},{2},{3},{4},{5},{6},\"{7}\",\"{8}\",\"{9}\",\"{10}\""
-                    , template2.r1, template2.r2, template2.r3, template2.r4, template2.r5, template2.r6, template2.r7, template2.r8, template2.r9, template2.r10, template2.r11));
+                    , template2.r1, template2.r2, template2.r3, CsvField(template2.r4), CsvField(template2.r5), template2.r6, template2.r7, template2.r8, template2.r9, template2.r10, template2.r11));
             }
             writer.Flush();
         }
@@ -238,8 +247,8 @@ namespace WatchfulCore.Reports
                     string usYrayTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[4].TimeInSeconds, 2));
                     Template template1 = new Template();
                     template1.r1 = secondaryId.ToString();
-                    template1.r2 = double.Parse(split[1], CultureInfo.InvariantCulture).ToString();
-                    template1.r3 = double.Parse(split[0], CultureInfo.InvariantCulture).ToString();
+                    template1.r2 = double.Parse(split[1], CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
+                    template1.r3 = double.Parse(split[0], CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
                     template1.r4 = track.Name.ToString();
                     template1.r5 = track.Description;
                     template1.r6 = Geographic.LatitudeDDM(double.Parse(split[1], CultureInfo.InvariantCulture));
@@ -256,7 +265,7 @@ namespace WatchfulCore.Reports
             foreach (Template template2 in templates)
             {
                 sw.WriteLine(string.Format("{0},{1},{2},{3},{4},{5},{6},\"{7}\",\"{8}\",\"{9}\",\"{10}\""
-                    , template2.r1, template2.r2, template2.r3, template2.r4, template2.r5, template2.r6, template2.r7, template2.r8, template2.r9, template2.r10, template2.r11));
+                    , template2.r1, template2.r2, template2.r3, CsvField(template2.r4), CsvField(template2.r5), template2.r6, template2.r7, template2.r8, template2.r9, template2.r10, template2.r11));
             }
             sw.Flush();
 
