@@ -106,7 +106,7 @@ namespace WatchfulCore.Reports
             // process the rows
             //
             int count = 1;
-            foreach (ProjectPoint waypoint in project.ProjectPoints)
+            foreach (ProjectPoint waypoint in project.ProjectPoints.Where(p => p.Geometry != null))
             {
 
                 Template pp = new Template();
@@ -124,7 +124,7 @@ namespace WatchfulCore.Reports
                 pp.r4 = Geographic.LatitudeDec2Furuno(waypoint.Geometry.Y, 4);
                 pp.r5 = Geographic.LongitudeDec2Furuno((double)waypoint.Geometry.X, 4);
                 pp.r6 = "10";
-                pp.r7 = waypoint.Description;
+                pp.r7 = waypoint.Description?.Replace(',', ' ').Replace('\r', ' ').Replace('\n', ' ');
                 pp.r8 = "0";
                 pp.r9 = "0";
                 pp.r10 = "0";
@@ -194,7 +194,7 @@ namespace WatchfulCore.Reports
             // process the rows
             //
             int count = 1;
-            foreach (ProjectPoint waypoint in project.ProjectPoints)
+            foreach (ProjectPoint waypoint in project.ProjectPoints.Where(p => p.Geometry != null))
             {
 
                 Template pp = new Template();
@@ -210,7 +210,7 @@ namespace WatchfulCore.Reports
                 pp.r4 = Geographic.LatitudeDec2Furuno(waypoint.Geometry.Y, 4);
                 pp.r5 = Geographic.LongitudeDec2Furuno((double)waypoint.Geometry.X, 4);
                 pp.r6 = "10";
-                pp.r7 = waypoint.Description;
+                pp.r7 = waypoint.Description?.Replace(',', ' ').Replace('\r', ' ').Replace('\n', ' ');
                 pp.r8 = "0";
                 pp.r9 = "0";
                 pp.r10 = "0";
