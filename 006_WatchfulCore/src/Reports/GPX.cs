@@ -421,7 +421,7 @@ public class GPX
         {
             writer.WriteStartDocument();
 
-            writer.WriteStartElement("gpx");
+            writer.WriteStartElement("gpx", "http://www.topografix.com/GPX/1/1");
             writer.WriteAttributeString("version", "1.1");
             writer.WriteAttributeString("creator", "Watchful App");
             writer.WriteAttributeString("xmlns", "wa", null, "http://www.topografix.com/GPX/1/1");

@@ -29,9 +29,10 @@ public class FishingGearReportTests
     {
         using var gpx = GPX.CreateFishingReportGPX(Day, End, Gear, Track);
 
+        XNamespace g = "http://www.topografix.com/GPX/1/1";
         var root = XDocument.Load(gpx).Root!;
-        Assert.Equal(new[] { "fg_7:51.5,1.25", "removed_8:51.6,1.35" }, root.Elements("wpt").Select(w => $"{w.Element("name")!.Value}:{w.Attribute("lat")!.Value},{w.Attribute("lon")!.Value}"));
-        Assert.Equal(new[] { "51.4,1.2", "51.45,1.3" }, root.Descendants("trkpt").Select(p => $"{p.Attribute("lat")!.Value},{p.Attribute("lon")!.Value}"));
+        Assert.Equal(new[] { "fg_7:51.5,1.25", "removed_8:51.6,1.35" }, root.Elements(g + "wpt").Select(w => $"{w.Element(g + "name")!.Value}:{w.Attribute("lat")!.Value},{w.Attribute("lon")!.Value}"));
+        Assert.Equal(new[] { "51.4,1.2", "51.45,1.3" }, root.Descendants(g + "trkpt").Select(p => $"{p.Attribute("lat")!.Value},{p.Attribute("lon")!.Value}"));
     }
 
     [Fact]
