@@ -26,9 +26,9 @@ class TemplateHondex
 
     public void setDate(DateTime datetime)
     {
-        // "hh" is the 12-hour clock with no AM/PM marker, so 14:05 is written as 02:05. "/" takes
+        // "HH" is the 24-hour clock, so 14:05 is written as 14:05. "/" takes
         // the current culture's date separator.
-        datetimeString = datetime.ToString("yyyy/MM/dd hh:mm:ss");
+        datetimeString = datetime.ToString("yyyy/MM/dd HH:mm:ss");
     }
 }
 
@@ -64,13 +64,17 @@ public class HONDEX_CSV
         var counter = 1;
         foreach (var item in project.ProjectPoints)
         {
+            if (item.Geometry == null)
+            {
+                continue;
+            }
             var ob = new TemplateHondex();
             var datetime = item.CreatedDate;
             ob.id = counter.ToString();
             ob.icon = "5";
             ob.color = "13";
             
-            // Geometry must be non-null here, unlike in the other exports; a null geometry throws.
+            // Points without geometry are skipped above, as they have no position to write.
             var latitude = Geographic.LatitudeDec2HONDEX(item.Geometry.Y, 4);
             var longitude = Geographic.LongitudeDec2HONDEX(item.Geometry.X, 4);
             
@@ -92,11 +96,24 @@ public class HONDEX_CSV
         }
         foreach (var item in list)
         {
-            // Fields are not quoted, so a comma in the description shifts every later column.
+            // The description is quoted when it holds a comma, quote or line break.
             // WriteLine ends each row with the platform's newline.
-            writer.WriteLine($"{item.id},{item.icon},{item.color},{item.datetimeString},{item.latitude},{item.latitudeHemisphere},{item.longitude},{item.longitudeHemisphere},{item.n3},{item.n4},{item.depth},{item.units},{item.description},{item.datum},,,,,,,,,,,,,,");
+            writer.WriteLine($"{item.id},{item.icon},{item.color},{item.datetimeString},{item.latitude},{item.latitudeHemisphere},{item.longitude},{item.longitudeHemisphere},{item.n3},{item.n4},{item.depth},{item.units},{CsvField(item.description)},{item.datum},,,,,,,,,,,,,,");
         }
         writer.Flush();
+    }
+
+    private static string CsvField(string value)
+    {
+        if (value == null)
+        {
+            return "";
+        }
+        if (value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+        {
+            return value;
+        }
+        return "\"" + value.Replace("\"", "\"\"") + "\"";
     }
     
     public static void SaveCSV(MemoryStream ms, string filename)
