@@ -34,7 +34,7 @@ namespace WatchfulCore.Reports
             foreach (var area in project.BoundaryAreas)
                 ms = BoundaryArea(area, ms);
 
-            foreach (var point in project.ProjectPoints)
+            foreach (var point in project.ProjectPoints.Where(p => p.Geometry != null))
                 ms = OlexPoints(point, ms);
 
             foreach (var line in project.SurveyLines)
@@ -183,7 +183,7 @@ namespace WatchfulCore.Reports
                 points += "Rute uten navn" + Environment.NewLine +
                 "Plottsett 512" + Environment.NewLine;
 
-                points += $"{Math.Round(lat * 60, 7)} {Math.Round(lon * 60, 7)} {secondsSinceEpoch} {GetType(inPoint.Type)}{Environment.NewLine}";
+                points += $"{((Math.Round(lat * 60, 7)).ToString("0.0000000", CultureInfo.InvariantCulture))} {((Math.Round(lon * 60, 7)).ToString("0.0000000", CultureInfo.InvariantCulture))} {secondsSinceEpoch} {GetType(inPoint.Type)}{Environment.NewLine}";
                
                 points += $"Navn {baseName + i.ToString()}" + Environment.NewLine + Environment.NewLine;
                 i++;

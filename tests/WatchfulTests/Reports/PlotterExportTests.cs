@@ -85,7 +85,7 @@ public class PlotterExportTests
 
         Assert.Equal(Text(olex), text);
         Assert.Contains("3120.0000000 120.0000000 ", text);
-        Assert.Contains($"{51.25 * 60} {1.5 * 60} ", text);
+        Assert.Contains("3075.0000000 90.0000000 ", text);
         Assert.Contains("Navn BuoyA1", text);
         // The outer guard block lists the outer buffer zone, not the inner one.
         var outer = text.Split(Environment.NewLine + Environment.NewLine).Single(b => b.Contains("Object: Outer Guard Area"));
