@@ -163,7 +163,7 @@ namespace WatchfulCore.Reports
                 //header
                 byte[] fillMemoryBoundary = Encoding.ASCII.GetBytes("".PadLeft(131, ' '));
                 byte[] b_comment = Encoding.UTF8.GetBytes(Geographic.OfMaxBytes(project.Description, 73));
-                byte[] surveyName = Encoding.UTF8.GetBytes(Geographic.OfMaxBytes(project.Name, 72));
+                byte[] surveyName = Encoding.UTF8.GetBytes(Geographic.OfMaxBytes(project.Name, 59));
                 byte[] surveyStartDate = Encoding.UTF8.GetBytes(DateTime.UtcNow.ToString("MM/dd/yyyy"));
                 byte[] surveyEndDate = Encoding.UTF8.GetBytes(DateTime.UtcNow.ToString("MM/dd/yyyy"));
                 byte[] someNumberPlaceholder = new byte[] { 0x31 };
