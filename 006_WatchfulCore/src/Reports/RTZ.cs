@@ -19,7 +19,7 @@ namespace WatchfulCore.Reports
             {
                 xmlWriter.WriteStartDocument();
 
-                xmlWriter.WriteStartElement("route");
+                xmlWriter.WriteStartElement("route", "http://www.cirm.org/RTZ/1/2");
                 xmlWriter.WriteAttributeString("xmlns", "re", null, "http://www.cirm.org/RTZ/1/2");
                 xmlWriter.WriteAttributeString("xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance");
                 xmlWriter.WriteAttributeString("version", "1.2");

@@ -157,7 +157,8 @@ public class PlotterExportTests
     {
         using var rtz = RTZ.CreateRtz(project);
 
-        var position = Assert.Single(XDocument.Load(rtz).Descendants("waypoint")).Element("position")!;
+        XNamespace r = "http://www.cirm.org/RTZ/1/2";
+        var position = Assert.Single(XDocument.Load(rtz).Descendants(r + "waypoint")).Element(r + "position")!;
         Assert.Equal(("51.25", "1.5"), (position.Attribute("lat")!.Value, position.Attribute("lon")!.Value));
     }
 
