@@ -459,12 +459,12 @@ namespace WatchfulCore.Reports
 				// Fractions run 0 at the south edge to 1 at the north edge. For example, with
 				// South 50, North 51 and Y 50.25, the fraction is 0.25 and 65535 * 0.25 = 16383.75
 				// truncates to 16383. If every point shares one latitude, DeltaLat is zero and the
-				// division is not finite.
-				var lat = (coord.Y - bounds.South)/bounds.DeltaLat();
+				// fraction is taken as 0.
+				var lat = bounds.DeltaLat() == 0 ? 0 : (coord.Y - bounds.South)/bounds.DeltaLat();
 				var latInt = (Int32)(65535 * lat);
 				// DeltaLon is West - East, so this fraction is 0 at the east edge and 1 at the
 				// west edge. For example, with West 2, East 4 and X 3, it is (3-4)/(2-4) = 0.5.
-				var lon = (coord.X - bounds.East) /bounds.DeltaLon();
+				var lon = bounds.DeltaLon() == 0 ? 0 : (coord.X - bounds.East) /bounds.DeltaLon();
 				var lonInt = (Int32)(65535 * lon);
 				byte[] cBytes = new byte[4];
 				// Values above 32767 wrap negative in the Int16 cast, but the two bytes keep the
