@@ -354,6 +354,8 @@ namespace WatchfulCore.Services
 
                             tempVessel.AreDimensionsUpdated = true;
                         }
+
+                        Task.Run(async () => await GeneratePositionalDataAndSave(tempVessel));
                     }
                 }
                 else
