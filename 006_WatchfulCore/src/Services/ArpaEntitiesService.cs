@@ -229,6 +229,7 @@ public class ArpaEntitiesService : NmeaEntitiesCpaCalculationService
             /// condition could overwrite.
             if (GuardAreaInteractions.GCPAWithinMinimum(ref vesselModel, dcpaMinimumValue)
                 && StaticState.Vessels[mmsi].AlarmState != (int)AlarmState.ALARM
+                && StaticState.Vessels[mmsi].AlarmState != (int)AlarmState.GUARD_DANGER
                 && StaticState.Vessels[mmsi].GuardAreaCPA.Time != 0)
             {
                 StaticState.Vessels[mmsi].AlarmState = (int)AlarmState.ALARM;
@@ -244,8 +245,8 @@ public class ArpaEntitiesService : NmeaEntitiesCpaCalculationService
                 StaticState.Vessels[mmsi].AlarmState = (int)AlarmState.WARNING;
             }
 
-            // Runs last, so GUARD_DANGER replaces any ALARM or WARNING set above. Nothing in this
-            // method clears GUARD_DANGER.
+            // Runs last, so GUARD_DANGER replaces any ALARM or WARNING set above. GUARD_DANGER is
+            // dropped to WARNING once the vessel is outside the restricted area.
             CheckInsideRestrictedArea(mmsi);
         }
     }
@@ -262,12 +263,19 @@ public class ArpaEntitiesService : NmeaEntitiesCpaCalculationService
             // Only the restricted area stored under 1 is tested.
             if (GuardAreaInteractions.VesselInsidePolygon(StaticState.RestrictedAreas[1], StaticState.Vessels[mmsi]))
             {
-                StaticState.Vessels[mmsi].AlarmState = (int)AlarmState.GUARD_DANGER;
-
-                if (configuration.GetBool("AlertSounds"))
+                if (StaticState.Vessels[mmsi].AlarmState != (int)AlarmState.GUARD_DANGER)
                 {
-                    AppSounds.Alarm();
+                    StaticState.Vessels[mmsi].AlarmState = (int)AlarmState.GUARD_DANGER;
+
+                    if (configuration.GetBool("AlertSounds"))
+                    {
+                        AppSounds.Alarm();
+                    }
                 }
+            }
+            else if (StaticState.Vessels[mmsi].AlarmState == (int)AlarmState.GUARD_DANGER)
+            {
+                StaticState.Vessels[mmsi].AlarmState = (int)AlarmState.WARNING;
             }
         }
     }
