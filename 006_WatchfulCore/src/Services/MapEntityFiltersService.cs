@@ -163,6 +163,7 @@ public class MapEntityFiltersService
         Filters[MapEntityFilter.WeatherEventSelected] = true;
         Filters[MapEntityFilter.CommunicationsSelected] = true;
         Filters[MapEntityFilter.HealthSafetyEnvironmentEventSelected] = true;
+        AllTypeFiltersActive = true;
         // Only a full reset forces DateRangeNotDefault off; ResetTypeFilters leaves it unchanged.
         Filters[MapEntityFilter.DateRangeNotDefault] = false;
 
@@ -185,6 +186,7 @@ public class MapEntityFiltersService
         Filters[MapEntityFilter.WeatherEventSelected] = true;
         Filters[MapEntityFilter.CommunicationsSelected] = true;
         Filters[MapEntityFilter.HealthSafetyEnvironmentEventSelected] = true;
+        AllTypeFiltersActive = true;
 
         var currentFiltersCopy = Filters;
         /// Publish an event so the Map Renderer (Widget) can re-render all elements
