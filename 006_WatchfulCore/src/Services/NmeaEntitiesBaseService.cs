@@ -177,7 +177,7 @@ namespace WatchfulCore.Services
 				tasks.Add(Task.Run(() => UpdateGuardAreaDistance(ref vessel)));
 			}
 
-			Task.WhenAll(tasks);
+			Task.WhenAll(tasks).GetAwaiter().GetResult();
 		}
 
 		protected void AddMapEntityHistory(in Vessel vessel)
@@ -232,6 +232,10 @@ namespace WatchfulCore.Services
 			if (!StaticState.RestrictedAreas.IsEmpty && GuardAreaInteractions.VesselInsidePolygon(StaticState.RestrictedAreas[1], vessel))
 			{
 				vessel.AlarmState = 2;
+			}
+			else if (vessel.AlarmState == 2)
+			{
+				vessel.AlarmState = 0;
 			}
 		}
 	}
