@@ -52,7 +52,7 @@ namespace WatchfulCore.Services
 				tasks.Add(Task.Run(() => UpdateCPA(vessel, ownVessel)));
 			}
 
-			Task.WhenAll(tasks);
+			Task.WhenAll(tasks).GetAwaiter().GetResult();
 		}
 
 		protected void UpdateCPA(Vessel vessel, OwnVessel ownVessel)
