@@ -124,13 +124,14 @@ namespace WatchfulCore.Services
             {
                 if (OwnVessel is OwnVessel ownVessel)
                 {
-                    // GGA sets position but not FlatCoord, speed or course, which keep their
+                    // GGA sets position and FlatCoord but not speed or course, which keep their
                     // previous values.
                     ownVessel.DateTime = data.DateTime;
                     ownVessel.MessageType = data.MessageType;
                     ownVessel.Command = data.Command;
                     ownVessel.Latitude = data.Latitude;
                     ownVessel.Longitude = data.Longitude;
+                    ownVessel.FlatCoord = TargetVesselCPAFunctions.FlatCoordInit(data.Latitude, data.Longitude);
 
                     _ = Task.Run(() => GeneratePositionalDataAndSave(ownVessel));
 
