@@ -38,9 +38,17 @@ namespace WatchfulCore.Services
                 if (!res.IsSuccessful)
                 {
                     // The error body is expected to be a JSON object. A missing errorMessage key
-                    // leaves the detail empty.
-                    dynamic? json = JObject.Parse(res.Content)["errorMessage"];
-                    string error = json != null ? json.ToString() : "";
+                    // leaves the detail empty. A body that is not a JSON object is used as the detail.
+                    string error;
+                    try
+                    {
+                        dynamic? json = JObject.Parse(res.Content)["errorMessage"];
+                        error = json != null ? json.ToString() : "";
+                    }
+                    catch (JsonReaderException)
+                    {
+                        error = res.Content;
+                    }
                     err += error;
                     throw new ArgumentException(err);
                 }
@@ -77,8 +85,16 @@ namespace WatchfulCore.Services
             {
                 if (!res.IsSuccessful)
                 {
-                    dynamic? json = JObject.Parse(res.Content)["errorMessage"];
-                    string error = json != null ? json.ToString() : "";
+                    string error;
+                    try
+                    {
+                        dynamic? json = JObject.Parse(res.Content)["errorMessage"];
+                        error = json != null ? json.ToString() : "";
+                    }
+                    catch (JsonReaderException)
+                    {
+                        error = res.Content;
+                    }
                     err += error;
                     throw new ArgumentException(err);
                 }
@@ -126,8 +142,16 @@ namespace WatchfulCore.Services
                     }
                     else
                     {
-                        dynamic? json = JObject.Parse(res.Content)["errorMessage"];
-                        string error = json != null ? json.ToString() : "";
+                        string error;
+                        try
+                        {
+                            dynamic? json = JObject.Parse(res.Content)["errorMessage"];
+                            error = json != null ? json.ToString() : "";
+                        }
+                        catch (JsonReaderException)
+                        {
+                            error = res.Content;
+                        }
                         err += error;
                     }
 
