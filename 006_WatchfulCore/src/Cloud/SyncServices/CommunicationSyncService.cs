@@ -17,6 +17,7 @@ public class CommunicationSyncService : BaseSyncService
     /// Lower bound for the next server pull. It starts one year back.
     /// </summary>
     private DateTime latestModifiedDateTime;
+    private object? latestSyncFilter;
 
     public CommunicationSyncService(
         LocalCommunicationsRepository localCommunicationsRepository,
@@ -48,6 +49,12 @@ public class CommunicationSyncService : BaseSyncService
         if (clientId != null && projectId != null && ownVessel != null)
         {
             var ownVesselMmsi = ownVessel.MMSI;
+            var syncFilter = (clientId.Value, projectId.Value, ownVesselMmsi);
+            if (!syncFilter.Equals(latestSyncFilter))
+            {
+                latestModifiedDateTime = DateTime.Now.AddYears(-1);
+                latestSyncFilter = syncFilter;
+            }
 
             return Task.Run(async () =>
             {
