@@ -20,6 +20,7 @@ public class VesselStatusSyncService : BaseSyncService
     /// Lower bound for the next server pull. It starts one year back.
     /// </summary>
     private DateTime latestModifiedDateTime;
+    private object? latestSyncFilter;
 
     public VesselStatusSyncService(
         LocalVesselStatusRepository localVesselStatusRepository,
@@ -50,6 +51,12 @@ public class VesselStatusSyncService : BaseSyncService
         if (clientId != null && projectId != null && ownVessel != null)
         {
             var ownVesselMmsi = ownVessel.MMSI;
+            var syncFilter = (clientId.Value, projectId.Value, ownVesselMmsi);
+            if (!syncFilter.Equals(latestSyncFilter))
+            {
+                latestModifiedDateTime = DateTime.Now.AddYears(-1);
+                latestSyncFilter = syncFilter;
+            }
 
             return Task.Run(async () =>
             {
