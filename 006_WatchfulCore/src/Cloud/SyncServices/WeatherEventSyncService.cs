@@ -20,6 +20,7 @@ public class WeatherEventSyncService : BaseSyncService
     /// Lower bound for the next server pull. It starts one year back.
     /// </summary>
     private DateTime latestModifiedDateTime;
+    private object? latestSyncFilter;
 
     public WeatherEventSyncService(
         LocalWeatherEventsRepository localWeatherEventsRepository,
@@ -50,6 +51,12 @@ public class WeatherEventSyncService : BaseSyncService
         if (clientId != null && projectId != null && ownVessel != null)
         {
             var ownVesselMmsi = ownVessel.MMSI;
+            var syncFilter = (clientId.Value, projectId.Value, ownVesselMmsi);
+            if (!syncFilter.Equals(latestSyncFilter))
+            {
+                latestModifiedDateTime = DateTime.Now.AddYears(-1);
+                latestSyncFilter = syncFilter;
+            }
 
             return Task.Run(async () =>
             {
