@@ -20,6 +20,11 @@ public class WildlifeSyncService : BaseSyncService
     /// </summary>
     private DateTime latestModifiedDateTime;
 
+    /// <summary>
+    /// Project the current lower bound belongs to.
+    /// </summary>
+    private object? syncedProjectId;
+
     public WildlifeSyncService(
         LocalWildlifeRepository localWildlifeRepository,
         UserState userState,
@@ -45,6 +50,12 @@ public class WildlifeSyncService : BaseSyncService
         if (projectId != null)
             return Task.Run(async () =>
             {
+                if (!Equals(syncedProjectId, projectId.Value))
+                {
+                    latestModifiedDateTime = DateTime.Now.AddYears(-1);
+                    syncedProjectId = projectId.Value;
+                }
+
                 var latestServerEntityList =
                     await wildlifeRepository.GetLatestEntityListAsync(latestModifiedDateTime, projectId.Value);
 
