@@ -14,6 +14,7 @@ namespace WatchfulCore.DataInput.Stream
     public class SerialPortReader : DataStreamReader
     {
         private SerialPort serialPort;
+        private string pendingSentence = "";
         private readonly SerialPortConnection serialPortConnection;
         /// <summary>
         /// Extra wait after finding the port still open, on top of secondsToReconnect.
@@ -37,6 +38,7 @@ namespace WatchfulCore.DataInput.Stream
             // Resets the silence count so silence before the reconnect cannot trigger an immediate
             // timeout.
             timeoutSeconds = 0;
+            pendingSentence = "";
 
             if (serialPort.IsOpen)
             {
@@ -155,11 +157,14 @@ namespace WatchfulCore.DataInput.Stream
                     else
                     {
                         timeoutSeconds = 0;
-                        // A buffer ending in CRLF yields a trailing empty entry, for example
-                        // "A\r\nB\r\n" gives ["A","B",""]. A sentence cut between two reads
-                        // arrives as two fragments.
-                        var sentences = buffer.ToString().Split("\r\n");
-                        dataReceivedCallback(sentences);
+                        // The text after the last CRLF is held until the rest of its sentence
+                        // arrives, for example "A\r\nB\r\nC" passes ["A","B"] and keeps "C".
+                        var sentences = (pendingSentence + buffer).Split("\r\n");
+                        pendingSentence = sentences[^1];
+                        if (sentences.Length > 1)
+                        {
+                            dataReceivedCallback(sentences[..^1]);
+                        }
                     }
 
                     // A port that closed underneath the reader is handled as a timeout too.
