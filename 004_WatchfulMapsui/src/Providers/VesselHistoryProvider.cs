@@ -63,7 +63,7 @@ namespace WatchfulMapsui.Providers
                 // adding it leaves StaticState.Vessels unchanged.
                 if (ownVessel != null && ownVessel.VesselHistory.Count >= 2)
                     vesselsList.Add(ownVessel);
-                var features = vesselsList.Select(ToFeature);
+                var features = vesselsList.Select(ToFeature).ToList();
                 return features;
             }
             catch (Exception e)
