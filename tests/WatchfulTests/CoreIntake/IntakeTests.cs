@@ -11,6 +11,7 @@ using WatchfulCore.EventHubs.AppEvents;
 using WatchfulCore.Services;
 using WatchfulLocalSqliteDatabase.Repositories;
 using WatchfulModels;
+using WatchfulModels.Enums;
 using WatchfulModels.Connections;
 using WatchfulModels.ProjectAreas;
 using WatchfulTests.LocalDatabase;
@@ -89,22 +90,33 @@ public class IntakeTests
 
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
+        var connection = new TcpSocketConnection(new IPEndPoint(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port));
+        var reader = new TcpSocketReader(NullLogger.Instance, host.Get<AppEventHub>(), connection);
         using var stop = new CancellationTokenSource();
         _ = Task.Run(async () =>
         {
             using var client = await listener.AcceptTcpClientAsync(stop.Token);
             var stream = client.GetStream();
+            // Nothing is sent until the reader reads, so no backlog joins the cut sentence below.
+            while (reader.ConnectionStatus != ConnectionStatus.Connected)
+                await Task.Delay(100, stop.Token);
             while (!stop.IsCancellationRequested)
             {
                 foreach (var sentence in Sentences(aisTarget, arpaTarget))
-                    await stream.WriteAsync(Encoding.ASCII.GetBytes(sentence + "\r\n"), stop.Token);
+                {
+                    // The heading comes in two reads a poll apart, as a sentence cut on the way does.
+                    var bytes = Encoding.ASCII.GetBytes(sentence + "\r\n");
+                    var cut = sentence.Contains("HDT") ? bytes.Length / 2 : bytes.Length;
+                    await stream.WriteAsync(bytes[..cut], stop.Token);
+                    await Task.Delay(cut < bytes.Length ? 1500 : 0, stop.Token);
+                    await stream.WriteAsync(bytes[cut..], stop.Token);
+                }
                 await Task.Delay(700, stop.Token);
             }
         });
 
-        var connection = new TcpSocketConnection(new IPEndPoint(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port));
         var manager = host.Get<DataStreamReaderManager>();
-        manager.TryAddReader(new TcpSocketReader(NullLogger.Instance, host.Get<AppEventHub>(), connection));
+        manager.TryAddReader(reader);
         _ = Task.Run(() => manager.StartReadingAsync(connection));
 
         // The connections page's test read shows the newest sentences of the watched connection.

@@ -37,5 +37,12 @@ public class SynchronisationTests
         Assert.Equal(9, results.Count(r => r.Value == "Synchronization successful"));
         var local = Assert.Single(await app.Get<LocalLoggedVesselsRepository>().GetEntityListAsync(clientId, projectId));
         Assert.Equal(("logged on shore", SyncState.FromServer), (local.Description, local.SyncState));
+
+        // After a switch of project, that project's older records still come down.
+        var otherProjectId = CloudDb.NewId();
+        clientProjectUser.ProjectId = otherProjectId;
+        await CloudDb.AddAsync(new LoggedVessel { ClientId = clientId, ProjectId = otherProjectId, LoggedByMmsi = CoreApp.Mmsi, MMSI = 244660002, DateTime = DateTime.UtcNow.AddDays(-10), ModifiedDate = DateTime.UtcNow.AddDays(-10), Description = "logged last week" });
+        app.Get<SyncService>().ForceExecute(CancellationToken.None);
+        Assert.Single(await app.Get<LocalLoggedVesselsRepository>().GetEntityListAsync(clientId, otherProjectId));
     }
 }

@@ -16,6 +16,9 @@ public class GeographyTests
         Assert.InRange(Geographic.Distance(50, 1, 51, 1, MeasurementUnits.Meters), 111_100, 111_300);
         Assert.Equal(0, Geographic.Bearing(50, 1, 51, 1), 1);
         Assert.Equal(90, Geographic.Bearing(0, 0, 0, 1), 1);
+        Assert.Equal(90, Geographic.Bearing(0, 0, 0, 90), 1);
+        var metres = Geographic.Distance(50, 1, 51, 1, MeasurementUnits.Meters);
+        Assert.Equal(MeasurementUnit.ConvertValue(MeasurementUnits.Meters, MeasurementUnits.Cables, metres), Geographic.Distance(50, 1, 51, 1, MeasurementUnits.Cables), 1);
 
         var point = Geographic.FindPointAtDistanceFrom(50, 1, 90, 10, "K");
         Assert.Equal(50, point[0], 1);
@@ -34,6 +37,7 @@ public class GeographyTests
     public void PolygonNeedsMoreThanTwoPairsAndSwapsThemToLonLat()
     {
         Assert.True(Geometric.CreatePolygon(new List<double[]> { new[] { 1.0, 2.0 }, new[] { 3.0, 4.0 } }).IsEmpty);
+        Assert.True(Geometric.CreatePolygon(new List<double[]> { new[] { 1.0, 2.0 }, new[] { 3.0, 4.0 }, new[] { 5.0, 4.0 }, new[] { 1.0, 3.0 } }).IsEmpty);
 
         var polygon = Geometric.CreatePolygon(new List<double[]> { new[] { 50.0, 1.0 }, new[] { 50.0, 2.0 }, new[] { 51.0, 2.0 }, new[] { 50.0, 1.0 } });
         Assert.Equal(1.0, polygon.Coordinates[0].X);
@@ -50,6 +54,9 @@ public class GeographyTests
         // One degree of latitude due south of the first segment.
         Assert.Equal(60, result.GetDistance(0), 0);
         Assert.Equal(0, result.GetBearing(0), 0);
+        // A repeated vertex is measured on the globe too, not in degrees.
+        var repeated = new LineString(new[] { new Coordinate(0, 1), new Coordinate(0, 1), new Coordinate(2, 1) });
+        Assert.Equal(60, Interactions.DistanceToActiveArea(repeated, 1, 0).GetDistance(0), 0);
         Assert.Throws<InvalidOperationException>(() => Interactions.DistanceToActiveArea(new Point(0, 0), 0, 0));
     }
 

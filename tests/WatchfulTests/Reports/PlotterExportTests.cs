@@ -102,6 +102,8 @@ public class PlotterExportTests
         Assert.Equal("3074993", Encoding.ASCII.GetString(record, 1, 7));
         Assert.Equal("0089999", Encoding.ASCII.GetString(record, 11, 7));
 
+        // The header holds the first 59 bytes of a longer project name.
+        project.Name = new string('B', 70);
         using var boundary = Assert.Single(PSEA.CreatePSEABoundaryAreas(project));
         var bytes = boundary.ToArray();
         // 132 header bytes, then a 12-byte record (longitude, latitude) per corner.
@@ -113,13 +115,14 @@ public class PlotterExportTests
     [Fact]
     public void FurunoAndHondexCsvHoldPositionsInTheirFormats()
     {
+        project.ProjectPoints.Single().CreatedDate = new DateTime(2024, 5, 1, 14, 5, 0, DateTimeKind.Utc);
         using var waypoints = Assert.Single(FURNO_CSV.CreateWaypoints(project));
         Assert.Contains(",1,1,51-15.0000-N,001-30.0000-E,10,Wave buoy,", Text(waypoints));
         using var tracks = Assert.Single(FURNO_CSV.CreateTracks(project));
         Assert.Contains("3,0,52-00.0000-N,002-00.0000-E,", Text(tracks));
 
         using var hondex = Assert.Single(HONDEX_CSV.CreateWaypoints(project));
-        Assert.Contains(",51:15.0000,N,001:30.0000,E,,,0,ft,Wave buoy,WGS84,", Text(hondex));
+        Assert.Contains(" 14:05:00,51:15.0000,N,001:30.0000,E,,,0,ft,Wave buoy,WGS84,", Text(hondex));
     }
 
     [Fact]

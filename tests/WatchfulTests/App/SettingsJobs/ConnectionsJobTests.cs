@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Text;
 using WatchfulAppMaui.ViewModels;
 using WatchfulAppMaui.Views;
+using WatchfulCore.DataInput;
 using WatchfulCore.DataInput.Stream;
 using WatchfulCore.DataInput.Stream.Simulator.Classes;
 using WatchfulLocalSqliteDatabase.Repositories;
@@ -75,6 +76,19 @@ public class ConnectionsJobTests(RunningApp app)
         });
         Assert.Empty(app.Get<LocalTcpSocketConnectionRepository>().FetchAll().Where(c => c.PortNumber == port));
         listener.Stop();
+
+        // An edit onto another saved connection's address is refused, and the edited one stays.
+        foreach (var (otherPort, description) in new[] { ("10111", "a"), ("10112", "b") })
+        {
+            app.Set(() => (page.PortNumber, page.IpAddress, page.Description) = (otherPort, "127.0.0.1", description));
+            await app.Tap(() => page.SaveConnectionCommand.ExecuteAsync(null));
+        }
+        app.Set(() => page.SelectedStreamConnection = page.StreamConnections.Single(c => c.Connection == "127.0.0.1:10111"));
+        app.Set(() => page.PortNumber = "10112");
+        Assert.Contains("Error: Connection has already been added.", await app.Tap(() => page.SaveConnectionCommand.ExecuteAsync(null)));
+        Assert.Contains(app.Get<DataStreamReaderManager>().FetchConnections(), c => c.Connection == "127.0.0.1:10111");
+        foreach (var edited in page.StreamConnections.Where(c => c.Connection is "127.0.0.1:10111" or "127.0.0.1:10112").ToList())
+            await app.Tap(() => page.RemoveConnectionCommand.ExecuteAsync(edited));
 
         var folder = Directory.CreateTempSubdirectory("watchful-pty").FullName;
         using var socat = Process.Start("socat", $"pty,raw,echo=0,link={folder}/app pty,raw,echo=0,link={folder}/device")!;
