@@ -6,7 +6,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories;
 
 /// <summary>
 /// The table's shared context, which is only used under tableLock, and the synchronous
-/// counterparts of the date-range lists in the .2 part.
+/// counterparts of the date-range lists in the ScopedLists part.
 /// </summary>
 public abstract partial class LocalUserLoggableRepository<T> where T : BaseModel, IUserLoggable
 {
