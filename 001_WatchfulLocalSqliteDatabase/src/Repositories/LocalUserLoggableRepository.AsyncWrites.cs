@@ -7,7 +7,7 @@ using WatchfulModels.Interfaces;
 namespace WatchfulLocalSqliteDatabase.Repositories;
 
 /// <summary>
-/// Local store for user-logged records. Every write resets SyncState to Empty, which is the state
+/// Local store for user-logged records. Every write resets SyncState to NotSynchronized, which is the state
 /// GetAllAsync treats as still local only.
 /// </summary>
 public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T> where T : BaseModel, IUserLoggable

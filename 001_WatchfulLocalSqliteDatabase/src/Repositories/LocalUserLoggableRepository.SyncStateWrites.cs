@@ -56,7 +56,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         public async Task SaveFromHostAsync(T serverEntity) {
             using LocalSqliteDbContext context = await dbContextFactory.CreateDbContextAsync();
 
-            // Rows marked Deleted are filtered out, so a deleted local copy counts as absent and
+            // Rows marked TransferComplete are filtered out, so a deleted local copy counts as absent and
             // the server record goes down the Add path.
             T? localEntity = await context.Set<T>().AsNoTracking()
                 .Where(e => e.Guid == serverEntity.Guid)

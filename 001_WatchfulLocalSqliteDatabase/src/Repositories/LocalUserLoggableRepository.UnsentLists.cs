@@ -31,7 +31,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
             // Create the database context using the factory
             await using var dbContext = await dbContextFactory.CreateDbContextAsync();
 
-            // Retrieve LocalOnly entities excluding those marked as LocalDeletedRemoteActive
+            // Retrieve LocalOnly entities excluding those marked as TransferComplete
             var entities = await dbContext.Set<T>()
                 .AsNoTracking() // No change tracking for better performance
                 .Where(e => e.SyncState == SyncState.NotSynchronized)
@@ -65,7 +65,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
             // Create the database context using the factory
             await using var dbContext = await dbContextFactory.CreateDbContextAsync();
 
-            // Retrieve LocalOnly entities excluding those marked as LocalDeletedRemoteActive
+            // Retrieve LocalOnly entities excluding those marked as TransferComplete
             var entities = await dbContext.Set<T>()
                 .AsNoTracking() // No change tracking for better performance
                 .Where(e => e.SyncState == SyncState.NotSynchronized)
@@ -97,7 +97,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
             // Create the database context using the factory
             await using var dbContext = await dbContextFactory.CreateDbContextAsync();
 
-            // Retrieve LocalOnly entities excluding those marked as LocalDeletedRemoteActive
+            // Retrieve LocalOnly entities excluding those marked as TransferComplete
             var entities = await dbContext.Set<T>()
                 .AsNoTracking() // No change tracking for better performance
                 .Where(e => e.SyncState == SyncState.NotSynchronized)

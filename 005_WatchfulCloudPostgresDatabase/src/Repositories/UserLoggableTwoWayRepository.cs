@@ -12,7 +12,7 @@ namespace WatchfulCloudPostgresDatabase.Repositories;
 #pragma warning disable IDE0060
 /// <summary>
 /// Merges client records that carry a server version number. A record whose server copy has a
-/// higher version is not saved and is marked Uninserted, so the client can tell it lost the merge.
+/// higher version is not saved and is marked MergeConflict, so the client can tell it lost the merge.
 /// </summary>
 public abstract class UserLoggableTwoWayRepository<T> : UserLoggableRepository<T> where T : BaseModel, IUserLoggableTwoWayRelation
 {
