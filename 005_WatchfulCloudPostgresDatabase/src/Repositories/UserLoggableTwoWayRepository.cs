@@ -37,8 +37,8 @@ public abstract class UserLoggableTwoWayRepository<T> : UserLoggableRepository<T
         try
         {
             int foundEntities = 0;
-            int outdatedEntities = 0;
             int mergeConflicts = 0;
+            int savedEntities = 0;
             // Server copies are loaded once for the whole batch and then matched in memory for
             // each record.
             var allServerEntities = GetServerEntities(dbContext, entities);
@@ -56,7 +56,7 @@ public abstract class UserLoggableTwoWayRepository<T> : UserLoggableRepository<T
                 {
                     entity.SyncState = SyncState.FromServer;
                     dbContext.Set<T>().Add(entity);
-                    mergeConflicts++;
+                    savedEntities++;
                     continue;
                 }
 
@@ -68,7 +68,7 @@ public abstract class UserLoggableTwoWayRepository<T> : UserLoggableRepository<T
                     // The server copy is newer, so the client record is neither saved nor given a
                     // new version.
                     entity.SyncState = SyncState.MergeConflict;
-                    outdatedEntities++;
+                    mergeConflicts++;
                     continue;
                 }
 
@@ -90,7 +90,7 @@ public abstract class UserLoggableTwoWayRepository<T> : UserLoggableRepository<T
                 // except the two copied above.
                 dbContext.Set<T>().Update(foundEntity);
 
-                mergeConflicts++;
+                savedEntities++;
                 entity.SyncState = SyncState.FromServer;
             }
             // One save covers the whole batch. On any exception the transaction is rolled back and
@@ -100,9 +100,9 @@ public abstract class UserLoggableTwoWayRepository<T> : UserLoggableRepository<T
             stopWatch.Stop();
             logger.LogInformation($"[SERVER] Synchronization successful |" +
                 $" Time: {stopWatch.Elapsed.ToHoursMinutesSecondsString()} |" +
-                $" Out of total '{mergeConflicts}' valid entities of type '{typeof(T).Name}', " +
+                $" Out of total '{savedEntities}' valid entities of type '{typeof(T).Name}', " +
                 $"'{foundEntities}' entities were already stored on the server. There were" +
-                $" {outdatedEntities} merge conflicts");
+                $" {mergeConflicts} merge conflicts");
         }
         catch (Exception exc)
         {

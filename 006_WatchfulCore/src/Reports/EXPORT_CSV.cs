@@ -106,10 +106,10 @@ namespace WatchfulCore.Reports
                 // "n" with the invariant culture adds group separators and keeps two decimals. For
                 // example, 12345.678 rounds to 12345.68 and prints as "12,345.68". That comma is
                 // why columns W to Z are written inside quotes.
-                string usMasterTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[1].TimeInSeconds, 2));
-                string usWhiskeyTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[2].TimeInSeconds, 2));
-                string usXrayTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[3].TimeInSeconds, 2));
-                string usYrayTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[4].TimeInSeconds, 2));
+                string usWhiskeyTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[1].TimeInSeconds, 2));
+                string usXrayTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[2].TimeInSeconds, 2));
+                string usYankeeTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[3].TimeInSeconds, 2));
+                string usZuluTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[4].TimeInSeconds, 2));
                 Template template1 = new Template();
                 template1.r1 = id.ToString();
                 template1.r2 = point.Geometry.Y.ToString(CultureInfo.InvariantCulture);
@@ -118,10 +118,10 @@ namespace WatchfulCore.Reports
                 template1.r5 = point.Description;
                 template1.r6 = Geographic.LatitudeDDM(point.Geometry.Y);
                 template1.r7 = Geographic.LongitudeDDM(point.Geometry.X);
-                template1.r8 = usMasterTime;
-                template1.r9 = usWhiskeyTime;
-                template1.r10 = usXrayTime;
-                template1.r11 = usYrayTime;
+                template1.r8 = usWhiskeyTime;
+                template1.r9 = usXrayTime;
+                template1.r10 = usYankeeTime;
+                template1.r11 = usZuluTime;
                 id++;
                 templates.Add(template1);
 
@@ -169,10 +169,10 @@ namespace WatchfulCore.Reports
             {
                 GroupRepetitionInterval interval = WatchfulModels.Utilities.LoranCFunctions.LoranC.LatLongtoLoranC(point.Geometry.Y, point.Geometry.X, LoranChains.NorthEastUsChain);
 
-                string usMasterTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[1].TimeInSeconds, 2));
-                string usWhiskeyTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[2].TimeInSeconds, 2));
-                string usXrayTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[3].TimeInSeconds, 2));
-                string usYrayTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[4].TimeInSeconds, 2));
+                string usWhiskeyTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[1].TimeInSeconds, 2));
+                string usXrayTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[2].TimeInSeconds, 2));
+                string usYankeeTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[3].TimeInSeconds, 2));
+                string usZuluTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[4].TimeInSeconds, 2));
                 Template template1 = new Template();
                 template1.r1 = point.Id.ToString();
                 template1.r2 = point.Geometry.Y.ToString(CultureInfo.InvariantCulture);
@@ -181,10 +181,10 @@ namespace WatchfulCore.Reports
                 template1.r5 = point.Description;
                 template1.r6 = Geographic.LatitudeDDM(point.Geometry.Y);
                 template1.r7 = Geographic.LongitudeDDM(point.Geometry.X);
-                template1.r8 = usMasterTime;
-                template1.r9 = usWhiskeyTime;
-                template1.r10 = usXrayTime;
-                template1.r11 = usYrayTime;
+                template1.r8 = usWhiskeyTime;
+                template1.r9 = usXrayTime;
+                template1.r10 = usYankeeTime;
+                template1.r11 = usZuluTime;
                 id++;
                 templates.Add(template1);
 
@@ -241,10 +241,10 @@ namespace WatchfulCore.Reports
 
                     GroupRepetitionInterval interval = WatchfulModels.Utilities.LoranCFunctions.LoranC.LatLongtoLoranC(double.Parse(split[1], CultureInfo.InvariantCulture), double.Parse(split[0], CultureInfo.InvariantCulture), LoranChains.NorthEastUsChain);
 
-                    string usMasterTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[1].TimeInSeconds, 2));
-                    string usWhiskeyTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[2].TimeInSeconds, 2));
-                    string usXrayTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[3].TimeInSeconds, 2));
-                    string usYrayTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[4].TimeInSeconds, 2));
+                    string usWhiskeyTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[1].TimeInSeconds, 2));
+                    string usXrayTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[2].TimeInSeconds, 2));
+                    string usYankeeTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[3].TimeInSeconds, 2));
+                    string usZuluTime = String.Format(CultureInfo.InvariantCulture, "{0:n}", Math.Round(interval.Stations[4].TimeInSeconds, 2));
                     Template template1 = new Template();
                     template1.r1 = secondaryId.ToString();
                     template1.r2 = double.Parse(split[1], CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
@@ -253,10 +253,10 @@ namespace WatchfulCore.Reports
                     template1.r5 = track.Description;
                     template1.r6 = Geographic.LatitudeDDM(double.Parse(split[1], CultureInfo.InvariantCulture));
                     template1.r7 = Geographic.LongitudeDDM(double.Parse(split[0], CultureInfo.InvariantCulture));
-                    template1.r8 = usMasterTime;
-                    template1.r9 = usWhiskeyTime;
-                    template1.r10 = usXrayTime;
-                    template1.r11 = usYrayTime;
+                    template1.r8 = usWhiskeyTime;
+                    template1.r9 = usXrayTime;
+                    template1.r10 = usYankeeTime;
+                    template1.r11 = usZuluTime;
                     secondaryId++;
                     templates.Add(template1);
                 }

@@ -59,7 +59,7 @@ public class GuardAreaCPAFunctions
             }
         }
 
-        var tmpcrs = courseOverGround;
+        var course = courseOverGround;
 
         // A course of 360 is accepted only with near-zero speed, and the course is then taken as
         // 0. Any other speed returns LACK_OF_MOVEMENT.
@@ -74,7 +74,7 @@ public class GuardAreaCPAFunctions
             }
             else if (speedOverGround < 0.01)
             {
-                tmpcrs = 0.0;
+                course = 0.0;
             }
             else
             {
@@ -116,11 +116,11 @@ public class GuardAreaCPAFunctions
         // components.
         double u = Math.Cos(HALFPI);
         double v = Math.Sin(HALFPI);
-        double bonus = Math.Cos((90.0 - tmpcrs) * PI / 180);
-        double bon = Math.Sin((90.0 - tmpcrs) * PI / 180);
+        double sinCourse = Math.Cos((90.0 - course) * PI / 180);
+        double cosCourse = Math.Sin((90.0 - course) * PI / 180);
 
-        double pu = pxx * u - pmy * bonus;
-        double pv = pxx * v - pmy * bon;
+        double pu = pxx * u - pmy * sinCourse;
+        double pv = pxx * v - pmy * cosCourse;
         double pr = pu * pu + pv * pv;
 
         double pt;
