@@ -97,7 +97,7 @@ namespace WatchfulModels
             {
                 // TrueHeading is replaced by course over ground whenever it holds the 511 missing
                 // value.
-                var heading = (uint)TrueHeading == TrueHeadingMissingValue()
+                var heading = TrueHeading == TrueHeadingMissingValue()
                     ? (uint)CourseOverGround
                     : TrueHeading;
                 var centerPoint = VesselHelper.GetCenterOfVessel(Latitude, Longitude, DimensionToBow, DimensionToStern, DimensionToPort, DimensionToStarboard, heading);

@@ -122,7 +122,7 @@ namespace WatchfulCore.Reports
                 // Geometry.Y is latitude and X is longitude, written to 4 decimals here, against 3
                 // for track points.
                 pp.r4 = Geographic.LatitudeDec2Furuno(waypoint.Geometry.Y, 4);
-                pp.r5 = Geographic.LongitudeDec2Furuno((double)waypoint.Geometry.X, 4);
+                pp.r5 = Geographic.LongitudeDec2Furuno(waypoint.Geometry.X, 4);
                 pp.r6 = "10";
                 pp.r7 = waypoint.Description?.Replace(',', ' ').Replace('\r', ' ').Replace('\n', ' ');
                 pp.r8 = "0";
@@ -208,7 +208,7 @@ namespace WatchfulCore.Reports
                 pp.r2 = "1";
                 pp.r3 = "1";
                 pp.r4 = Geographic.LatitudeDec2Furuno(waypoint.Geometry.Y, 4);
-                pp.r5 = Geographic.LongitudeDec2Furuno((double)waypoint.Geometry.X, 4);
+                pp.r5 = Geographic.LongitudeDec2Furuno(waypoint.Geometry.X, 4);
                 pp.r6 = "10";
                 pp.r7 = waypoint.Description?.Replace(',', ' ').Replace('\r', ' ').Replace('\n', ' ');
                 pp.r8 = "0";

@@ -36,7 +36,7 @@ namespace WatchfulCore.Reports
             // Only output if having a guard area
             if (guardAreas.Count > 0)
             {
-                TEXT_track(sw, guardAreas);
+                TEXT_guardAreas(sw, guardAreas);
             }
 
             // Only output if having a boundary area
@@ -68,9 +68,8 @@ namespace WatchfulCore.Reports
 
             foreach (ProjectPoint w in points)
             {
-                // A null geometry passes through the cast and is skipped below, but any non-Point
-                // geometry throws InvalidCastException.
-                Point pnt = (Point)w.Geometry;
+                // A null geometry is skipped below.
+                Point pnt = w.Geometry;
 
                 if (pnt != null)
                 {
@@ -115,22 +114,22 @@ namespace WatchfulCore.Reports
 
 
         // Create track
-        private static StreamWriter TEXT_track(StreamWriter writer, ICollection<GuardArea> guardAreas)
+        private static StreamWriter TEXT_guardAreas(StreamWriter writer, ICollection<GuardArea> guardAreas)
         {
             // Write header
             writer.WriteLine(string.Format("Number of Guard Areas {0}.",
             guardAreas.Count()));
             writer.WriteLine(" ");
 
-            foreach (var Trac in guardAreas)
+            foreach (var guardArea in guardAreas)
             {
-                writer.WriteLine(string.Format("Guard Area: {0}", Trac.Name));
-                writer.WriteLine(Trac.Description);
+                writer.WriteLine(string.Format("Guard Area: {0}", guardArea.Name));
+                writer.WriteLine(guardArea.Description);
                 writer.WriteLine("List of points");
 
                 // Name and description are written even when the geometry is null; only the point
                 // list is skipped.
-                LineString line = (LineString)Trac.Geometry;
+                LineString line = guardArea.Geometry;
 
                 if (line != null)
                 {

@@ -94,7 +94,7 @@ public class KML_FishingGear
             }
             writer.WriteElementString("description", $"Gear Type: {fishingGear.GearType}\n" +
             $"Description: {fishingGear.Description}\n" +
-            $"Logged On: {((DateTime)fishingGear.DateTime.ToLocalTime()).ToString("MM/dd/yyyy HH:mm:ss")}");
+            $"Logged On: {fishingGear.DateTime.ToLocalTime().ToString("MM/dd/yyyy HH:mm:ss")}");
             writer.WriteStartElement("Point");
             // KML expects longitude,latitude,altitude. The invariant culture keeps a "." decimal
             // point, so longitude 3.5 and latitude 51.25 give "3.5,51.25,0" under any culture.

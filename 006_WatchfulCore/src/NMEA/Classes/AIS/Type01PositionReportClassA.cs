@@ -19,8 +19,8 @@ namespace WatchfulCore.NMEA.Classes.AIS
             {
                 // Positions are signed counts of 1/10000 minute, so dividing by 600000 gives
                 // degrees: raw 6000000 is 10.0.
-                double longitude = (double)NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(61, 28))/600000;
-                double latitude = (double)NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(89, 27))/600000;
+                double longitude = NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(61, 28))/600000;
+                double latitude = NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(89, 27))/600000;
                
                 // Position is checked before the MMSI, and rejected reports are dropped without
                 // logging.

@@ -18,8 +18,8 @@ namespace WatchfulCore.NMEA.Classes.AIS
             try
             {
                 // Same 1/10000-minute scaling as type 1: raw -600000 gives -1.0 degree.
-                double longitude = (double)NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(79, 28))/600000;
-                double latitude = (double)NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(107, 27))/600000;
+                double longitude = NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(79, 28))/600000;
+                double latitude = NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(107, 27))/600000;
 
                 // Invalid positions are dropped without a log entry.
                 if(VesselHelper.ArePositionInvalid(longitude, latitude))

@@ -18,8 +18,8 @@ namespace WatchfulCore.NMEA.Classes.AIS
             {
                 // Longitude 28 bits, latitude 27, each divided by 600000: raw 1800000 gives 3.0
                 // degrees.
-                double longitude = (double)NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(57, 28))/600000;
-                double latitude = (double)NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(85, 27)) / 600000;
+                double longitude = NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(57, 28))/600000;
+                double latitude = NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(85, 27)) / 600000;
 
                 // Rejected positions return null with no log entry.
                 if(VesselHelper.ArePositionInvalid(longitude, latitude))

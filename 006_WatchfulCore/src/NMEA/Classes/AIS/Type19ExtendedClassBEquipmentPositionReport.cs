@@ -17,8 +17,8 @@ namespace WatchfulCore.NMEA.Classes.AIS
             try
             {
                 // Same offsets and 600000 scaling as type 18.
-                double longitude = (double)NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(57, 28))/600000;
-                double latitude = (double)NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(85, 27)) / 600000;
+                double longitude = NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(57, 28))/600000;
+                double latitude = NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(85, 27)) / 600000;
 
                 // Position is checked first; failures are dropped without logging.
                 if(VesselHelper.ArePositionInvalid(longitude, latitude))

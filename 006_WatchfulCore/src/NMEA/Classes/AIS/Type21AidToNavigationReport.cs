@@ -18,8 +18,8 @@ namespace WatchfulCore.NMEA.Classes.AIS
             {                
                 // Position starts at bit 164, after the 120-bit name and type field; scaled by
                 // 600000 to degrees.
-                double longitude = (double)NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(164, 28))/600000;
-                double latitude = (double)NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(192, 27)) / 600000;
+                double longitude = NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(164, 28))/600000;
+                double latitude = NmeaParsingHelper.BinaryToSignedDouble(bitStream.Substring(192, 27)) / 600000;
 
                 // Invalid positions are dropped silently.
                 if(VesselHelper.ArePositionInvalid(longitude, latitude))
