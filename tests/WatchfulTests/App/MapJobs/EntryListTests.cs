@@ -9,7 +9,7 @@ using WatchfulModels.Enums;
 
 namespace WatchfulTests.App.MapJobs;
 
-/// <summary>Job 15: logged entries browsed, filtered by type and date, sorted and opened; the map follows the filters.</summary>
+/// <summary>Logged entries browsed, filtered by type and date, sorted and opened; the map follows the filters.</summary>
 [Collection(nameof(AppCollection))]
 public class EntryListTests(RunningApp app)
 {

@@ -9,7 +9,7 @@ using WatchfulModels.Wildlife;
 
 namespace WatchfulTests.App.MapJobs;
 
-/// <summary>Jobs 10 to 14: each entry logged from the map's context menu, edited from the entry list and deleted.</summary>
+/// <summary>Each entry logged from the map's context menu, edited from the entry list and deleted.</summary>
 [Collection(nameof(AppCollection))]
 public class LoggingJobsTests(RunningApp app)
 {

@@ -12,7 +12,7 @@ using WatchfulTests.CoreSync;
 
 namespace WatchfulTests.App.MapJobs;
 
-/// <summary>Jobs 16, 17, 19 and 20: trip and vessel status, tracking the own vessel, an offline chart, the layer list and the cursor read-outs.</summary>
+/// <summary>Trip and vessel status, tracking the own vessel, an offline chart, the layer list and the cursor read-outs.</summary>
 [Collection(nameof(AppCollection))]
 public class MapPageTests(RunningApp app)
 {

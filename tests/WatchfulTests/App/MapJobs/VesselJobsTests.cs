@@ -10,7 +10,7 @@ using ButtonsMask = Microsoft.Maui.Controls.ButtonsMask;
 
 namespace WatchfulTests.App.MapJobs;
 
-/// <summary>Jobs 8 and 9: a vessel inspected on the map, and vessels logged as targets.</summary>
+/// <summary>A vessel inspected on the map, and vessels logged as targets.</summary>
 [Collection(nameof(AppCollection))]
 public class VesselJobsTests(RunningApp app)
 {
