@@ -101,7 +101,7 @@ public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRep
         return await GetEntityListAsync(query, getDeleted);
     }
 
-    public async Task<List<T>> GetAllByDateForTurbineAsync(DateTime date, uint loggedByMmsi, bool getDeleted)
+    public async Task<List<T>> GetAllByDateForVesselAsync(DateTime date, uint loggedByMmsi, bool getDeleted)
     {
         if(date.Kind != DateTimeKind.Utc)
         {

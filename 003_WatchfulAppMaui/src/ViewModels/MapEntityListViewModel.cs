@@ -11,7 +11,6 @@ using WatchfulModels;
 using WatchfulModels.Enums;
 using WatchfulModels.Interfaces;
 using static WatchfulModels.Comparisons.IMapEntityComparisons;
-using MauiThemes = Microsoft.Maui.ApplicationModel;
 
 namespace WatchfulAppMaui.ViewModels;
 
@@ -225,7 +224,7 @@ public partial class MapEntityListViewModel : ObservableObject
 
             // The fetch changes MapEntitiesList, which the UI binds to. Requests can come from
             // event handlers and the Task.Run reset, so the fetch is sent to the main thread.
-            MauiThemes.MainThread.BeginInvokeOnMainThread(() =>
+            MainThread.BeginInvokeOnMainThread(() =>
             {
                 GetMapEntitiesWithRange(
                     clientId!.Value,
@@ -339,7 +338,7 @@ public partial class MapEntityListViewModel : ObservableObject
         else
         {
             // Off the main thread, nothing is shown.
-            if (MauiThemes.MainThread.IsMainThread)
+            if (MainThread.IsMainThread)
             {
                 Application.Current!.MainPage!.DisplayAlert("Error", "Unable to fetch list. Please login first", "Ok");
             }

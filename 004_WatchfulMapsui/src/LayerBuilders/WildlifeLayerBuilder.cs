@@ -59,33 +59,33 @@ namespace WatchfulMapsui.LayerBuilders
         /// </summary>
         private static ImageStyle CreateSymbolStyle(WildlifeType type)
         {
-            ImageStyle symalStyle;
+            ImageStyle symbolStyle;
 
             switch (type)
             {
                 case WildlifeType.Dolphin:
                     var dolphinSymbol = SvgHelper.LoadSvgId(typeof(WildlifeLayerBuilder), "Resources.Images.dolphin.svg");
-                    symalStyle = new ImageStyle { Image = dolphinSymbol, SymbolScale = 0.4, RelativeOffset = new RelativeOffset(0, 0) };
+                    symbolStyle = new ImageStyle { Image = dolphinSymbol, SymbolScale = 0.4, RelativeOffset = new RelativeOffset(0, 0) };
                     break;
                 case WildlifeType.Turtle:
                     var turtleSymbol = SvgHelper.LoadSvgId(typeof(WildlifeLayerBuilder), "Resources.Images.turtle.svg");
-                    symalStyle = new ImageStyle { Image = turtleSymbol, SymbolScale = 0.4, RelativeOffset = new RelativeOffset(0, 0) };
+                    symbolStyle = new ImageStyle { Image = turtleSymbol, SymbolScale = 0.4, RelativeOffset = new RelativeOffset(0, 0) };
                     break;
                 case WildlifeType.Whale:
                     var whaleSymbol = SvgHelper.LoadSvgId(typeof(WildlifeLayerBuilder), "Resources.Images.whale.svg");
-                    symalStyle = new ImageStyle { Image = whaleSymbol, SymbolScale = 0.65, RelativeOffset = new RelativeOffset(0, 0) };
+                    symbolStyle = new ImageStyle { Image = whaleSymbol, SymbolScale = 0.65, RelativeOffset = new RelativeOffset(0, 0) };
                     break;
                 case WildlifeType.Seal:
                     var sealSymbol = SvgHelper.LoadSvgId(typeof(WildlifeLayerBuilder), "Resources.Images.seal.svg");
-                    symalStyle = new ImageStyle { Image = sealSymbol, SymbolScale = 0.4, RelativeOffset = new RelativeOffset(0, 0) };
+                    symbolStyle = new ImageStyle { Image = sealSymbol, SymbolScale = 0.4, RelativeOffset = new RelativeOffset(0, 0) };
                     break;
                 case WildlifeType.Bird:
                 default:
                     var seabirdSymbol = SvgHelper.LoadSvgId(typeof(WildlifeLayerBuilder), "Resources.Images.seabird.svg");
-                    symalStyle = new ImageStyle { Image = seabirdSymbol, SymbolScale = 0.4, RelativeOffset = new RelativeOffset(0, 0) };
+                    symbolStyle = new ImageStyle { Image = seabirdSymbol, SymbolScale = 0.4, RelativeOffset = new RelativeOffset(0, 0) };
                     break;
             }
-            return symalStyle;
+            return symbolStyle;
         }
     }
 }

@@ -55,10 +55,10 @@ public class Haiyang
         {
             foreach (var item in point.Geometry.Coordinates.ToArray())
             {
-                var testx = LatLongConversion(item.Y);
-                var testy = LatLongConversion(item.X);
+                var scaledLatitude = LatLongConversion(item.Y);
+                var scaledLongitude = LatLongConversion(item.X);
 
-                ms.Write(PointArray(testx, testy, addSpaces(point.Name), GetColour(point.Color), GetType(point.Type), pointNumber, epoch));
+                ms.Write(PointArray(scaledLatitude, scaledLongitude, addSpaces(point.Name), GetColour(point.Color), GetType(point.Type), pointNumber, epoch));
             }
         }
         return ms;

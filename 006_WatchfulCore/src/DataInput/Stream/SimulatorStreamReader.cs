@@ -4,7 +4,7 @@ using WatchfulCore.DataInput.Stream.Simulator.Classes;
 using WatchfulCore.EventHubs.AppEvents;
 using WatchfulCore.Services;
 using WatchfulModels.Connections;
-using APISimulator = WatchfulCore.DataInput.Stream.Simulator.Simulator;
+using NmeaSimulator = WatchfulCore.DataInput.Stream.Simulator.Simulator;
 
 namespace WatchfulCore.DataInput.Stream
 {
@@ -60,12 +60,12 @@ namespace WatchfulCore.DataInput.Stream
             // service is then stopped before it is restarted with the new vessel's id.
             if (StaticStateSimulator.Vessels.IsEmpty)
             {
-                uint vesselId = APISimulator.CreateVessels();
+                uint vesselId = NmeaSimulator.CreateVessels();
                 ownVesselService.Stop();
                 ownVesselService.Start(vesselId);
             }
 
-            return APISimulator.DataStreamSource();
+            return NmeaSimulator.DataStreamSource();
         }
     }
 }
