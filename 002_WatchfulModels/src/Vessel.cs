@@ -24,15 +24,15 @@ namespace WatchfulModels
         /// 511 means no heading is known (see TrueHeadingMissingValue); CalculateVesselEdges then
         /// steers by course over ground.
         /// </summary>
-        public uint TrueHeading { get; set; } = 511;
+        public uint TrueHeading { get; set; } = VesselHelper.MissingTrueHeadingValue;
         public int ShipType { get; set; }
         /// <summary>
         /// Defaults give a 30 by 10 outline when no dimensions have been set.
         /// </summary>
-        public uint DimensionToBow { get; set; } = 20;
-        public uint DimensionToStern { get; set; } = 10;
-        public uint DimensionToPort { get; set; } = 5;
-        public uint DimensionToStarboard { get; set; } = 5;
+        public uint DimensionToBow { get; set; } = VesselHelper.DefaultCenterToBowValue;
+        public uint DimensionToStern { get; set; } = VesselHelper.DefaultCenterToSternValue;
+        public uint DimensionToPort { get; set; } = VesselHelper.DefaultCenterToPortValue;
+        public uint DimensionToStarboard { get; set; } = VesselHelper.DefaultCenterToStarboardValue;
         public int AlarmState { get; set; }
         public uint? TargetNumber { get; set; }
         public bool isValid = true;
@@ -68,7 +68,7 @@ namespace WatchfulModels
 
         public int TrueHeadingMissingValue()
         {
-            return 511;
+            return (int)VesselHelper.MissingTrueHeadingValue;
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using WatchfulModels;
+using WatchfulModels.Enums;
 using WatchfulModels.Interfaces;
 
 namespace WatchfulLocalSqliteDatabase.Repositories {
@@ -12,14 +13,14 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         #region Basic getter functions of client project user loggables
         /// <summary>
         /// Both date bounds are inclusive, so a record logged exactly at endDate is returned.
-        /// Soft-deleted rows appear only when getDeleted is true, and rows with SyncState 2 never
+        /// Soft-deleted rows appear only when getDeleted is true, and rows with SyncState TransferComplete never
         /// appear. A fresh context is disposed before returning, and AsNoTracking leaves the
         /// results detached, so edits to them are not saved through it.
         /// </summary>
         public virtual async Task<List<T>> GetEntityListAsync(DateTime startDate, DateTime endDate, int projectId, bool getDeleted = false) {
             using (var dbContext = await dbContextFactory.CreateDbContextAsync()) {
                 return await dbContext.Set<T>().AsNoTracking()
-                    .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
+                    .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != (int)SyncState.TransferComplete)
                     .ToListAsync();
             }
         }
@@ -27,7 +28,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         public virtual async Task<List<T>> GetEntityListAsync(DateTime startDate, DateTime endDate, int clientId, int projectId, bool getDeleted = false) {
             using (var dbContext = await dbContextFactory.CreateDbContextAsync()) {
                 return await dbContext.Set<T>().AsNoTracking()
-                    .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ClientId == clientId && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
+                    .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ClientId == clientId && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != (int)SyncState.TransferComplete)
                     .ToListAsync();
             }
         }
@@ -38,7 +39,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         public virtual async Task<List<T>> GetEntityListAsync(DateTime startDate, DateTime endDate, int clientId, int projectId, uint loggedByMmsi, bool getDeleted = false) {
             using (var dbContext = await dbContextFactory.CreateDbContextAsync()) {
                 return await dbContext.Set<T>().AsNoTracking()
-                    .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ClientId == clientId && e.ProjectId == projectId && e.LoggedByMmsi == loggedByMmsi && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
+                    .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ClientId == clientId && e.ProjectId == projectId && e.LoggedByMmsi == loggedByMmsi && (getDeleted || !e.Deleted) && (int)e.SyncState != (int)SyncState.TransferComplete)
                     .ToListAsync();
             }
         }
@@ -50,7 +51,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         public virtual async Task<List<T>> GetEntityListAsync(int clientId, int projectId, bool getDeleted = false) {
             using (var dbContext = await dbContextFactory.CreateDbContextAsync()) {
                 return await dbContext.Set<T>().AsNoTracking()
-                    .Where(e => e.ClientId == clientId && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
+                    .Where(e => e.ClientId == clientId && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != (int)SyncState.TransferComplete)
                     .ToListAsync();
             }
         }
@@ -58,7 +59,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         public virtual async Task<List<T>> GetEntityListAsync(int clientId, int projectId, uint loggedByMmsi, bool getDeleted = false) {
             using (var dbContext = await dbContextFactory.CreateDbContextAsync()) {
                 return await dbContext.Set<T>().AsNoTracking()
-                    .Where(e => e.ClientId == clientId && e.ProjectId == projectId && e.LoggedByMmsi == loggedByMmsi && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
+                    .Where(e => e.ClientId == clientId && e.ProjectId == projectId && e.LoggedByMmsi == loggedByMmsi && (getDeleted || !e.Deleted) && (int)e.SyncState != (int)SyncState.TransferComplete)
                     .ToListAsync();
             }
         }
@@ -116,7 +117,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         public async Task<int> CountLocalOnlyEntities(int clientId, int projectId) {
             using (var dbContext = await dbContextFactory.CreateDbContextAsync()) {
                 return await dbContext.Set<T>().AsNoTracking()
-                    .Where(e => ((e.ClientId == 0 && e.ProjectId == 0) || (e.ClientId == clientId && e.ProjectId == projectId)) && (int)e.SyncState != 2)
+                    .Where(e => ((e.ClientId == 0 && e.ProjectId == 0) || (e.ClientId == clientId && e.ProjectId == projectId)) && (int)e.SyncState != (int)SyncState.TransferComplete)
                     .CountAsync();
             }
         }
@@ -126,7 +127,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
                 return await dbContext.Set<T>().AsNoTracking()
                     .Where(e => ((e.ClientId == 0 && e.ProjectId == 0) || (e.ClientId == clientId && e.ProjectId == projectId)) 
                     && e.LoggedByMmsi == loggedByMmsi
-                    && (int)e.SyncState != 2)
+                    && (int)e.SyncState != (int)SyncState.TransferComplete)
                     .CountAsync();
             }
         }
@@ -134,7 +135,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         public async Task<int> CountLocalOnlyEntities(int projectId) {
             using (var dbContext = await dbContextFactory.CreateDbContextAsync()) {
                 return await dbContext.Set<T>().AsNoTracking()
-                    .Where(e => ((e.ClientId == 0 && e.ProjectId == 0) || (e.ProjectId == projectId)) && (int)e.SyncState != 2)
+                    .Where(e => ((e.ClientId == 0 && e.ProjectId == 0) || (e.ProjectId == projectId)) && (int)e.SyncState != (int)SyncState.TransferComplete)
                     .CountAsync();
             }
         }
@@ -144,7 +145,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
                 return await dbContext.Set<T>().AsNoTracking()
                     .Where(e => ((e.ClientId == 0 && e.ProjectId == 0) || e.ProjectId == projectId) 
                     && e.LoggedByMmsi == loggedByMmsi 
-                    && (int)e.SyncState != 2)
+                    && (int)e.SyncState != (int)SyncState.TransferComplete)
                     .CountAsync();
             }
         }

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using WatchfulModels;
+using WatchfulModels.Enums;
 using WatchfulModels.Interfaces;
 
 namespace WatchfulLocalSqliteDatabase.Repositories;
@@ -19,7 +20,7 @@ public abstract partial class LocalUserLoggableRepository<T> where T : BaseModel
     {
         using var dbContext = dbContextFactory.CreateDbContext();
         return dbContext.Set<T>().AsNoTracking()
-            .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
+            .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != (int)SyncState.TransferComplete)
             .ToList();
     }
 
@@ -27,7 +28,7 @@ public abstract partial class LocalUserLoggableRepository<T> where T : BaseModel
     {
         using var dbContext = dbContextFactory.CreateDbContext();
         return dbContext.Set<T>().AsNoTracking()
-            .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ClientId == clientId && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
+            .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ClientId == clientId && e.ProjectId == projectId && (getDeleted || !e.Deleted) && (int)e.SyncState != (int)SyncState.TransferComplete)
             .ToList();
     }
 
@@ -35,7 +36,7 @@ public abstract partial class LocalUserLoggableRepository<T> where T : BaseModel
     {
         using var dbContext = dbContextFactory.CreateDbContext();
         return dbContext.Set<T>().AsNoTracking()
-            .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ClientId == clientId && e.ProjectId == projectId && e.LoggedByMmsi == loggedByMmsi && (getDeleted || !e.Deleted) && (int)e.SyncState != 2)
+            .Where(e => e.DateTime >= startDate && e.DateTime <= endDate && e.ClientId == clientId && e.ProjectId == projectId && e.LoggedByMmsi == loggedByMmsi && (getDeleted || !e.Deleted) && (int)e.SyncState != (int)SyncState.TransferComplete)
             .ToList();
     }
 }

@@ -17,7 +17,7 @@ public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRep
     // Each call opens and disposes its own context, so no tracked entities outlive the call.
     using var context = await dbContextFactory.CreateDbContextAsync();
     return await context.Set<T>().AsNoTracking()
-      .Where(e => e.SyncState == 0)
+      .Where(e => e.SyncState == SyncState.NotSynchronized)
       .Where(e => e.ClientId == clientId)
       .Where(e => e.ProjectId == projectId)
       .Where(e => e.LoggedByMmsi == loggedByMmsi)
@@ -29,7 +29,7 @@ public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRep
   {
     using var context = await dbContextFactory.CreateDbContextAsync();
     return await context.Set<T>().AsNoTracking()
-      .Where(e => e.SyncState == 0)
+      .Where(e => e.SyncState == SyncState.NotSynchronized)
       .Where(e => e.ProjectId == projectId)
       .Where(e => e.SyncState != SyncState.FromServer)
       .CountAsync();
@@ -39,7 +39,7 @@ public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRep
   {
     using var context = await dbContextFactory.CreateDbContextAsync();
     return await context.Set<T>().AsNoTracking()
-      .Where(e => e.SyncState == 0)
+      .Where(e => e.SyncState == SyncState.NotSynchronized)
       .Where(e => e.ProjectId == projectId)
       .Where(e => e.LoggedByMmsi == loggedByMmsi)
       .Where(e => e.SyncState != SyncState.FromServer)

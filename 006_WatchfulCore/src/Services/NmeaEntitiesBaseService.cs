@@ -211,14 +211,14 @@ namespace WatchfulCore.Services
 				double gCPAMinimum = 1.0;
 
 				// CheckIf GCPA is under the minimum threshold, and if the vessel is already in warning.
-				if (GuardAreaInteractions.GCPAWithinMinimum(ref vessel, gCPAMinimum) && vessel.AlarmState != 1 && vessel.GuardAreaCPA.Time != 0)
+				if (GuardAreaInteractions.GCPAWithinMinimum(ref vessel, gCPAMinimum) && vessel.AlarmState != (int)AlarmState.ALARM && vessel.GuardAreaCPA.Time != 0)
 				{
-					vessel.AlarmState = 1;
+					vessel.AlarmState = (int)AlarmState.ALARM;
 				}
 				// Check if GCPA is over the minimum threshold, and if the vessel is already on warning.
-				else if (GuardAreaInteractions.GCPAOutsideMinimum(ref vessel, gCPAMinimum) && vessel.AlarmState == 1)
+				else if (GuardAreaInteractions.GCPAOutsideMinimum(ref vessel, gCPAMinimum) && vessel.AlarmState == (int)AlarmState.ALARM)
 				{
-					vessel.AlarmState = 0;
+					vessel.AlarmState = (int)AlarmState.WARNING;
 				}
 
 				// Runs after the GCPA checks so being inside the restricted area sets state 2 over
@@ -231,11 +231,11 @@ namespace WatchfulCore.Services
 		{
 			if (!StaticState.RestrictedAreas.IsEmpty && GuardAreaInteractions.VesselInsidePolygon(StaticState.RestrictedAreas[1], vessel))
 			{
-				vessel.AlarmState = 2;
+				vessel.AlarmState = (int)AlarmState.GUARD_DANGER;
 			}
-			else if (vessel.AlarmState == 2)
+			else if (vessel.AlarmState == (int)AlarmState.GUARD_DANGER)
 			{
-				vessel.AlarmState = 0;
+				vessel.AlarmState = (int)AlarmState.WARNING;
 			}
 		}
 	}

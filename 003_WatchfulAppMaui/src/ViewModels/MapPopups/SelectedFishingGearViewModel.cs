@@ -51,7 +51,7 @@ public partial class SelectedFishingGearViewModel : MapPopupViewModel
         this.VesselName.Validations.Add(new IsMinimumLengthValidRule<string>() { MinimumLength = 3 });
         this.VesselName.Validations.Add(new IsMaximumLengthValidRule<string>() { MaximumLength = 30 });
         this.Description.Validations.Add(new IsRequiredRule<string>());
-        this.Description.Validations.Add(new IsMinimumLengthValidRule<string>() { MinimumLength = 2 });
+        this.Description.Validations.Add(new IsMinimumLengthValidRule<string>() { MinimumLength = minDescriptionChars });
         this.Description.Validations.Add(new IsMaximumLengthValidRule<string>() { MaximumLength = maxDescriptionChars });
     }
 

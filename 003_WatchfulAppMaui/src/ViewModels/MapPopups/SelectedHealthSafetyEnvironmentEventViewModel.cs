@@ -60,7 +60,7 @@ namespace WatchfulAppMaui.ViewModels.MapPopups
             // characters.
             Description.Validations.Add(new IsMinimumLengthValidRule<string>
             {
-                MinimumLength = 2
+                MinimumLength = minDescriptionChars
             });
             Description.Validations.Add(new IsMaximumLengthValidRule<string>
             {

@@ -241,7 +241,7 @@ public partial class SelectedLoggedVesselViewModel : MapPopupViewModel
 
 
         Description.Validations.Add(new IsRequiredRule<string>());
-        Description.Validations.Add(new IsMinimumLengthValidRule<string> { MinimumLength = 2 });
+        Description.Validations.Add(new IsMinimumLengthValidRule<string> { MinimumLength = minDescriptionChars });
         Description.Validations.Add(new IsMaximumLengthValidRule<string> { MaximumLength = maxDescriptionChars });
 
 

@@ -152,7 +152,7 @@ public partial class SelectedWildlifeViewModel : MapPopupViewModel
 		SelectedWildlifeAction.EnumPickerValidations.Add(new IsEnumPickerItemValidRule<WildlifeAction>("This field is required"));
 		SelectedDirectionOfTravel.EnumPickerValidations.Add(new IsEnumPickerItemValidRule<CardinalDirection>("This field is required"));
 		Description.Validations.Add(new IsRequiredRule<string>());
-		Description.Validations.Add(new IsMinimumLengthValidRule<string>() { MinimumLength = 2 });
+		Description.Validations.Add(new IsMinimumLengthValidRule<string>() { MinimumLength = minDescriptionChars });
 		Description.Validations.Add(new IsMaximumLengthValidRule<string>() { MaximumLength = maxDescriptionChars });
 	}
 
