@@ -47,8 +47,7 @@ public class DiagnosticsLogger
         var cpuUsage = cpuCounter.NextValue(); // .NextValue() ensures that it's not 0%
         // The counter sums across cores, so 200 on an 8-core machine logs as 25% of all
         // processors.
-        var cPURaw = $"{Math.Floor(cpuUsage / Environment.ProcessorCount)}% of all processors";
-        return cPURaw;
+        return $"{Math.Floor(cpuUsage / Environment.ProcessorCount)}% of all processors";
     }
 
     private void TimerElapsed(object state)

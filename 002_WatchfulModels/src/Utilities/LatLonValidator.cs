@@ -13,8 +13,7 @@ namespace WatchfulModels.Utilities
             {
                 return validationLatitude;
             }
-            var validationLongitude = ValidateLongitude(longitude);
-            return validationLongitude;
+            return ValidateLongitude(longitude);
         }
         
         private static (bool,string) ValidateLatitude(double latitude)

@@ -31,8 +31,7 @@ namespace WatchfulMapsui.LayerBuilders
             var serverNodes = new string[] { "a", "b", "c" };
             string name = "OpenSeaMap";
             string userAgent1 = userAgent;
-            var tileSource = new HttpTileSource(tileSchema, urlFormat, serverNodes, name: name, persistentCache: DefaultCache, configureHttpRequestMessage: r => r.Headers.TryAddWithoutValidation("User-Agent", userAgent1));
-            return tileSource;
+            return new HttpTileSource(tileSchema, urlFormat, serverNodes, name: name, persistentCache: DefaultCache, configureHttpRequestMessage: r => r.Headers.TryAddWithoutValidation("User-Agent", userAgent1));
         }
     }
 }

@@ -68,8 +68,7 @@ namespace WatchfulMapsui.Providers
                 var guardAreaLineDistance = configuration.GetDouble("GuardAreaLineDistance");
                 // Every vessel yields a feature, even those with no line, so the feature count
                 // always equals the vessel count.
-                var features = StaticState.Vessels.Values.Select(v => ToGuardAreaDistanceFeature(v,guardAreaLineDistance));
-                return features;
+                return StaticState.Vessels.Values.Select(v => ToGuardAreaDistanceFeature(v,guardAreaLineDistance));
             }
             catch (Exception e)
             {

@@ -87,8 +87,7 @@ namespace WatchfulMapsui.Providers
                             var toDate = mapEntityFiltersService.GetUtcToDateTime();
                            var hseEvents= localHealthSafetyEnvironmentEventRepository. GetEntityList(fromDate, toDate, clientId.Value,
                                projectId.Value, mmsi.Value);
-                            var features = hseEvents.Select(ToFeature);
-                            return features;
+                            return hseEvents.Select(ToFeature);
                         }
                         catch (Exception e)
                         {
@@ -117,8 +116,7 @@ namespace WatchfulMapsui.Providers
 
         private IFeature ToFeature(HealthSafetyEnvironmentEvent hseEvent)
         {
-            var feature = new HealthSafetyEnvironmentEventFeature(hseEvent);
-            return feature;
+            return new HealthSafetyEnvironmentEventFeature(hseEvent);
         }
     }
 }

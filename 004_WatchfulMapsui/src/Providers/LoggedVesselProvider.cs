@@ -124,8 +124,7 @@ namespace WatchfulMapsui.Providers
         /// </summary>
         private IFeature ToShapeFeature(LoggedVessel lv )
         {
-            var feature = new Mapsui.Nts.GeometryFeature(lv.Shape);
-            return feature;
+            return new Mapsui.Nts.GeometryFeature(lv.Shape);
         }
 
         private IFeature ToFeature(LoggedVessel loggedVessel)

@@ -65,8 +65,7 @@ namespace WatchfulMapsui.Providers
                 // The own vessel is added without the isValid check applied to the others.
                 if (ownVessel != null)
                     vesselsList.Add(ownVessel);
-                var features = vesselsList.Select(ToScaledFeature).ToList();
-                return features;
+                return vesselsList.Select(ToScaledFeature).ToList();
             }
             catch (Exception e)
             {

@@ -63,8 +63,7 @@ namespace WatchfulMapsui.Providers
                 // adding it leaves StaticState.Vessels unchanged.
                 if (ownVessel != null && ownVessel.VesselHistory.Count >= 2)
                     vesselsList.Add(ownVessel);
-                var features = vesselsList.Select(ToFeature).ToList();
-                return features;
+                return vesselsList.Select(ToFeature).ToList();
             }
             catch (Exception e)
             {
@@ -75,15 +74,13 @@ namespace WatchfulMapsui.Providers
 
         private Mapsui.Nts.GeometryFeature ToFeature(Vessel vessel)
         {
-            var feature = new Mapsui.Nts.GeometryFeature(ToLineString(vessel));
-            return feature;
+            return new Mapsui.Nts.GeometryFeature(ToLineString(vessel));
         }
 
         private static LineString ToLineString(Vessel vessel)
         {
             // Points follow history order, with X as longitude and Y as latitude.
-            var lineString = new LineString(vessel.VesselHistory.Select(h => new Coordinate(h.Longitude, h.Latitude)).ToArray());
-            return lineString;
+            return new LineString(vessel.VesselHistory.Select(h => new Coordinate(h.Longitude, h.Latitude)).ToArray());
         }
     }
 }

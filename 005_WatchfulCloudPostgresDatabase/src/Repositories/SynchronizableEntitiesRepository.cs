@@ -45,8 +45,7 @@ namespace WatchfulCloudPostgresDatabase.Repositories
 
         protected virtual T FindInServerEntities(List<T> serverEntities, T localEntity)
         {
-            var serverEntity = serverEntities.FirstOrDefault(e => e.Guid == localEntity.Guid);
-            return serverEntity;
+            return serverEntities.FirstOrDefault(e => e.Guid == localEntity.Guid);
         }
 
         /// <summary>
