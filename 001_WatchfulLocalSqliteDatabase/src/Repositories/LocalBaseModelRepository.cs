@@ -204,33 +204,25 @@ public abstract class LocalBaseModelRepository<T> where T : BaseModel
   {
     using var dbContext = dbContextFactory.CreateDbContext();
     // First throws InvalidOperationException when no row has this id.
-    var data = dbContext.Set<T>().AsNoTracking().Where(t => t.Id == id).First();
-
-    return data;
+    return dbContext.Set<T>().AsNoTracking().Where(t => t.Id == id).First();
   }
 
   public virtual async Task<T> GetEntityAsync(int id)
   {
     using var dbContext = await dbContextFactory.CreateDbContextAsync();
-    var data = await dbContext.Set<T>().AsNoTracking().Where(t => t.Id == id).FirstAsync();
-
-    return data;
+    return await dbContext.Set<T>().AsNoTracking().Where(t => t.Id == id).FirstAsync();
   }
 
   public virtual List<T> GetEntityList()
   {
     using var dbContext = dbContextFactory.CreateDbContext();
     // Newest modification first; an empty table yields an empty list.
-    var data = dbContext.Set<T>().AsNoTracking().OrderByDescending(f => f.ModifiedDate).ToList();
-
-    return data;
+    return dbContext.Set<T>().AsNoTracking().OrderByDescending(f => f.ModifiedDate).ToList();
   }
 
   public virtual async Task<List<T>> GetEntityListAsync()
   {
     using var dbContext = await dbContextFactory.CreateDbContextAsync();
-    var data = await dbContext.Set<T>().AsNoTracking().OrderByDescending(f => f.ModifiedDate).ToListAsync();
-
-    return data;
+    return await dbContext.Set<T>().AsNoTracking().OrderByDescending(f => f.ModifiedDate).ToListAsync();
   }
 }

@@ -124,9 +124,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
 
             // The one-minute window checks CreatedDate, not ModifiedDate, against UTC now. Any
             // matching record created in that window blocks saving.
-            var isAble = !await dbContext.VesselHistory.Where(vh => vh.CreatedDate > DateTime.UtcNow.AddMinutes(-1) && vh.MMSI == mmsi).AnyAsync();
-
-            return isAble;
+            return !await dbContext.VesselHistory.Where(vh => vh.CreatedDate > DateTime.UtcNow.AddMinutes(-1) && vh.MMSI == mmsi).AnyAsync();
         }
 
         public class ReportVessel

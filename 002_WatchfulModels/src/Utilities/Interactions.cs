@@ -51,9 +51,7 @@ namespace WatchfulModels.Utilities
 
             // Units follow Geographic.Distance: "N" nautical miles, "K" kilometres, anything else
             // statute miles.
-            var dist = Geographic.Distance(pt.Y, pt.X, closest.Y, closest.X, units);
-
-            return dist;
+            return Geographic.Distance(pt.Y, pt.X, closest.Y, closest.X, units);
         }
 
         // http://www.devextension.com/delphi_and_math/intersect_line_segments

@@ -19,9 +19,7 @@ namespace WatchfulAppMaui.BindingConverters
                 dateTime = DateTime.SpecifyKind(dateTime, DateTimeKind.Utc);
 
                 // For example, "12:00" on a device at UTC+2 is shown as 14:00.
-                var ret = dateTime.ToLocalTime();
-
-                return ret;
+                return dateTime.ToLocalTime();
             }
 
             return new object();
@@ -35,9 +33,7 @@ namespace WatchfulAppMaui.BindingConverters
 
                 // Die Zeitzone dem DateTime-Objekt zuweisen
                 dateTime = DateTime.SpecifyKind(dateTime, DateTimeKind.Local);
-                var ret = dateTime.ToUniversalTime();
-
-                return ret;
+                return dateTime.ToUniversalTime();
             }
 
 

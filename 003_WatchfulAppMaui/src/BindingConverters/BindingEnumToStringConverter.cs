@@ -29,9 +29,7 @@ public class BindingEnumToStringConverter<T> : IValueConverter
             // Null throws instead of reaching the function.
             throw new ArgumentNullException(nameof(enumValue));
         }
-        var ret = ExtensionMethod.Invoke(enumValue);
-
-        return ret;
+        return ExtensionMethod.Invoke(enumValue);
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -121,8 +121,6 @@ public class FishingGearProvider : IProvider
   /// <returns>In CRS coordinates </returns>
   private IFeature ToFeature(FishingGear fishingGear)
   {
-    var fgf = new FishingGearFeature(fishingGear);
-
-    return fgf;
+    return new FishingGearFeature(fishingGear);
   }
 }

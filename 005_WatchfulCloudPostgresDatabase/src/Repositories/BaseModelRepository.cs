@@ -24,17 +24,13 @@ public abstract class BaseModelRepository<T> where T : BaseModel
         using var dbContext = this.dbContextFactory.CreateDbContext();
         // First throws InvalidOperationException when no record has this Guid, rather than
         // returning null.
-        var entity = dbContext.Set<T>().AsNoTracking().Where(t => t.Guid == guid).First();
-
-        return entity;
+        return dbContext.Set<T>().AsNoTracking().Where(t => t.Guid == guid).First();
     }
 
     public virtual async Task<T> GetEntityAsync(Guid guid)
     {
         using var dbContext = await this.dbContextFactory.CreateDbContextAsync();
-        var entity = await dbContext.Set<T>().AsNoTracking().Where(t => t.Guid == guid).FirstAsync();
-
-        return entity;
+        return await dbContext.Set<T>().AsNoTracking().Where(t => t.Guid == guid).FirstAsync();
     }
 
     public virtual List<T> GetEntityList(DateTime date)

@@ -47,9 +47,7 @@ namespace WatchfulCore.NMEA.Classes.AIS
 
 
                 // Always false here, unlike the VDO check used for types 1 and 5.
-                var message = new AisType04DataReceivedEvent(sourceName, AisType04data, false);
-
-                return message;
+                return new AisType04DataReceivedEvent(sourceName, AisType04data, false);
 
 
             }

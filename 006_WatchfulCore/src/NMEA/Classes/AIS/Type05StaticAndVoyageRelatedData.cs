@@ -41,9 +41,7 @@ namespace WatchfulCore.NMEA.Classes.AIS
                     };
 
 
-                    var message = new AisType05DataReceivedEvent(sourceName, AisType05data, command == "VDO");
-
-                    return message;
+                    return new AisType05DataReceivedEvent(sourceName, AisType05data, command == "VDO");
                 }
 
 

@@ -56,9 +56,7 @@ namespace WatchfulCore.NMEA.Classes.AIS
 
 
                 // The own-vessel flag is true only when the command is VDO.
-                var message = new AisType18DataReceivedEvent(sourceName, AisType18data, command=="VDO");
-
-                return message;
+                return new AisType18DataReceivedEvent(sourceName, AisType18data, command=="VDO");
 
 
             }

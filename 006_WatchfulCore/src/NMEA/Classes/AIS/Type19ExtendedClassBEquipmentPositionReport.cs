@@ -61,9 +61,7 @@ namespace WatchfulCore.NMEA.Classes.AIS
 
 
                 // Always false here, whatever the command.
-                var message = new AisType19DataReceivedEvent(sourceName, AisType19data, false);
-
-                return message;
+                return new AisType19DataReceivedEvent(sourceName, AisType19data, false);
 
 
             }

@@ -51,9 +51,7 @@ namespace WatchfulCore.NMEA.Classes.AIS
 
 
                 // The own-vessel flag is always false for this type.
-                var message = new AisType21DataReceivedEvent(sourceName, AisType21data, false);
-
-                return message;
+                return new AisType21DataReceivedEvent(sourceName, AisType21data, false);
 
 
             }

@@ -34,9 +34,7 @@ namespace WatchfulCore.NMEA.Classes.ARPA
                         return null;
                     }
                     
-                    var message = new TLLArpaDataReceivedEvent(sourceName, tllData);
-
-                    return message;
+                    return new TLLArpaDataReceivedEvent(sourceName, tllData);
                 }
                 return null;
             }

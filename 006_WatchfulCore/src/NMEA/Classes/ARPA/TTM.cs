@@ -38,9 +38,7 @@ namespace WatchfulCore.NMEA.Classes.ARPA
                         TargetStatus= data[12]
                     };
 
-                    var message = new TTMArpaDataReceivedEvent(sourceName, ttmData);
-
-                    return message;
+                    return new TTMArpaDataReceivedEvent(sourceName, ttmData);
                 }
                 return null;
             }
