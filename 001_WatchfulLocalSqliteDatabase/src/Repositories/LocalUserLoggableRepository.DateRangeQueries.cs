@@ -14,12 +14,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
     public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T>
         where T : WatchfulModels.BaseModel, IUserLoggable
     {
-        /// <summary>
-        /// These methods hide rather than override the base versions, so a call through a
-        /// LocalBaseModelRepository&lt;T&gt; reference runs the base method and skips the checks
-        /// here.
-        /// </summary>
-        public async new Task<List<T>> GetByDateRangeAsync(DateTime startDate, DateTime endDate, uint loggedByMmsi, bool getDeleted = false)
+        public async Task<List<T>> GetByDateRangeAsync(DateTime startDate, DateTime endDate, uint loggedByMmsi, bool getDeleted = false)
         {
             // DateTime comparison ignores Kind, so both bounds are required to be UTC for the
             // range to mean UTC times; Local and Unspecified values are both rejected.
@@ -44,7 +39,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
                                             getDeleted);
         }
 
-        public async new Task<List<T>> GetByDateRangeAndProjectAsync(DateTime startDate, DateTime endDate, int projectId, bool getDeleted = false)
+        public async Task<List<T>> GetByDateRangeAndProjectAsync(DateTime startDate, DateTime endDate, int projectId, bool getDeleted = false)
         {
             if (startDate.Kind != DateTimeKind.Utc || endDate.Kind != DateTimeKind.Utc)
             {
@@ -63,7 +58,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
                                             getDeleted);
         }
 
-        public async new Task<List<T>> GetByDateRangeAndClientProjectAsync(DateTime startDate, DateTime endDate, int clientId, int projectId, bool getDeleted = false)
+        public async Task<List<T>> GetByDateRangeAndClientProjectAsync(DateTime startDate, DateTime endDate, int clientId, int projectId, bool getDeleted = false)
         {
             if (startDate.Kind != DateTimeKind.Utc || endDate.Kind != DateTimeKind.Utc)
             {
@@ -85,7 +80,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
                                             getDeleted);
         }
 
-        public async new Task<List<T>> GetByDateRangeClientProjectUserAsync(DateTime startDate, DateTime endDate, int clientId, int projectId, uint loggedByMmsi, bool getDeleted = false)
+        public async Task<List<T>> GetByDateRangeClientProjectUserAsync(DateTime startDate, DateTime endDate, int clientId, int projectId, uint loggedByMmsi, bool getDeleted = false)
         {
             if (startDate.Kind != DateTimeKind.Utc || endDate.Kind != DateTimeKind.Utc)
             {

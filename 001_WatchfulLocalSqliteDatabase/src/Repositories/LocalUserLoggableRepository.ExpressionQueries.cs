@@ -8,11 +8,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories;
 public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRepository<T>
     where T : WatchfulModels.BaseModel, WatchfulModels.Interfaces.IUserLoggable
 {
-    /// <summary>
-    /// With "new", this hides the base member. Calls through a LocalBaseModelRepository&lt;T&gt;
-    /// reference reach the base version, not this one.
-    /// </summary>
-    protected async new Task<List<T>> GetEntityListAsync(IQueryable<T> query, bool getDeleted)
+    protected async Task<List<T>> GetEntityListAsync(IQueryable<T> query, bool getDeleted)
     {
         // no tracking query
         query = query.AsNoTracking();
@@ -52,7 +48,7 @@ public abstract partial class LocalUserLoggableRepository<T> : LocalBaseModelRep
         return await query.ToListAsync();
     }
 
-    public async new Task<List<T>> GetAllForAsync(int projectId, bool getDeleted)
+    public async Task<List<T>> GetAllForAsync(int projectId, bool getDeleted)
     {
         // The await inside this method keeps the context alive until the query has run. If the
         // task were returned without awaiting, the using would dispose the context first.

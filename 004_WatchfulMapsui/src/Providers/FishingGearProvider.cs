@@ -26,7 +26,7 @@ public class FishingGearProvider : IProvider
   /// <summary>
   /// Negative so that AddDays reaches back 100 days.
   /// </summary>
-  private const int getUpIntilDays = -100;
+  private const int daysLookedBack = -100;
 
   public string CRS { get; set; } = "EPSG:4326";
 
@@ -88,7 +88,7 @@ public class FishingGearProvider : IProvider
 
             // Truncated to midnight UTC. For example, a call at 15:30 on day D starts at 00:00 on
             // day D-100.
-            var from = DateOnly.FromDateTime(to.AddDays(getUpIntilDays)).ToDateTime(new TimeOnly(0), DateTimeKind.Utc);
+            var from = DateOnly.FromDateTime(to.AddDays(daysLookedBack)).ToDateTime(new TimeOnly(0), DateTimeKind.Utc);
 
             // The end is 23:59:59 UTC today. It reads the clock again, so near midnight it may
             // fall on a different day than `to`.
