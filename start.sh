@@ -9,7 +9,7 @@ source .ci/prepare.sh
 for project in stubs/WatchfulHost stubs/SignInServer stubs/SmtpServer; do dotnet build "$project" -v q -nologo; done
 # The cloud database gets its schema from the cloud context's migration.
 dotnet tool restore >/dev/null
-dotnet ef database update --project 005_WatchfulCloudPostgresDatabase >/dev/null
+dotnet ef database update --project WatchfulCloudPostgresDatabase >/dev/null
 dotnet run --no-build --project stubs/SmtpServer -- --port 2525 --folder "$PWD/mail" &
 dotnet run --no-build --project stubs/SignInServer -- --urls http://127.0.0.1:5080 &
 trap 'kill $(jobs -p) 2>/dev/null || true' EXIT

@@ -1,4 +1,4 @@
-// Stand-in for the Windows head (003_WatchfulAppMaui/src/WinUI, a MauiWinUIApplication), which
+// Stand-in for the Windows head (WatchfulAppMaui/src/WinUI, a MauiWinUIApplication), which
 // cannot build here: it does the head's part and no more. It gives the app a UI thread dispatcher,
 // calls MauiProgram.CreateMauiApp(), creates the App's window, raises what the platform raises at
 // start (the window created and activated, App.OnStart, the first tab's page appearing and
