@@ -20,6 +20,10 @@ namespace WatchfulCore.DataInput.Stream
         protected const uint secondsToReconnect = 30;
         protected CancellationTokenSource cancellationTokenSource;
         /// <summary>
+        /// Text after the last CRLF received, held until the rest of its sentence arrives.
+        /// </summary>
+        protected string pendingSentence = "";
+        /// <summary>
         /// Stays Connecting until ChangeConnectionStatus is first called.
         /// </summary>
         private ConnectionStatus connectionStatus = ConnectionStatus.Connecting;
@@ -75,6 +79,20 @@ namespace WatchfulCore.DataInput.Stream
         protected abstract Task ConnectAsync(CancellationToken cancellationToken);
         protected abstract Task ReconnectAsync(CancellationToken cancellationToken);
         public abstract Task ReadDataAsync(Action<string[]> dataReceivedCallback, CancellationToken cancellationToken);
+
+        /// <summary>
+        /// Passes on the complete sentences of what was received and holds the rest, for example
+        /// "A\r\nB\r\nC" passes ["A","B"] and keeps "C".
+        /// </summary>
+        protected void PassCompleteSentences(string received, Action<string[]> dataReceivedCallback)
+        {
+            var sentences = (pendingSentence + received).Split("\r\n");
+            pendingSentence = sentences[^1];
+            if (sentences.Length > 1)
+            {
+                dataReceivedCallback(sentences[..^1]);
+            }
+        }
         /// <summary>
         /// Standard dispose pattern; subclasses release resources in Dispose(bool).
         /// </summary>

@@ -14,7 +14,6 @@ namespace WatchfulCore.DataInput.Stream
     public class SerialPortReader : DataStreamReader
     {
         private SerialPort serialPort;
-        private string pendingSentence = "";
         private readonly SerialPortConnection serialPortConnection;
         /// <summary>
         /// Extra wait after finding the port still open, on top of secondsToReconnect.
@@ -157,14 +156,7 @@ namespace WatchfulCore.DataInput.Stream
                     else
                     {
                         timeoutSeconds = 0;
-                        // The text after the last CRLF is held until the rest of its sentence
-                        // arrives, for example "A\r\nB\r\nC" passes ["A","B"] and keeps "C".
-                        var sentences = (pendingSentence + buffer).Split("\r\n");
-                        pendingSentence = sentences[^1];
-                        if (sentences.Length > 1)
-                        {
-                            dataReceivedCallback(sentences[..^1]);
-                        }
+                        PassCompleteSentences(buffer, dataReceivedCallback);
                     }
 
                     // A port that closed underneath the reader is handled as a timeout too.

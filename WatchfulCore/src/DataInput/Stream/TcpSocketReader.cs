@@ -15,7 +15,6 @@ namespace WatchfulCore.DataInput.Stream
     {
         private TcpClient socket;
         private NetworkStream stream;
-        private string pendingSentence = "";
         private readonly TcpSocketConnection tcpSocketConnection;
         /// <summary>
         /// Seconds waited after connecting before Connected is reported.
@@ -160,12 +159,7 @@ namespace WatchfulCore.DataInput.Stream
 
                     timeoutSeconds = 0;
 
-                    var sentences = (pendingSentence + sentencesReceived).Split("\r\n");
-                    pendingSentence = sentences[^1];
-                    if (sentences.Length > 1)
-                    {
-                        dataReceivedCallback(sentences[..^1]);
-                    }
+                    PassCompleteSentences(sentencesReceived, dataReceivedCallback);
                 }
                 catch (TimeoutException e)
                 {
