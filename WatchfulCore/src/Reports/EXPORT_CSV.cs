@@ -135,7 +135,7 @@ namespace WatchfulCore.Reports
             writer.Flush();
         }
 
-        private static string CsvField(string value)
+        internal static string CsvField(string value)
         {
             if (value != null && value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
             {

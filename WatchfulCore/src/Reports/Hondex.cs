@@ -98,22 +98,9 @@ public class HONDEX_CSV
         {
             // The description is quoted when it holds a comma, quote or line break.
             // WriteLine ends each row with the platform's newline.
-            writer.WriteLine($"{item.id},{item.icon},{item.color},{item.datetimeString},{item.latitude},{item.latitudeHemisphere},{item.longitude},{item.longitudeHemisphere},{item.n3},{item.n4},{item.depth},{item.units},{CsvField(item.description)},{item.datum},,,,,,,,,,,,,,");
+            writer.WriteLine($"{item.id},{item.icon},{item.color},{item.datetimeString},{item.latitude},{item.latitudeHemisphere},{item.longitude},{item.longitudeHemisphere},{item.n3},{item.n4},{item.depth},{item.units},{EXPORT_CSV.CsvField(item.description)},{item.datum},,,,,,,,,,,,,,");
         }
         writer.Flush();
-    }
-
-    private static string CsvField(string value)
-    {
-        if (value == null)
-        {
-            return "";
-        }
-        if (value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
-        {
-            return value;
-        }
-        return "\"" + value.Replace("\"", "\"\"") + "\"";
     }
     
     public static void SaveCSV(MemoryStream ms, string filename)
