@@ -44,7 +44,7 @@ namespace WatchfulLocalSqliteDatabase.Repositories
 
             // getDeleted is false for every kind, so soft-deleted entries stay off the map.
             mapEntityList.AddRange(localWildlifeRepository.GetEntityList(startDate, endDate, clientId, projectId, getDeleted: false));
-            mapEntityList.AddRange(localFishingGearRepository.GetEntityList(startDate, endDate, projectId, getDeleted: false));
+            mapEntityList.AddRange(localFishingGearRepository.GetEntityList(startDate, endDate, clientId, projectId, getDeleted: false));
             // ownVesselMmsi goes only to the vessel-based kinds; wildlife and fishing gear do not
             // take it.
             mapEntityList.AddRange(localLoggedVesselsRepository.GetEntityList(startDate, endDate, clientId, projectId, ownVesselMmsi, getDeleted: false));

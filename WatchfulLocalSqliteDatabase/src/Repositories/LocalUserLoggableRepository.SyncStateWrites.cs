@@ -56,11 +56,10 @@ namespace WatchfulLocalSqliteDatabase.Repositories {
         public async Task SaveFromHostAsync(T serverEntity) {
             using LocalSqliteDbContext context = await dbContextFactory.CreateDbContextAsync();
 
-            // Rows marked TransferComplete are filtered out, so a deleted local copy counts as absent and
-            // the server record goes down the Add path.
+            // A row marked TransferComplete is found too, so the server record updates it rather than
+            // adding a second row with the same Guid.
             T? localEntity = await context.Set<T>().AsNoTracking()
                 .Where(e => e.Guid == serverEntity.Guid)
-                .Where(e => e.SyncState != SyncState.TransferComplete)
                 .FirstOrDefaultAsync();
 
             if (localEntity == null) {

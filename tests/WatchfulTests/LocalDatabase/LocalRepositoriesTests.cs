@@ -37,6 +37,12 @@ public class LocalRepositoriesTests : IDisposable
         Assert.Empty(repository.GetEntityList(Today, Today.AddDays(1), 1, 2, 235000001));
         Assert.True(Assert.Single(repository.GetEntityList(Today, Today.AddDays(1), 1, 2, 235000001, getDeleted: true)).Deleted);
         Assert.Equal(2, await repository.CountLocalOnlyEntities(1, 2) + await repository.CountLocalOnlyEntities(1, 3));
+
+        // A server copy of a row marked TransferComplete updates that row rather than adding one.
+        await repository.SaveAsync(call, SyncState.TransferComplete);
+        await repository.TryMergeServerEntityAsync(new Communication { Guid = call.Guid, ClientId = 1, ProjectId = 2, LoggedByMmsi = 235000001, DateTime = Today.AddHours(10), Description = "ashore", SyncState = SyncState.FromServer });
+        using var context = db.CreateDbContext();
+        Assert.Equal("ashore", Assert.Single(context.Set<Communication>(), c => c.Guid == call.Guid).Description);
     }
 
     [Fact]
@@ -52,6 +58,8 @@ public class LocalRepositoriesTests : IDisposable
 
         wildlife.Save(new Wildlife { ClientId = 1, ProjectId = 2, DateTime = Today.AddHours(1), WildlifeType = WildlifeType.Seal });
         fishingGear.Save(new FishingGear { ClientId = 1, ProjectId = 2, DateTime = Today.AddHours(2) });
+        // Another client's gear in the same project stays off the map.
+        fishingGear.Save(new FishingGear { ClientId = 3, ProjectId = 2, DateTime = Today.AddHours(2) });
         weather.Save(new WeatherEvent { ClientId = 1, ProjectId = 2, LoggedByMmsi = 9, DateTime = Today.AddHours(3) });
         // Another vessel's weather and a deleted call stay off the map.
         weather.Save(new WeatherEvent { ClientId = 1, ProjectId = 2, LoggedByMmsi = 8, DateTime = Today.AddHours(3) });
