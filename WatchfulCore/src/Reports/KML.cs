@@ -70,7 +70,7 @@ namespace WatchfulCore.Reports
             Create_Style(writer, "Sound", "6_sound.png", 4, 0.50, 0.75);
             Create_Style(writer, "Weather", "3_weather.png", 4, 0.50, 0.75);
             Create_Style(writer, "Radar", "3_radar.png", 4, 0.50, 0.75);
-            Create_Style(writer, "Orange", "orangeBuoy.png", 4, 0.50, 0.50);
+            Create_Style(writer, "OrangeBuoy", "orangeBuoy.png", 4, 0.50, 0.50);
 
             // Fishing gear icons use scale 2, half the size of the project markers above.
             Create_Style(writer, "FG_Red", "5_fishing-red.png", 2, 0.50, 0.75);

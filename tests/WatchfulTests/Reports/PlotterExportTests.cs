@@ -53,11 +53,15 @@ public class PlotterExportTests
         using var kml = KML.CreateProjectKML(project);
 
         XNamespace k = "http://www.opengis.net/kml/2.2";
-        var coordinates = XDocument.Load(kml).Descendants(k + "coordinates").SelectMany(c => c.Value.Split('\n', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries)).ToList();
+        var document = XDocument.Load(kml);
+        var coordinates = document.Descendants(k + "coordinates").SelectMany(c => c.Value.Split('\n', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries)).ToList();
         Assert.Contains("1.5,51.25,0", coordinates);
         Assert.Contains("1.2,51.1,0", coordinates);
         Assert.Contains("2,52,0", coordinates);
         Assert.Contains("1.3,51.15,0", coordinates);
+        // Each style id is given once, so a styleUrl finds one style.
+        var styleIds = document.Descendants(k + "Style").Select(s => s.Attribute("id")!.Value).ToList();
+        Assert.Equal(styleIds.Distinct(), styleIds);
     }
 
     [Fact]

@@ -66,7 +66,7 @@ public class KML_Project
                 writer.WriteElementString("name", coords.Name);
                 writer.WriteElementString("description", coords.Description);
                 // The point's Type goes to the int overload of GetType. Codes outside 1 to 10 fall
-                // back to the "Orange" style.
+                // back to the "OrangeBuoy" style.
                 writer.WriteElementString("styleUrl", "#" + GetType(coords.Type));
                 writer.WriteStartElement("Point");
                 // X is written as longitude and Y as latitude, so project geometries must hold
@@ -299,12 +299,12 @@ public class KML_Project
 
     /// <summary>
     /// Maps point type codes to style ids that must exist in the same KML document. Any other
-    /// value, including 0 and negatives, returns "Orange".
+    /// value, including 0 and negatives, returns "OrangeBuoy".
     /// </summary>
     private static string GetType(int type)
 
     {
-        string color = "Orange";
+        string color = "OrangeBuoy";
         switch (type)
         {
             case 1:
