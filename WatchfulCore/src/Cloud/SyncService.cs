@@ -34,6 +34,7 @@ public class SyncService
     private CancellationTokenSource internalTokenSource = new();
     private CancellationToken externalToken = CancellationToken.None;
     private CancellationTokenSource linkedTokenSource = new();
+    private readonly SemaphoreSlim restartGate = new(1, 1);
 
     public SyncService(
         ILogger<SyncService> logger,
@@ -101,7 +102,7 @@ public class SyncService
             logger.LogInformation("Automatic Synchronization Service is starting...");
 
             // Both delays throw on cancellation using the same token that is passed to Task.Run,
-            // so mainTask ends Canceled. Restart waits for exactly that status.
+            // so mainTask usually ends Canceled. Restart waits for it to end in any state.
             await Task.Delay(TimeSpan.FromSeconds(secondsBeforeStartingService), linkedTokenSource.Token)
                 .ConfigureAwait(true);
 
@@ -211,23 +212,32 @@ public class SyncService
 
     private async Task Restart()
     {
-        // Ends the current loop. The wait below relies on mainTask ending Canceled before the
-        // sources are disposed.
-        internalTokenSource.Cancel();
-
-        while (mainTask.Status != TaskStatus.Canceled)
+        // One restart at a time, so a second caller cancels the loop that the first one started.
+        await restartGate.WaitAsync();
+        try
         {
-            await Task.Delay(500);
+            // Ends the current loop, and waits for it to end however it ends before the sources
+            // are disposed.
+            internalTokenSource.Cancel();
+
+            while (!mainTask.IsCompleted)
+            {
+                await Task.Delay(500);
+            }
+
+            internalTokenSource.Dispose();
+            linkedTokenSource.Dispose();
+            mainTask.Dispose();
+
+            logger.LogInformation("Restarting Automatic Synchronization Service...");
+            // Start reuses the stored external token, so the caller's shutdown also stops the new
+            // loop.
+            await Task.Run(() => { Start(externalToken); });
         }
-
-        internalTokenSource.Dispose();
-        linkedTokenSource.Dispose();
-        mainTask.Dispose();
-
-        logger.LogInformation("Restarting Automatic Synchronization Service...");
-        // Start reuses the stored external token, so the caller's shutdown also stops the new
-        // loop.
-        await Task.Run(() => { Start(externalToken); });
+        finally
+        {
+            restartGate.Release();
+        }
     }
 
     /// <summary>

@@ -54,5 +54,9 @@ public class SynchronizationJobTests(RunningApp app)
         app.Set(() => toggle.IsToggled = true);
         Assert.True(await RunningApp.Eventually(() => sync.IsSyncServiceActive("VesselSyncService") && Settled()));
         Assert.Equal("True", app.Get<IConfiguration>()["VesselSyncService"]);
+
+        // A pause and a resume at once restart the cycle one after the other.
+        Assert.Equal(new[] { true, true }, await Task.WhenAll(sync.PauseSyncService("TripSyncService"), sync.ResumeSyncService("TripSyncService")).WaitAsync(TimeSpan.FromSeconds(30)));
+        Assert.True(sync.IsSyncServiceActive("TripSyncService"));
     }
 }
