@@ -119,22 +119,19 @@ namespace WatchfulCore.Users
 
         public async Task Logout()
         {
-            // Logout acts only when services are running. If they were already cancelled through
-            // the hub event, the user stays logged in.
+            // Logout acts whether or not the services still run, since the hub event may already
+            // have cancelled them.
             if (this.userState.User != null)
             {
-                if (this.TokenSource != null)
-                {
-                    // Persisting this flag stops Start from logging this user in automatically
-                    // next time.
-                    this.userState.User.LoggedOutManually = true;
-                    await this.localUsersRepository.SaveUser(this.userState.User);
-                    this.ownVesselService.Stop();
-                    this.CancelUserSensitiveServices();
-                    this.userState.User = null;
-                    clientProjectService.ClientProjectUser = null;
-                    await this.appEventHub.Events.Writer.WriteAsync(new LoggedInStatusChangedEvent(this.userState));
-                }
+                // Persisting this flag stops Start from logging this user in automatically next
+                // time.
+                this.userState.User.LoggedOutManually = true;
+                await this.localUsersRepository.SaveUser(this.userState.User);
+                this.ownVesselService.Stop();
+                this.CancelUserSensitiveServices();
+                this.userState.User = null;
+                clientProjectService.ClientProjectUser = null;
+                await this.appEventHub.Events.Writer.WriteAsync(new LoggedInStatusChangedEvent(this.userState));
             }
         }
 

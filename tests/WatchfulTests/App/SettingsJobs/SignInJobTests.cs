@@ -16,6 +16,8 @@ public class SignInJobTests(RunningApp app)
         var login = app.Get<LoginViewModel>();
         var userState = app.Get<UserState>();
 
+        // Services already stopped by refused token renewals do not keep the user signed in.
+        app.Get<UsersController>().CancelUserSensitiveServices();
         Assert.Contains("Logging out:: Logged out successfully.", await app.Tap(() => login.LogoutCommand.ExecuteAsync(null)));
         Assert.Null(userState.User);
         Assert.True(await RunningApp.Eventually(() => !login.IsLoggedIn));
