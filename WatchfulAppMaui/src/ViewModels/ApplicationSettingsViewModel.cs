@@ -87,6 +87,15 @@ public partial class ApplicationSettingsViewModel : BaseViewModel
 
     partial void OnDarkModeChanged(bool value)
     {
+        // The theme changes at once, without waiting for the save, and also when a reload sets
+        // the value. Reloads come on the event hub's thread, so it is set on the main thread.
+        MainThread.BeginInvokeOnMainThread(() =>
+        {
+            if (Application.Current != null)
+            {
+                Application.Current.UserAppTheme = (value ? AppTheme.Dark : AppTheme.Light);
+            }
+        });
         if (updatingInCode)
         {
             return;
@@ -95,12 +104,6 @@ public partial class ApplicationSettingsViewModel : BaseViewModel
         {
             await localUserSettingsRepository.SaveDarkMode(value);
         });
-        // The theme changes at once, without waiting for the save. During a reload this line is
-        // skipped.
-        if (Application.Current != null)
-        {
-            Application.Current.UserAppTheme = (value ? AppTheme.Dark : AppTheme.Light);
-        }
     }
 
     partial void OnAlertSoundsChanged(bool value)

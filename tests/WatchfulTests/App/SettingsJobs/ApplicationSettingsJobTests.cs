@@ -57,15 +57,18 @@ public class ApplicationSettingsJobTests(RunningApp app)
         Assert.True(await RunningApp.Eventually(() => (Stored("DarkMode"), Stored("AlertSounds"), Stored("DefaultMeasurementUnit"), Stored("GuardAreaLineDistance")) == ("True", "False", "Cables", "2.5")));
         Assert.Equal(Microsoft.Maui.ApplicationModel.AppTheme.Dark, app.Host.Application.UserAppTheme);
 
-        // Signed out, the app forgets them as a new start does; the next sign-in reads them back.
-        var login = app.Get<LoginViewModel>();
-        await app.Tap(() => login.LogoutCommand.ExecuteAsync(null));
+        // Signed out, the app forgets them as a new start does and the theme follows; the next
+        // sign-in reads them back.
         var configuration = app.Get<IConfiguration>();
         foreach (var key in Keys)
             configuration[key] = DefaultSettings.ListOfSettings[key];
+        var login = app.Get<LoginViewModel>();
+        await app.Tap(() => login.LogoutCommand.ExecuteAsync(null));
+        Assert.True(await RunningApp.Eventually(() => app.Host.Application.UserAppTheme == Microsoft.Maui.ApplicationModel.AppTheme.Light));
         app.Set(() => (login.Username, login.Password, login.Mmsi) = (CoreApp.Username, CoreApp.Password, CoreApp.Mmsi.ToString()));
         await app.Tap(() => login.LoginCommand.ExecuteAsync(null));
         var (page, _) = OpenSettingsPage();
         Assert.Equal((true, false, MeasurementUnits.Cables, 2.5), (page.DarkMode, page.AlertSounds, page.DefaultMeasurementUnit, page.GuardAreaLineDistance));
+        Assert.True(await RunningApp.Eventually(() => app.Host.Application.UserAppTheme == Microsoft.Maui.ApplicationModel.AppTheme.Dark));
     }
 }
