@@ -138,6 +138,10 @@ public class IntakeTests
         Assert.False(StaticState.Vessels.ContainsKey(235000666));
         lock (sample)
             Assert.Contains(sample, s => s.Contains("RMC"));
+
+        // Stopped while it waits between reads, the reader says it no longer reads.
+        manager.StopReading(connection);
+        Assert.True(await CoreIntakeHost.Eventually(() => !reader.IsReadingData));
     }
 
     [Fact]
@@ -153,7 +157,8 @@ public class IntakeTests
 
             var own = host.Get<OwnVesselService>();
             Assert.True(await CoreIntakeHost.Eventually(() => own.OwnVessel?.MMSI == 999999999 && own.OwnVessel.Latitude != 0 && StaticState.Vessels.Values.Any(v => v.IsARPA)));
-            Assert.Equal(50.55, own.OwnVessel!.Latitude, 2);
+            // The first batch has moved the own vessel north by 10 s of its 10 knots.
+            Assert.Equal(50.55 + 10.0 * 10 / 3600 / 60, own.OwnVessel!.Latitude, 0.00001);
         }
         finally
         {

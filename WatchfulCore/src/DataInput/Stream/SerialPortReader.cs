@@ -173,6 +173,11 @@ namespace WatchfulCore.DataInput.Stream
                     Dispose();
                     await ReconnectAsync(cancellationToken);
                 }
+                catch (OperationCanceledException)
+                {
+                    // A cancelled wait ends the loop through its condition, so the flag below is
+                    // reset.
+                }
             }
 
             // The flag is reset only when the caller's token, not just the linked source, was

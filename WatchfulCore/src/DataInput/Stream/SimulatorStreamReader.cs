@@ -15,7 +15,7 @@ namespace WatchfulCore.DataInput.Stream
     public class SimulatorStreamReader : DataStreamReader
     {
         private readonly OwnVesselService ownVesselService;
-        private const uint secondsBetweenUpdates = 10;
+        internal const uint secondsBetweenUpdates = 10;
 
         public SimulatorStreamReader(ILogger logger, AppEventHub appEventHub, OwnVesselService ownVesselService)
             : base(logger, appEventHub, new SimulatorStreamConnection(), false)

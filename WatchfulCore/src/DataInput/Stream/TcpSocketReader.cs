@@ -167,6 +167,11 @@ namespace WatchfulCore.DataInput.Stream
                     // ReconnectAsync disposes the socket and stream itself before retrying.
                     await ReconnectAsync(cancellationToken);
                 }
+                catch (OperationCanceledException)
+                {
+                    // A cancelled wait ends the loop through its condition, so the flag below is
+                    // reset.
+                }
             }
 
             if (cancellationToken.IsCancellationRequested)

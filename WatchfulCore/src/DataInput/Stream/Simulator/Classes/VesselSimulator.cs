@@ -23,9 +23,9 @@ namespace WatchfulCore.DataInput.Stream.Simulator.Classes
         public void update_position()
         {   
             
-            // The step length is SpeedOverGround / 3600, which is one second's run if speed is per
+            // The step is the run between two updates of the simulator reader, with speed per
             // hour. The vessel moves along CourseOverGround, not TrueHeading.
-            double[] newPosition = Geographic.FindPointAtDistanceFrom(Latitude, Longitude, CourseOverGround, (SpeedOverGround / 3600), "N");            
+            double[] newPosition = Geographic.FindPointAtDistanceFrom(Latitude, Longitude, CourseOverGround, (SpeedOverGround * SimulatorStreamReader.secondsBetweenUpdates / 3600), "N");            
             Latitude = newPosition[0];
             Longitude = newPosition[1];
         }
