@@ -22,7 +22,7 @@ namespace WatchfulAppMaui.CustomContentView
             BindableProperty.Create(nameof(Unit), typeof(MeasurementUnits), typeof(DistanceBearingEditor), null, propertyChanged: UnitSelectedIndexPropertyChanged, defaultBindingMode: BindingMode.TwoWay);
 
         private IntNumericOnlyEntry bearingEntry;
-        private IntNumericOnlyEntry distanceEntry;
+        private DecimalNumericOnlyEntry distanceEntry;
         private Picker measurementUnitPicker;
         /// <summary>
         /// Raised while property callbacks write the inputs, so their change handlers do not set
@@ -42,7 +42,7 @@ namespace WatchfulAppMaui.CustomContentView
         {
             var control = (DistanceBearingEditor)bindable;
             control.updatingFromCode = true;
-            control.distanceEntry.Text = ((double)newValue).ToString("0");
+            control.distanceEntry.Text = ((double)newValue).ToString();
             control.updatingFromCode = false;
         }
 
@@ -159,7 +159,7 @@ namespace WatchfulAppMaui.CustomContentView
             return 0d;
         }
 
-        private IntNumericOnlyEntry CreateDistanceEntry(Style style)
+        private DecimalNumericOnlyEntry CreateDistanceEntry(Style style)
         {
             var extendedEntry = CreateNumericOnlyEntry(style);
             extendedEntry.TextChanged += (s, e) =>
@@ -169,9 +169,9 @@ namespace WatchfulAppMaui.CustomContentView
             return extendedEntry;
         }
 
-        private IntNumericOnlyEntry CreateNumericOnlyEntry(Style style)
+        private DecimalNumericOnlyEntry CreateNumericOnlyEntry(Style style)
         {
-            return new IntNumericOnlyEntry(minValue: 0, maxValue: null)
+            return new DecimalNumericOnlyEntry(minValue: 0, maxValue: null)
             {
                 Style = style,
                 Text = Distance.ToString(),

@@ -1,12 +1,16 @@
 using WatchfulAppMaui.Validations;
 using WatchfulAppMaui.Validations.ValidationRules;
 using WatchfulModels.Enums;
+using WatchfulModels.Utilities.Measurements;
+using WatchfulAppMaui.CustomContentView;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
 
 namespace WatchfulTests.App.MapJobs;
 
 /// <summary>The validation rules the map popups' fields rest on.</summary>
 [Collection(nameof(AppCollection))]
-public class PopupValidationTests
+public class PopupValidationTests(RunningApp app)
 {
     private static ValidatableObject<string> Field(params IValidationRule<string>[] rules)
     {
@@ -68,5 +72,21 @@ public class PopupValidationTests
         Assert.False(rating.Validate());
         rating.SetDefault();
         Assert.Equal((ThreatRating.Pending, false), (rating.Value, rating.Validate()));
+    }
+
+    [Fact]
+    public void TheDistanceEditorKeepsAFractionTypedOrConvertedIntoAnotherUnit()
+    {
+        var (typed, converted) = app.OnMainThread(() =>
+        {
+            var editor = new DistanceBearingEditor { Unit = MeasurementUnits.Meters };
+            var controls = ((IVisualTreeElement)editor).GetVisualTreeDescendants();
+            controls.OfType<Entry>().ElementAt(1).Text = "2.5";
+            var typed = editor.Distance;
+            controls.OfType<Picker>().Single().SelectedItem = nameof(MeasurementUnits.Feet);
+            return (typed, editor.Distance);
+        });
+        Assert.Equal(2.5, typed);
+        Assert.Equal(MeasurementUnit.ConvertValue(MeasurementUnits.Meters, MeasurementUnits.Feet, 2.5), converted, 1e-9);
     }
 }
